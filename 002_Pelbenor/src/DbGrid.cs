@@ -1,0 +1,77 @@
+using C = System.ComponentModel;
+
+namespace Pelbenor
+{
+    [C.DesignerCategory("Code")]
+    public class DbGrid : System.Windows.Forms.DataGrid
+    {
+        public const string FormatterName = "Formatter";
+
+        public DbGrid()
+        {
+            AllowNavigation = false;
+            ReadOnly = true;
+            CaptionVisible = false;
+            BackgroundColor = System.Drawing.SystemColors.Window;
+        }
+
+        public void AssignData(System.Data.DataView dataView)
+        {
+            if (dataView == null) {
+                DataSource = null;
+            } else {
+                var ts = new System.Windows.Forms.DataGridTableStyle();
+                ts.AllowSorting = false;
+                ts.MappingName = dataView.Table.TableName;
+                ts.RowHeaderWidth = 16;
+                ts.GridLineStyle = System.Windows.Forms.DataGridLineStyle.None;
+
+                for (int i = 0; i < dataView.Table.Columns.Count; i++) {
+                    if (dataView.Table.Columns[i].ColumnMapping == System.Data.MappingType.Hidden) continue;
+
+                    var cs = new DbAnyColumn();
+                    cs.MappingName = dataView.Table.Columns[i].ColumnName;
+                    cs.HeaderText = dataView.Table.Columns[i].Caption;
+                    if (dataView.Table.Columns[i].DataType == typeof(double)) cs.FormatInfo = App.NumberFormat;
+
+                    ts.GridColumnStyles.Add(cs);
+                }
+                TableStyles.Clear();
+                TableStyles.Add(ts);
+                DataSource = dataView;
+            }
+        }
+
+        public void ScrollToCurrent()
+        {
+            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, CurrentRowIndex));
+        }
+
+        protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
+        {
+            var hit = HitTest(e.X, e.Y);
+            if (hit.Type == System.Windows.Forms.DataGrid.HitTestType.RowResize) return;
+            base.OnMouseDown(e);
+        }
+
+        public class DbAnyColumn : System.Windows.Forms.DataGridTextBoxColumn
+        {
+            protected override void Edit(System.Windows.Forms.CurrencyManager source, int rowNum, System.Drawing.Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible)
+            {
+            }
+
+            protected override void Paint(System.Drawing.Graphics g, System.Drawing.Rectangle bounds, System.Windows.Forms.CurrencyManager source, int rowNum, System.Drawing.Brush backBrush, System.Drawing.Brush foreBrush, bool alignToRight)
+            {
+                var cell = DataGridTableStyle.DataGrid.CurrentCell;
+                if (rowNum == cell.RowNumber && !DataGridTableStyle.DataGrid.IsSelected(rowNum))
+                    backBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Control);
+
+                object item = ((System.Data.DataRowView)source.List[rowNum]).Row[MappingName];
+                object f = ((System.Data.DataRowView)source.List[rowNum]).DataView.Table.Columns[MappingName].ExtendedProperties[FormatterName];
+                if (f != null) item = (f as System.ICustomFormatter).Format(null, item, null);
+
+                PaintText(g, bounds, item.ToString(), backBrush, foreBrush, alignToRight);
+            }
+        }
+    }
+}

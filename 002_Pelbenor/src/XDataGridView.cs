@@ -1,0 +1,168 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Pelbenor
+{
+    // Элемент таблицы
+	[DesignerCategory("Code")]
+	public class XDataGridView : DataGridView
+	{
+        /// <summary>
+        /// These redeclarations only set designer defaults that match the constructor, so the
+        /// designer does not serialise them.
+        /// </summary>
+        [DefaultValue(typeof(Color), "White")]
+        public new Color BackgroundColor
+        {
+            get { return base.BackgroundColor; }
+            set { base.BackgroundColor = value; }
+        }
+
+        [DefaultValue(false)]
+        public new bool RowHeadersVisible
+        {
+            get { return base.RowHeadersVisible; }
+            set { base.RowHeadersVisible = value; }
+        }
+
+        [DefaultValue(false)]
+        public new Boolean AllowUserToDeleteRows
+        {
+            get { return base.AllowUserToDeleteRows; }
+            set { base.AllowUserToDeleteRows = value; }
+        }
+
+        [DefaultValue(false)]
+        public new Boolean AllowUserToResizeColumns
+        {
+            get { return base.AllowUserToResizeColumns; }
+            set { base.AllowUserToResizeColumns = value; }
+        }
+
+        [DefaultValue(false)]
+        public new Boolean AllowUserToResizeRows
+        {
+            get { return base.AllowUserToResizeRows; }
+            set { base.AllowUserToResizeRows = value; }
+        }
+
+        [DefaultValue(false)]
+        public new Boolean AllowUserToAddRows
+        {
+            get { return base.AllowUserToAddRows; }
+            set { base.AllowUserToAddRows = value; }
+        }
+
+        [DefaultValue(DataGridViewColumnHeadersHeightSizeMode.AutoSize)]
+        public new DataGridViewColumnHeadersHeightSizeMode ColumnHeadersHeightSizeMode
+        {
+            get { return base.ColumnHeadersHeightSizeMode; }
+            set { base.ColumnHeadersHeightSizeMode = value; }
+        }
+
+        [DefaultValue(DataGridViewAutoSizeColumnsMode.AllCells)]
+        public new DataGridViewAutoSizeColumnsMode AutoSizeColumnsMode
+        {
+            get { return base.AutoSizeColumnsMode; }
+            set { base.AutoSizeColumnsMode = value; }
+        }
+
+        [DefaultValue(DataGridViewAutoSizeRowsMode.AllCells)]
+        public new DataGridViewAutoSizeRowsMode AutoSizeRowsMode
+        {
+            get { return base.AutoSizeRowsMode; }
+            set { base.AutoSizeRowsMode = value; }
+        }
+
+        [DefaultValue(DataGridViewSelectionMode.CellSelect)]
+        public new DataGridViewSelectionMode SelectionMode
+        {
+            get { return base.SelectionMode; }
+            set { base.SelectionMode = value; }
+        }
+
+        [DefaultValue(true)]
+        public new Boolean StandardTab
+        {
+            get { return base.StandardTab; }
+            set { base.StandardTab = value; }
+        }
+
+        // Конструктор
+        public XDataGridView()
+        {
+            BackgroundColor = Color.White;
+            RowHeadersVisible = false;
+            AllowUserToAddRows = false;
+            AllowUserToDeleteRows = false;
+            AllowUserToResizeColumns = false;
+            AllowUserToResizeRows = false;
+            ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+            AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.AllCells;
+            SelectionMode = DataGridViewSelectionMode.CellSelect;
+            StandardTab = true;
+        }
+
+        /// <summary>
+        /// Return starts editing the current cell instead of moving down a row. A missing or
+        /// read-only cell beeps.
+        /// </summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            // Клавиша Return переводит в режим редактирования текущей ячейки
+            if (e.KeyCode == Keys.Return)
+            {
+                if (CurrentCell != null && !CurrentCell.ReadOnly)
+                    BeginEdit(true);
+                else
+                    Beep.Error();
+
+                e.Handled = true;
+            }
+
+            // Клавиша Delete удаляет выделенную строку
+            if (e.KeyCode == Keys.Delete)
+            {
+                // Если что-то выделено
+                if (SelectedCells.Count > 0)
+                {
+                    // The grid is hidden while rows are removed one by one, then shown and
+                    // refocused afterwards.
+                    Visible = false;
+
+                    // По всем выделенным ячейкам
+                    foreach (DataGridViewCell cell in SelectedCells)
+                        // Если строка еще существует и она не для новых данных
+                        if (Rows.Contains(cell.OwningRow) && !cell.OwningRow.IsNewRow)
+                        {
+                            // Генерируем событие
+                            DataGridViewRowCancelEventArgs rce = new DataGridViewRowCancelEventArgs(cell.OwningRow);
+                            // Raises the same deleting/deleted events as a built-in delete, so
+                            // handlers can cancel per row. This path removes rows even though
+                            // AllowUserToDeleteRows defaults to false.
+                            OnUserDeletingRow(rce);
+
+                            // Если разрешено
+                            if (!rce.Cancel)
+                            {
+                                Rows.Remove(cell.OwningRow);
+                                OnUserDeletedRow(new DataGridViewRowEventArgs(cell.OwningRow));
+                            }
+                        }
+
+                    Visible = true;
+                    Focus();
+                }
+                else
+                    Beep.Error();
+
+                e.Handled = true;
+            }
+
+            base.OnKeyDown(e);
+        }
+    }
+}
