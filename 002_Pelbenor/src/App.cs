@@ -96,7 +96,7 @@ public class App
 	{
 		get
 		{
-			return Assembly.GetExecutingAssembly().GetName().Version +
+			return Assembly.GetExecutingAssembly().GetName().Version.ToString() +
 			       Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyTestVersion), false)[0];
 		}
 	}

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
-using Pelbenor.Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using Pelbenor.Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

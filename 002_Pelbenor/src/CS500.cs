@@ -190,7 +190,7 @@ namespace Pelbenor
 			{
 				if (!Analysis.IsRunning)
 				{
-					if ((Com.DigitalOutputs & DigitalOutput.Flow) != 0)
+					if ((Com.DigitalOutputs & Com.DigitalOutputFlow) != 0)
 					{
 						_flowTime++;
 						// _flowTime counts com events, two per time unit. With TimeFlowHidden 60,
@@ -198,18 +198,18 @@ namespace Pelbenor
 						if (_flowTime > _config.TimeFlowHidden * 2)
 						{
 							ChildStatus.AddStatus(Msg.Status.GasSaving);
-							Com.SendDigitalOutputs(0, DigitalOutput.FlowVent);
+							Com.SendDigitalOutputs(0, (Com.DigitalOutputFlow | Com.DigitalOutputBypass));
 							_flowTime = 0;
 						}
 					}
 					else
 						_flowTime = 0;
 				}
-				if ((Com.DigitalInputs & DigitalInput.CarrierGasPressure) != 0)
+				if ((Com.DigitalInputs & Com.DigitalInputPressureSwitch) != 0)
 				{
 					ChildStatus.AddStatus(Msg.Status.Error.CarrierGasPressure);
-					if ((Com.DigitalOutputs & DigitalOutput.Flow) != 0)
-						Com.SendDigitalOutputs(0, DigitalOutput.Flow);
+					if ((Com.DigitalOutputs & Com.DigitalOutputFlow) != 0)
+						Com.SendDigitalOutputs(0, Com.DigitalOutputFlow);
 					_noPressure = true;
 				}
 				else
@@ -219,7 +219,7 @@ namespace Pelbenor
 					// that, EnableFlow handles it.
 					if (_noPressure)
 					{
-						Com.SendDigitalOutputs(DigitalOutput.FlowVent, 0);
+						Com.SendDigitalOutputs((Com.DigitalOutputFlow | Com.DigitalOutputBypass), 0);
 						_noPressure = false;
 					}
 				}
@@ -233,8 +233,8 @@ namespace Pelbenor
 				ChildStatus.DeleteStatus(Msg.Status.GasSaving);
 				_flowTime = 0;
 				// While pressure is missing, flow stays closed even if the hook fires.
-				if (!_noPressure && (Com.DigitalOutputs & DigitalOutput.Flow) == 0)
-					Com.SendDigitalOutputs(DigitalOutput.FlowVent, 0);
+				if (!_noPressure && (Com.DigitalOutputs & Com.DigitalOutputFlow) == 0)
+					Com.SendDigitalOutputs((Com.DigitalOutputFlow | Com.DigitalOutputBypass), 0);
 			}
 		}
 		#endregion // Com_ComEvent

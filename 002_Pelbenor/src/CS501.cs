@@ -185,7 +185,7 @@ namespace Pelbenor
 
                         // Area is the decoded signal evaluated with the stored linearity and a
                         // factor of 1.0, then moisture-scaled.
-                        row[Extension.AddIndex("area", channel)] = Factor.CalculateResult(data[channel], blob.Factors[channel].Linearity, 1.0) * 100 / (100 - moisture);
+                        row[Extension.AddIndex("area", channel)] = Factor.CalculateResult(data[channel], blob.Factors[channel].Linearity, 1.0, 1.0) * 100 / (100 - moisture);
                     }
                     else
                     {
@@ -921,7 +921,7 @@ namespace Pelbenor
                 if (Channel.Instance.IsChannel(i))
                 {
                     sii = new ChildReport.SubItemInfo();
-                    sii.Name = Extension.AddIndex(Msg.Column.Area, i); sii.Value = Factor.CalculateResult(data[i], blob.Factors[i].Linearity, 1.0); sii.Text = ((double)sii.Value).ToString(App.NumberFormat);
+                    sii.Name = Extension.AddIndex(Msg.Column.Area, i); sii.Value = Factor.CalculateResult(data[i], blob.Factors[i].Linearity, 1.0, 1.0); sii.Text = ((double)sii.Value).ToString(App.NumberFormat);
                     al.Add(sii);
                 }
 

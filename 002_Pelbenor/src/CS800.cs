@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Data;
 using System.Xml.Serialization;
-using Lang;
+using Lang = Pelbenor;
 namespace Pelbenor
 {
 	public class CS800 : DeviceBase
@@ -102,7 +102,7 @@ namespace Pelbenor
 				if(blob.Channels[i]) 
 				{
 					row[Lang.Extension.AddIndex("channel",i)] = blob.Results[i];
-					row[Lang.Extension.AddIndex("area",i)] = Factor.CalculateResult(data[i],blob.Factors[i].Linearity,1.0);
+					row[Lang.Extension.AddIndex("area",i)] = Factor.CalculateResult(data[i],blob.Factors[i].Linearity,1.0,1.0);
 				}
 				else
 				{
@@ -511,7 +511,7 @@ namespace Pelbenor
 			_config.TimeMax = 60;
 			_config.NormalFlow = 2.7;
 			if(Profile.Instance.NewIR)
-				_config.BaseLineOldDeviation = 5.0;
+				_config.BaseLineOldDeviation = 5;
 
 
 			Deinit();
@@ -1221,7 +1221,7 @@ namespace Pelbenor
 			{
 				si = new ChildReport.SubItemInfo();
 				si.Name = Lang.Extension.AddIndex(Msg.Column.Area,i);
-				si.Value = Factor.CalculateResult(data[i],blob.Factors[i].Linearity,1);
+				si.Value = Factor.CalculateResult(data[i],blob.Factors[i].Linearity,1,1);
 				si.Text = ((double)si.Value).ToString(App.NumberFormat);
 				items.Add(si);
 			}

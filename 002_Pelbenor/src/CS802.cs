@@ -5,9 +5,7 @@ using System.Data;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using Pelbenor.Lang;
-using Pelbenor.PelbenorCom;
-using Hook = Pelbenor.Lang.Lngo.Macro;
+using static Pelbenor.PelbenorCom;
 
 namespace Pelbenor
 {
@@ -19,23 +17,23 @@ namespace Pelbenor
 
 		public class Config : ConfigBase, Common.IFurnaceInduction, Common.IGasCalibration, Common.IAutec, Common.IDevice
 		{
-			bool _furnaceOpen = true; [Category("Analysis"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterBoolOnOff)), Default(true)] public bool FurnaceOpen { get { return _furnaceOpen; } set { _furnaceOpen = value; ConfigBase.OnChanged(); } }
+			bool _furnaceOpen = true; [Category("Analysis"), Admin, TypeConverter(typeof(Pelbenor.ConverterBoolOnOff)), Default(true)] public bool FurnaceOpen { get { return _furnaceOpen; } set { _furnaceOpen = value; ConfigBase.OnChanged(); } }
 			/// <summary>
 			/// Only an upper bound of 8 is applied. IntegrationDelay × 2 is the number of ticks
 			/// skipped before sampling begins.
 			/// </summary>
-			int _integrationDelay = 4; [Category("Analysis"), TypeConverter(typeof(Pelbenor.Lang.ConverterInt)), Default(4)] public int IntegrationDelay { get { return _integrationDelay; } set { _integrationDelay = value; if (_integrationDelay > 8)_integrationDelay = 8; ConfigBase.OnChanged(); } }
-			int _analysisPrepurging = 0; [Category("Analysis"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(0)] public int AnalysisPrepurging { get { return _analysisPrepurging; } set { _analysisPrepurging = value; if (_analysisPrepurging < 0) _analysisPrepurging = 0; if (_analysisPrepurging > 180) _analysisPrepurging = 180; ConfigBase.OnChanged(); } }
-			int _analysisPostwaiting = 0; [Category("Analysis"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(0)] public int AnalysisPostwaiting { get { return _analysisPostwaiting; } set { _analysisPostwaiting = value; if (_analysisPostwaiting < 0) _analysisPostwaiting = 0; if (_analysisPostwaiting > 600) _analysisPostwaiting = 600; ConfigBase.OnChanged(); } }
-			double _deviceIRTMin = 45; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(45.0)] public double DeviceIRTMin { get { return _deviceIRTMin; } set { _deviceIRTMin = value; ConfigBase.OnChanged(); } }
-			double _deviceIRTMax = 60; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(60.0)] public double DeviceIRTMax { get { return _deviceIRTMax; } set { _deviceIRTMax = value; ConfigBase.OnChanged(); } }
-			double _deviceNormalFlow = 180; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(180.0)] public double DeviceNormalFlow { get { return _deviceNormalFlow; } set { _deviceNormalFlow = value; ConfigBase.OnChanged(); } }
-			double _devicePumpValveK = -3.9667; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(-3.9667)] public double DevicePumpValveK { get { return _devicePumpValveK; } set { _devicePumpValveK = value; ConfigBase.OnChanged(); } }
-			double _devicePumpValveB = 20.095; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(20.095)] public double DevicePumpValveB { get { return _devicePumpValveB; } set { _devicePumpValveB = value; ConfigBase.OnChanged(); } }
-			double _devicePumpValveMin = 10; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(10.0)] public double DevicePumpValveMin { get { return _devicePumpValveMin; } set { _devicePumpValveMin = value; ConfigBase.OnChanged(); } }
-			double _devicePumpValveMax = 20; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(20.0)] public double DevicePumpValveMax { get { return _devicePumpValveMax; } set { _devicePumpValveMax = value; ConfigBase.OnChanged(); } }
-			double _heaterMaxCurrent = 3; [Category("Heater"), TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(3.0)] public double HeaterMaxCurrent { get { return _heaterMaxCurrent; } set { _heaterMaxCurrent = value; ConfigBase.OnChanged(); } }
-			double _heaterPower = 1; [Category("Heater"), TypeConverter(typeof(Pelbenor.Lang.ConverterDouble)), Default(1.0)] public double HeaterPower { get { return _heaterPower; } set { _heaterPower = value; ConfigBase.OnChanged(); } }
+			int _integrationDelay = 4; [Category("Analysis"), TypeConverter(typeof(Pelbenor.ConverterInt)), Default(4)] public int IntegrationDelay { get { return _integrationDelay; } set { _integrationDelay = value; if (_integrationDelay > 8)_integrationDelay = 8; ConfigBase.OnChanged(); } }
+			int _analysisPrepurging = 0; [Category("Analysis"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(0)] public int AnalysisPrepurging { get { return _analysisPrepurging; } set { _analysisPrepurging = value; if (_analysisPrepurging < 0) _analysisPrepurging = 0; if (_analysisPrepurging > 180) _analysisPrepurging = 180; ConfigBase.OnChanged(); } }
+			int _analysisPostwaiting = 0; [Category("Analysis"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(0)] public int AnalysisPostwaiting { get { return _analysisPostwaiting; } set { _analysisPostwaiting = value; if (_analysisPostwaiting < 0) _analysisPostwaiting = 0; if (_analysisPostwaiting > 600) _analysisPostwaiting = 600; ConfigBase.OnChanged(); } }
+			double _deviceIRTMin = 45; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(45.0)] public double DeviceIRTMin { get { return _deviceIRTMin; } set { _deviceIRTMin = value; ConfigBase.OnChanged(); } }
+			double _deviceIRTMax = 60; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(60.0)] public double DeviceIRTMax { get { return _deviceIRTMax; } set { _deviceIRTMax = value; ConfigBase.OnChanged(); } }
+			double _deviceNormalFlow = 180; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(180.0)] public double DeviceNormalFlow { get { return _deviceNormalFlow; } set { _deviceNormalFlow = value; ConfigBase.OnChanged(); } }
+			double _devicePumpValveK = -3.9667; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(-3.9667)] public double DevicePumpValveK { get { return _devicePumpValveK; } set { _devicePumpValveK = value; ConfigBase.OnChanged(); } }
+			double _devicePumpValveB = 20.095; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(20.095)] public double DevicePumpValveB { get { return _devicePumpValveB; } set { _devicePumpValveB = value; ConfigBase.OnChanged(); } }
+			double _devicePumpValveMin = 10; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(10.0)] public double DevicePumpValveMin { get { return _devicePumpValveMin; } set { _devicePumpValveMin = value; ConfigBase.OnChanged(); } }
+			double _devicePumpValveMax = 20; [Category("Device"), Admin, TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(20.0)] public double DevicePumpValveMax { get { return _devicePumpValveMax; } set { _devicePumpValveMax = value; ConfigBase.OnChanged(); } }
+			double _heaterMaxCurrent = 3; [Category("Heater"), TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(3.0)] public double HeaterMaxCurrent { get { return _heaterMaxCurrent; } set { _heaterMaxCurrent = value; ConfigBase.OnChanged(); } }
+			double _heaterPower = 1; [Category("Heater"), TypeConverter(typeof(Pelbenor.ConverterDouble)), Default(1.0)] public double HeaterPower { get { return _heaterPower; } set { _heaterPower = value; ConfigBase.OnChanged(); } }
 			/// <summary>
 			/// These three are hidden and do not raise ConfigBase.OnChanged.
 			/// </summary>
@@ -45,20 +43,20 @@ namespace Pelbenor
 			/// <summary>
 			/// Autec.CheckConfig runs after the change is recorded.
 			/// </summary>
-			string _useAutecCommunication = ""; [Category("Misc"), Admin, TypeConverter(typeof(Pelbenor.Lang.ConverterEnumAutec)), Default("")] public string UseAutecCommunication { get { return _useAutecCommunication; } set { _useAutecCommunication = value; ConfigBase.OnChanged(); Autec.CheckConfig(); } }
-			int _timeBlower = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(15)] public int TimeBlower { get { return _timeBlower; } set { _timeBlower = value; ConfigBase.OnChanged(); } }
-			int _gasT1 = 5; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Admin, Default(5)] public int GasT1 { get { return _gasT1; } set { _gasT1 = value; ConfigBase.OnChanged(); } }
-			int _gasT2 = 3; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Admin, Default(3)] public int GasT2 { get { return _gasT2; } set { _gasT2 = value; ConfigBase.OnChanged(); } }
-			int _timePurge = 5; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(5)] public int TimePurge { get { return _timePurge; } set { _timePurge = value; if (_timePurge < 1)_timePurge = 1; if (_timePurge > 10)_timePurge = 10; ConfigBase.OnChanged(); } }
-			int _timeChamber = 1; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Admin, Default(1)] public int TimeChamber { get { return _timeChamber; } set { _timeChamber = value; if (_timeChamber < 0)_timeChamber = 0; ConfigBase.OnChanged(); } }
-			int _timeLance = 1; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Admin, Default(1)] public int TimeLance { get { return _timeLance; } set { _timeLance = value; if (_timeLance < 0)_timeLance = 0; ConfigBase.OnChanged(); } }
-			int _timeCoil = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(15)] public int TimeCoil { get { return _timeCoil; } set { _timeCoil = value; if (_timeCoil < 10)_timeCoil = 10; ConfigBase.OnChanged(); } }
-			int _timeVacuumCleaner = 10; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Default(10)] public int TimeVacuumCleaner { get { return _timeVacuumCleaner; } set { _timeVacuumCleaner = value; ConfigBase.OnChanged(); } }
+			string _useAutecCommunication = ""; [Category("Misc"), Admin, TypeConverter(typeof(Pelbenor.ConverterEnumAutec)), Default("")] public string UseAutecCommunication { get { return _useAutecCommunication; } set { _useAutecCommunication = value; ConfigBase.OnChanged(); Autec.CheckConfig(); } }
+			int _timeBlower = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(15)] public int TimeBlower { get { return _timeBlower; } set { _timeBlower = value; ConfigBase.OnChanged(); } }
+			int _gasT1 = 5; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Admin, Default(5)] public int GasT1 { get { return _gasT1; } set { _gasT1 = value; ConfigBase.OnChanged(); } }
+			int _gasT2 = 3; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Admin, Default(3)] public int GasT2 { get { return _gasT2; } set { _gasT2 = value; ConfigBase.OnChanged(); } }
+			int _timePurge = 5; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(5)] public int TimePurge { get { return _timePurge; } set { _timePurge = value; if (_timePurge < 1)_timePurge = 1; if (_timePurge > 10)_timePurge = 10; ConfigBase.OnChanged(); } }
+			int _timeChamber = 1; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Admin, Default(1)] public int TimeChamber { get { return _timeChamber; } set { _timeChamber = value; if (_timeChamber < 0)_timeChamber = 0; ConfigBase.OnChanged(); } }
+			int _timeLance = 1; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Admin, Default(1)] public int TimeLance { get { return _timeLance; } set { _timeLance = value; if (_timeLance < 0)_timeLance = 0; ConfigBase.OnChanged(); } }
+			int _timeCoil = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(15)] public int TimeCoil { get { return _timeCoil; } set { _timeCoil = value; if (_timeCoil < 10)_timeCoil = 10; ConfigBase.OnChanged(); } }
+			int _timeVacuumCleaner = 10; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Default(10)] public int TimeVacuumCleaner { get { return _timeVacuumCleaner; } set { _timeVacuumCleaner = value; ConfigBase.OnChanged(); } }
 			/// <summary>
 			/// Reads Profile.Instance, so the profile must exist before this is set. The range is
 			/// 10 up to the profile's generator maximum.
 			/// </summary>
-			int _timeGenerator = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.Lang.ConverterIntTime)), Admin, Default(15)] public int TimeGenerator { get { return _timeGenerator; } set { _timeGenerator = value; if (_timeGenerator < 10)_timeGenerator = 10; if (_timeGenerator > Profile.Instance.HiddenInductionFurnaceGeneratorTimeMax) _timeGenerator = Profile.Instance.HiddenInductionFurnaceGeneratorTimeMax; ConfigBase.OnChanged(); } }
+			int _timeGenerator = 15; [Category("Valves"), TypeConverter(typeof(Pelbenor.ConverterIntTime)), Admin, Default(15)] public int TimeGenerator { get { return _timeGenerator; } set { _timeGenerator = value; if (_timeGenerator < 10)_timeGenerator = 10; if (_timeGenerator > Profile.Instance.HiddenInductionFurnaceGeneratorTimeMax) _timeGenerator = Profile.Instance.HiddenInductionFurnaceGeneratorTimeMax; ConfigBase.OnChanged(); } }
 
 			public Config()
 			{
@@ -110,7 +108,7 @@ namespace Pelbenor
 				{
 					_gasSaving = true;
 					PelbenorCom.SetOut(0, 0x200060);
-					ChildStatus.AddStatus(Pelbenor.Lang.Msg.Status.GasSaving);
+					ChildStatus.AddStatus(Pelbenor.Msg.Status.GasSaving);
 				}
 			}
 			else _gasSavingTime = 0;

@@ -164,7 +164,7 @@ public class CW800 : DeviceBase
 			// Check cells ir and atm and cell new vs old
 			if (Common.StartupCheckCellMode(false) == false) return false;
 			// Save Vref and Temperature Eeprom values to measurement
-			Common.StartupCheckEeprom();
+			Common.StartupCheckEeprom(0);
 			// Status variables
 			_noSwitch = (Com.DigitalInputs & 0x0002) == 0;
 			_noPressure = (Com.DigitalInputs & 0x0001) == 0;

@@ -8,7 +8,6 @@ using System.Collections;
 using System;
 using System.IO;
 using System.Threading;
-using LocalResourcesExtension;
 using Microsoft.VisualBasic;
 using Pelbenor;
 

@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Pelbenor.Properties;
 
 namespace Pelbenor
 {
@@ -262,7 +261,7 @@ namespace Pelbenor
             childComTest.MdiParent = parent;
 
             // Linearity and calibration windows are created only above common user level.
-            if (App.UserLevel > (int)UserLevel.CommonUser)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 ChildLinearity childLinearity = new ChildLinearity();
                 childLinearity.MdiParent = parent;
@@ -798,7 +797,7 @@ namespace Pelbenor
                 // Power users see details for the first selected sample only: each channel's
                 // sample count, a star for an unused channel, the stored result, and the result
                 // recalculated with the current config.
-                if (App.UserLevel > (int)UserLevel.CommonUser)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int channel = 0; channel < Channel.Instance.Count; channel++)

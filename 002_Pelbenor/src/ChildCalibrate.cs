@@ -241,7 +241,7 @@ namespace Pelbenor
 					// Plotted against area with standard × weight on the vertical axis, in the
 					// same frame as the factor lines.
 					figures.Add(new XGraph.FigurePoint(Area, Standard * Weight, Color.Red,
-						(sel) ? XGraph.FigurePoint.Shape.Ring : XGraph.FigurePoint.Shape.Cross));
+						(sel) ? XGraph.FigurePoint.Shape.Circle : XGraph.FigurePoint.Shape.Cross));
 
 					//
 					// error
@@ -301,7 +301,7 @@ namespace Pelbenor
 			//
 			if (CalculateCalibrate.IsValid)
 			{
-				if (App.UserLevel < (int)App.AccessLevel.Administrator)
+				if (App.UserLevel < (int)UserType.Administrator)
 				{
 					xTextBoxBaseNew.SetDouble(Devices.Current.GetConfig().Factors[_channel].BaseCalibration, _format);
 					xTextBoxCalibrationNew.SetDouble(CalculateCalibrate.Calibration, _format);
@@ -530,7 +530,7 @@ namespace Pelbenor
 			{
 				// Same split as the redraw: users change only the calibration, administrators
 				// multiply it into the base and reset the calibration to 1.
-				if (App.UserLevel < (int) App.AccessLevel.Administrator)
+				if (App.UserLevel < (int)UserType.Administrator)
 					Devices.Current.GetConfig().Factors[_channel].Calibration = CalculateCalibrate.Calibration;
 				else
 				{
@@ -644,7 +644,7 @@ namespace Pelbenor
 				name += ", " + Msg.Child.Calibrate.Pdf.Units + " " + xComboBoxUnits.Text + " " + xComboBoxUnitsElement.Text;
 				// The report notes administrator mode because there the base calibration is
 				// changed as well.
-				if (App.UserLevel >= (int)App.AccessLevel.Administrator) name += ", " + Msg.Child.Calibrate.Pdf.Administrator; 
+				if (App.UserLevel >= (int)UserType.Administrator) name += ", " + Msg.Child.Calibrate.Pdf.Administrator; 
 				if (xTextBoxCorrelationNow.Text != "") name += ", " + xLabelCorrelation.Text + " " + xTextBoxCorrelationNow.Text;
 
 				Pdf.Calibration((string[][])array.ToArray(typeof(string[])), xGraph, name);

@@ -7,9 +7,8 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
-using ICSharpCode.SharpZipLib.Zip;
 
-using Common;
+using static Pelbenor.Common;
 
 
 namespace Pelbenor
@@ -357,7 +356,7 @@ namespace Pelbenor
       //
       FormMain.FKeyPressed += new FormMain.FKeyDelegate(FormMain_FKeyPressed);
       //
-      LimsExport.Event += new Common.LimsExport.EventDelegate(LimsExport_Event);
+      LimsExport.Event += new LimsExport.EventDelegate(LimsExport_Event);
     }
     //==========================================================
     void LimsExport_Event(LimsExport.EventType type, string message)

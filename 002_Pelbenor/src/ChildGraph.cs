@@ -557,7 +557,7 @@ namespace Pelbenor
         /// because _instance is set only in the constructor, and the most recently created window
         /// receives the data.
         /// </summary>
-        public static void LoadGraph(double[][] data, DateTime [] id, double limitX, double limitY, double[][] temperature = null)
+        public static void LoadGraph(double[][] data, DateTime [] id, double limitX, double limitY = 10, double[][] temperature = null)
         {
             if (_instance.InvokeRequired)
                 _instance.BeginInvoke(new MethodInvoker(() => _instance.LoadGraphInvoked(data, id, limitX, limitY, temperature)));

@@ -3,7 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Common;
+using static Pelbenor.Common;
 using System.Xml.Serialization;
 
 namespace Pelbenor

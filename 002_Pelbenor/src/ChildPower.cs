@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 
 namespace Pelbenor
 {
-	using Common;
+	using static Pelbenor.Common;
 
 	public class ChildPower : FormChild
 	{

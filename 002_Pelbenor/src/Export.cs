@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
-using LibZPlay;
-using MSVFW32;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;

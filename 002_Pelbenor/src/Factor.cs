@@ -260,7 +260,7 @@ namespace Pelbenor
 		{
 			return CalculateResult(data,Linearity,Calibration,BaseCalibration,weight,MPCalibration,Blank,pressure);
 		}
-		public static double CalculateResult(double[] data,double linearity,double calibration,double basic,double weight,MultiCalibrationItem[] multi,double blank,double pressure=100.0)
+		public static double CalculateResult(double[] data,double linearity,double calibration=1.0,double basic=1.0,double weight=1.0,MultiCalibrationItem[] multi=null,double blank=0.0,double pressure=100.0)
 		{
 			double avg=0;
 			if(data==null)

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Text;
 using System.Xml.Serialization;
 using DataTable = System.Data.DataTable;
-using Pelbenor.General;
 
 namespace Pelbenor
 {

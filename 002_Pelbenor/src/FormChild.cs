@@ -1,5 +1,5 @@
 using C = System.ComponentModel;
-using Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

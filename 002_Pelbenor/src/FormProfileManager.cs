@@ -682,7 +682,7 @@ namespace Pelbenor
           ICSharpCode.SharpZipLib.Zip.ZipOutputStream os = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(sfd.OpenFile());
           // Level 9 is the strongest compression.
           os.SetLevel(9);
-          ICSharpCode.SharpZipLib.Checksums.Crc32 crc = new ICSharpCode.SharpZipLib.Checksums.Crc32();
+          ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
           foreach(string fn in Directory.GetFiles(Profile.Instance.FullPath))
           {
             FileStream fs = File.OpenRead(fn);

@@ -262,7 +262,7 @@ namespace Pelbenor
     /// Called from the worker threads; BeginInvoke does not wait, so the worker goes on while
     /// messages are shown in the order posted.
     /// </summary>
-    public static void LogMessage(string textLog, StateUpdateMode mode)
+    public static void LogMessage(string textLog, StateUpdateMode mode = StateUpdateMode.None)
     {
       if (_instance.InvokeRequired)
         _instance.BeginInvoke(new MethodInvoker(() => _instance.StateUpdate(textLog, mode)));

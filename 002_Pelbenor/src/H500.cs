@@ -5,7 +5,7 @@ using System.Data;
 using System.Drawing.Design;
 using System.Threading;
 using System.Windows.Forms;
-using Msg;
+using static Pelbenor.Msg;
 
 namespace Pelbenor
 {

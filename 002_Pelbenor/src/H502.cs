@@ -7,8 +7,6 @@ using System.Drawing.Design;
 using System.Threading;
 using System.Windows.Forms;
 
-using Pelbenor.Ug;
-using Pelbenor.UgInterop;
 
 namespace Pelbenor {
     public class H502 : DeviceBase {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor {
 	public class HeaterPID {

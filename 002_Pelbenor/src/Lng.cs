@@ -8,7 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
-using Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

@@ -1,4 +1,4 @@
-using Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

@@ -7,7 +7,7 @@ using System.Media;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Common;
+using static Pelbenor.Common;
 
 namespace Pelbenor
 {

@@ -43,27 +43,27 @@ namespace Pelbenor
             {
                 iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(Res.GetStream("Images.Syrerio.jpg"));
                 img.ScalePercent(30.0f);
-                img.Alignment = Element.ALIGN_RIGHT;
+                img.Alignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 document.Add(img);
             }
             else
             {
                 iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(logo);
-                img.Alignment = Element.ALIGN_RIGHT;
+                img.Alignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 document.Add(img);
             }
             Paragraph pr = new Paragraph();
             pr.Font = _font18;
-            pr.Alignment = Element.ALIGN_CENTER;
-            pr.Add(Msg.Child.Calibrate.Pdf.Caption + "\n\n");
+            pr.Alignment = iTextSharp.text.Element.ALIGN_CENTER;
+            pr.Add(new Chunk(Msg.Child.Calibrate.Pdf.Caption + "\n\n"));
             document.Add(pr);
             pr = new Paragraph();
             pr.Font = _font10;
-            pr.Add(Msg.Child.Calibrate.Pdf.Application + " " + Devices.Current.GetConfig().Name);
+            pr.Add(new Chunk(Msg.Child.Calibrate.Pdf.Application + " " + Devices.Current.GetConfig().Name));
             document.Add(pr);
             pr = new Paragraph();
             pr.Font = _font10;
-            pr.Add(DateTime.Now.ToString("dd.MM.yyyy HH:mm"));
+            pr.Add(new Chunk(DateTime.Now.ToString("dd.MM.yyyy HH:mm")));
             document.Add(pr);
 
             // Column 0 holds the row labels and each channel gets one column, so every row needs
@@ -83,46 +83,46 @@ namespace Pelbenor
                 tc.Border = 0;
                 tc.BorderWidthBottom = 0.1f;
                 tc.PaddingBottom = 5;
-                tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 table.AddCell(tc);
             }
             // calibration
             tc = new PdfPCell(new Phrase(Msg.Child.Calibrate.Pdf.Calibration, _font8i));
             tc.Border = 0;
             tc.BorderWidthRight = 0.1f;
-            tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+            tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
             table.AddCell(tc);
             for (int chan = 0; chan < Channel.Instance.Count; chan++)
             {
                 tc = new PdfPCell(new Phrase(Devices.Current.GetConfig().Factors[chan].Calibration.ToString(Devices.Current.GetConfig().FormatPDFValue, App.NumberFormat), _font10));
                 tc.Border = 0;
-                tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 table.AddCell(tc);
             }
             // blank
             tc = new PdfPCell(new Phrase(Msg.Child.Calibrate.Pdf.Blank, _font8i));
             tc.Border = 0;
             tc.BorderWidthRight = 0.1f;
-            tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+            tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
             table.AddCell(tc);
             for (int chan = 0; chan < Channel.Instance.Count; chan++)
             {
                 tc = new PdfPCell(new Phrase(Devices.Current.GetConfig().Factors[chan].Blank.ToString(Devices.Current.GetConfig().FormatPDFValue, App.NumberFormat), _font10));
                 tc.Border = 0;
-                tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 table.AddCell(tc);
             }
             // base calibration
             tc = new PdfPCell(new Phrase(Msg.Child.Calibrate.Pdf.BaseCalibration, _font8i));
             tc.Border = 0;
             tc.BorderWidthRight = 0.1f;
-            tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+            tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
             table.AddCell(tc);
             for (int chan = 0; chan < Channel.Instance.Count; chan++)
             {
                 tc = new PdfPCell(new Phrase(Devices.Current.GetConfig().Factors[chan].BaseCalibration.ToString(Devices.Current.GetConfig().FormatPDFValue, App.NumberFormat), _font10));
                 tc.Border = 0;
-                tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                 table.AddCell(tc);
             }
 
@@ -134,7 +134,7 @@ namespace Pelbenor
             {
                 pr = new Paragraph();
                 pr.Font = _font10;
-                pr.Add("\n" + info + "\n");
+                pr.Add(new Chunk("\n" + info + "\n"));
                 document.Add(pr);
 
                 // The chart is rendered at three times its printed size and scaled back by 100/3
@@ -144,7 +144,9 @@ namespace Pelbenor
                 float koef = 3;
                 float width = (PageSize.A4.Width - document.LeftMargin - document.RightMargin) * koef;
                 float height = (PageSize.A4.Height - document.TopMargin - document.BottomMargin) / 3 * koef;
-                iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(graph.GetImage((int)width, (int)height, koef), iTextSharp.text.BaseColor.WHITE);
+                MemoryStream png = new MemoryStream();
+                graph.GetImage((int)width, (int)height, koef).Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(png.ToArray());
                 img.ScalePercent(100.0f / koef);
                 document.Add(img);
 
@@ -166,14 +168,14 @@ namespace Pelbenor
                             tc.PaddingBottom = 5;
                             // The first two columns stay left-aligned and the rest are
                             // right-aligned, as in the header row.
-                            if (col > 1) tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                            if (col > 1) tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                             table.AddCell(tc);
                         }
                         else
                         {
                             tc = new PdfPCell(new Phrase(items[row][col], _font10));
                             tc.Border = 0;
-                            if (col > 1) tc.HorizontalAlignment = Element.ALIGN_RIGHT;
+                            if (col > 1) tc.HorizontalAlignment = iTextSharp.text.Element.ALIGN_RIGHT;
                             table.AddCell(tc);
                         }
                 }

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing.Design;
-using Common;
+using static Pelbenor.Common;
 using Pelbenor;
 
 namespace Pelbenor

@@ -514,9 +514,16 @@ namespace Pelbenor
 							graphics.FillEllipse(brush, x - r, y - r, r * 2, r * 2);
 						}
 						break;
+					case Shape.Cross:
+						using(Pen pen = new Pen(_color, _width))
+						{
+							graphics.DrawLine(pen, x - r, y - r, x + r, y + r);
+							graphics.DrawLine(pen, x - r, y + r, x + r, y - r);
+						}
+						break;
 				}
 			}
-			public enum Shape { Circle, SolidCircle };
+			public enum Shape { Circle, SolidCircle, Cross };
 		}
 		//================================
 		public struct Tip

@@ -1,4 +1,4 @@
-using Common;
+using static Pelbenor.Common;
 using C = System.ComponentModel;
 
 namespace Pelbenor

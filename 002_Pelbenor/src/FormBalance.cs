@@ -1,0 +1,9 @@
+// SKELETON: placeholder declarations, to be replaced by the real implementation.
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace Pelbenor
+{
+public partial class FormBalance : Form {}
+}

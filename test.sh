@@ -1,0 +1,32 @@
+#!/usr/bin/env bash
+# Installs what a clean Debian machine lacks, builds the solution and runs the tests under Xvfb.
+# Ends with the line "N passed, N failed".
+set -u -o pipefail
+cd "$(dirname "$0")"
+
+need=""
+for c in mono:mono-complete xvfb-run:xvfb gcc:gcc python3:python3; do
+	command -v "${c%%:*}" >/dev/null 2>&1 || need="$need ${c#*:}"
+done
+[ -e /usr/lib/libgdiplus.so ] || [ -e /usr/lib/x86_64-linux-gnu/libgdiplus.so.0 ] || [ -n "$(ls /usr/lib/*/libgdiplus.so* 2>/dev/null)" ] || need="$need libgdiplus"
+if [ -n "$need" ]; then
+	apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
+fi
+
+if ! dotnet build Pelbenor.slnx -nologo -v q 2>&1 | tail -3; then echo "0 passed, 1 failed"; exit 1; fi
+[ -f 002_Pelbenor/Bin/Pelbenor.exe ] || { echo "0 passed, 1 failed"; exit 1; }
+
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+bin=tests/Pelbenor.Tests/bin/Debug/net48
+export MONO_IOMAP=all
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
+python3 - <<'PY'
+import xml.etree.ElementTree as ET, sys
+try:
+    r = ET.parse('/tmp/pelbenor-tests.xml').getroot().find('assembly')
+    p, f = int(r.get('passed')), int(r.get('failed')) + int(r.get('errors', 0))
+except Exception:
+    p, f = 0, 1
+print("%d passed, %d failed" % (p, f))
+sys.exit(1 if f or not p else 0)
+PY
