@@ -543,7 +543,7 @@ public class App
 		// Файл ошибок
 		if (_errorFileName == null)
 		{
-			_errorFileName += PathErrors + "\\" + Version + ".";
+			_errorFileName += Path.Combine(PathErrors, Version + ".");
 			_errorFileName += now.Year.ToString("D4") + now.Month.ToString("D2") + now.Day.ToString("D2") + ".ERR";
 		}
 

@@ -64,6 +64,7 @@ namespace Pelbenor
 
       public static void UserPassword(string password)
       {
+         _userLevel = 0;
          string[] ss = Decode();
 
          if (ss != null)

@@ -604,8 +604,8 @@ public class FormMain : System.Windows.Forms.Form
     private void menuItemExport_Click(object sender, System.EventArgs e)
     {
         SaveFileDialog dlg = new SaveFileDialog();
-        dlg.InitialDirectory = System.IO.Path.GetDirectoryName(
-                               System.IO.Path.GetDirectoryName(Application.ExecutablePath))+"\\Library\\";
+        dlg.InitialDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(
+                               System.IO.Path.GetDirectoryName(Application.ExecutablePath)), "Library");
         dlg.Filter = "Layouts (*.layout)|*.layout|All files (*.*)|*.*";
         dlg.FileName = "Layouts";
         if(dlg.ShowDialog() == DialogResult.OK)

@@ -690,7 +690,7 @@ namespace Pelbenor
             fs.Read(buf, 0, buf.Length);
             fs.Close();
             // Every file is placed under a folder named after the profile inside the archive.
-            ICSharpCode.SharpZipLib.Zip.ZipEntry ze = new ICSharpCode.SharpZipLib.Zip.ZipEntry(Profile.Instance.Name + "\\" + System.IO.Path.GetFileName(fn));
+            ICSharpCode.SharpZipLib.Zip.ZipEntry ze = new ICSharpCode.SharpZipLib.Zip.ZipEntry(Profile.Instance.Name + "/" + System.IO.Path.GetFileName(fn));
             ze.DateTime = DateTime.Now;
             // The size and CRC are set on the entry before PutNextEntry.
             ze.Size = buf.Length;

@@ -841,12 +841,12 @@ namespace Pelbenor
 
         public static string[] Enumerate()
         {
-            // Each subfolder of the profiles folder counts as one profile. Only its name after the
-            // last backslash is returned.
+            // Each subfolder of the profiles folder counts as one profile. Only its folder name is
+            // returned.
             string[] names = Directory.GetDirectories(App.PathProfiles);
 
             for (int i = 0; i < names.Length; i++)
-                names[i] = names[i].Substring(names[i].LastIndexOf('\\') + 1);
+                names[i] = Path.GetFileName(names[i]);
 
             return names;
         }
