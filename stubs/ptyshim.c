@@ -5,8 +5,9 @@
  * ioctl TIOCMGET/TIOCMSET/TIOCMBIS/TIOCMBIC; a pty answers ENOTTY and Open() throws
  * "Inappropriate ioctl for device". On a pty slave (char device, majors 136..143)
  * this shim keeps the lines in a per-fd word instead. A pty also forces CS8 and no
- * parity, and Mono reads the settings back after tcsetattr and throws "Invalid argument"
- * when they differ (the balance asks for 7 data bits, odd parity); so on a pty the shim
+ * parity, and this glibc's tcsetattr reads the settings back and fails with EINVAL when
+ * they differ, so Open/DataBits/Parity throw "Invalid argument" (the balance asks for
+ * 7 data bits, odd parity); so on a pty the shim
  * hands the kernel CS8/no parity and reports back the size and parity that were asked
  * for. Every other call passes through.
  *
