@@ -38,6 +38,13 @@ MODELS = {
     'SC802': ('v2', 0, 0xFFFFFFFF, 0x28000, {24: 6.0}),    # switch position 3 >= 5 V (SC802.cs:624)
 }
 
+# ADC 0-3 whose peak rises with the profile defaults (NewIR/NewTC off): old-style IR reads
+# ADC - baseline for the models in Profile.NewIR's list; TC reads baseline - ADC for OH900
+# and in H mode (input 0x10 clear), ADC - baseline for ON900/ON901. All others dip.
+RISE = dict.fromkeys('CHS500 CHS501 CS2001 CS500 CS501 CS800 CS801 CS900 CW800 CW801 SC500 SC800 '
+                     'ON900 ON901'.split(), {0, 1, 2, 3})
+RISE.update(OH900={0, 1}, ONH2000={0, 1})
+
 # Steady channels in volts as the host decodes them (engineering values where the code gives
 # no scaling; ChildState, which reads most of them, is not in the tree). Override with --adc.
 NEW_ADC = {6: 5.0, 10: 3.23, 11: 5.0, 14: -10.0, 15: -15.0, 16: 100.0, 17: 5.0, 18: -12.0,
@@ -89,7 +96,7 @@ class Board:
         self.ready_bit = 0x8000 if self.proto != 'v2' else 0x80
         self.loader_bit = 0x10000 if self.proto == 'v2' else 0x4000
         self.inputs = a.inputs if a.inputs is not None else self.ready_bit
-        self.rise = a.rise
+        self.rise = a.rise if a.rise is not None else RISE.get(a.model, set())
         self.temp = a.temp
         self.peak_at = None
         self.loader_at = None
@@ -111,7 +118,8 @@ class Board:
         return self.pwm[3] / 255.0
 
     def ir(self, ch, now):
-        v = self.a.base
+        # a rising (old-style) channel sits where the host's DAC trim puts it: 0..Deviation mV
+        v = self.a.base if ch not in self.rise else 0.0025
         if self.peak_at is not None and 0 <= now - self.peak_at <= self.a.width:
             bump = self.a.peak * (1 - math.cos(2 * math.pi * (now - self.peak_at) / self.a.width)) / 2
             v += bump if ch in self.rise else -bump
@@ -286,8 +294,8 @@ def main():
     ap.add_argument('--peak', type=float, default=2.0, help='peak height in volts (default 2.0)')
     ap.add_argument('--width', type=float, default=10.0, help='peak width in seconds (default 10)')
     ap.add_argument('--delay', type=float, default=6.0, help='seconds from trigger to peak start (default 6)')
-    ap.add_argument('--rise', default='', help='ADC channels 0-3 whose peak rises (old IR/TC), e.g. 0,1')
-    ap.add_argument('--base', type=float, default=5.0, help='IR/TC baseline volts (default 5.0)')
+    ap.add_argument('--rise', help='ADC channels 0-3 whose peak rises (old IR/TC), e.g. 0,1 ("" none)')
+    ap.add_argument('--base', type=float, default=5.0, help='baseline volts of dipping channels (default 5.0)')
     ap.add_argument('--noise', type=float, default=0.0003, help='baseline noise, +-volts (default 0.0003)')
     ap.add_argument('--trigger', type=lambda s: int(s, 0), help='output bits whose rising edge starts a peak')
     ap.add_argument('--inputs', type=lambda s: int(s, 0), help='digital input word (default: loader ready only)')
@@ -299,7 +307,8 @@ def main():
     ap.add_argument('--tc-gain', type=float, default=0.005, help='thermocouple volts per degC (default 0.005)')
     ap.add_argument('--log', action='store_true', help='print received frames to stderr')
     a = ap.parse_args()
-    a.rise = {int(c) for c in a.rise.split(',') if c}
+    if a.rise is not None:
+        a.rise = {int(c) for c in a.rise.split(',') if c}
     a.adc = {int(k): float(v) for k, v in (s.split('=') for s in a.adc)}
     b = Board(a)
 
