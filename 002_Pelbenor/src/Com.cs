@@ -785,6 +785,7 @@ namespace Pelbenor
                 // The handler is subscribed after the buffers are discarded, so stale bytes are
                 // not parsed.
                 _port.DataReceived += DataReceived;
+                SerialPoll.Start(_port, DataReceived);
                 _port.WriteTimeout = 1000;
                 _port.ReadTimeout = 500;
 

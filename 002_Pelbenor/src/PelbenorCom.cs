@@ -357,6 +357,7 @@ public class PelbenorCom
 			_port.DiscardInBuffer();
 			_port.DiscardOutBuffer();
 			_port.DataReceived += new SerialDataReceivedEventHandler(DataReceived);
+			SerialPoll.Start(_port, DataReceived);
 			_port.WriteTimeout = 1000;
 			_port.ReadTimeout = 500;
 			// Only asks for the version. The link exchange starts once a supported version reply
