@@ -134,14 +134,28 @@ namespace Pelbenor
         /// Win32 Beep takes the frequency in hertz and the duration in milliseconds.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "Beep")]
-        private static extern int DoBeep(int nFreq, int nDuration);
+        private static extern int DoBeepNative(int nFreq, int nDuration);
+
+        // Mono has neither the speaker beep nor winmm: the system beep stands in for both (its
+        // SoundPlayer waits for ever where no sound device answers).
+        private static void DoBeep(int nFreq, int nDuration)
+        {
+            try { DoBeepNative(nFreq, nDuration); }
+            catch (TypeLoadException) { System.Media.SystemSounds.Beep.Play(); }
+        }
+
+        private static void PlaySound(string file, int mod, PlaySoundFlags flags)
+        {
+            try { PlaySoundNative(file, mod, flags); }
+            catch (TypeLoadException) { System.Media.SystemSounds.Beep.Play(); }
+        }
         
         /// <summary>
         /// The second argument is a module handle, needed only for resource sounds, so it is 0
         /// here. The flag values follow the winmm SND_ constants.
         /// </summary>
-        [DllImport("winmm.dll")]
-        private static extern int PlaySound(string file, int mod, PlaySoundFlags flags);
+        [DllImport("winmm.dll", EntryPoint = "PlaySound")]
+        private static extern int PlaySoundNative(string file, int mod, PlaySoundFlags flags);
 
         #region Resource names
 

@@ -6,8 +6,14 @@ namespace Pelbenor
 	[C.DesignerCategory("Code")]
     public class Diode : System.Windows.Forms.PictureBox
 	{
-        [DllImport("user32.dll")]
-        private static extern System.IntPtr WindowFromPoint(int x, int y);
+        [DllImport("user32.dll", EntryPoint = "WindowFromPoint")]
+        private static extern System.IntPtr WindowFromPointNative(int x, int y);
+
+        // Mono has no WindowFromPoint: there the pointer inside the control is over its window.
+        private System.IntPtr WindowFromPoint(int x, int y) {
+            try { return WindowFromPointNative(x, y); }
+            catch (System.TypeLoadException) { return Handle; }
+        }
 
         System.Drawing.Color _colorOn = System.Drawing.Color.Green;
         public System.Drawing.Color ColorOn {

@@ -14,8 +14,15 @@ namespace Pelbenor
     [DesignerCategory("Code")]
     public class Sensor : PictureBox
     {
-        [DllImport("user32.dll")]
-        private static extern IntPtr WindowFromPoint(int x, int y);
+        [DllImport("user32.dll", EntryPoint = "WindowFromPoint")]
+        private static extern IntPtr WindowFromPointNative(int x, int y);
+
+        // Mono has no WindowFromPoint: there the pointer inside the control is over its window.
+        private IntPtr WindowFromPoint(int x, int y)
+        {
+            try { return WindowFromPointNative(x, y); }
+            catch (TypeLoadException) { return Handle; }
+        }
 
         private double _rangeMin = 0;
         private double _rangeMax = 24;

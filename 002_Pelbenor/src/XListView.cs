@@ -68,7 +68,8 @@ namespace Pelbenor
 			base.OnHandleCreated(e);
 			// Needs the native handle, so it runs after base creation; applies the Explorer visual
 			// style to the list.
-			SetWindowTheme(this.Handle, "explorer", null);
+			// Mono has no uxtheme; the list keeps its plain style there.
+			try { SetWindowTheme(this.Handle, "explorer", null); } catch (TypeLoadException) { }
 		}
 
 		/// <summary>

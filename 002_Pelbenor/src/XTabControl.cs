@@ -28,7 +28,14 @@ namespace Pelbenor
 			// area instead. The HDC must be released before the Graphics is used again.
 			IntPtr hDC = e.Graphics.GetHdc();
 			Rectangle rect = this.ClientRectangle;
-			DrawThemeParentBackground(this.Handle, hDC, ref rect);
+			try { DrawThemeParentBackground(this.Handle, hDC, ref rect); }
+			catch (TypeLoadException)
+			{
+				// Mono has no uxtheme: the plain background is drawn there.
+				e.Graphics.ReleaseHdc(hDC);
+				base.OnPaintBackground(e);
+				return;
+			}
 			e.Graphics.ReleaseHdc(hDC);
 		}
 	}

@@ -241,7 +241,8 @@ namespace Pelbenor
         {
             if (ReadOnly)
             {
-                HideCaret(Handle);
+                // Mono has no HideCaret; the caret then stays.
+                try { HideCaret(Handle); } catch (TypeLoadException) { }
             }
             else
             {
