@@ -138,6 +138,11 @@ namespace Pelbenor
 					public static string False = "Off";
 					public static string True = "On";
 				}
+				public class BoolWav
+				{
+					public static string False = "Speaker";
+					public static string True = "Sound file";
+				}
 			}
 			public class Description
 			{
