@@ -53,10 +53,17 @@ namespace Pelbenor
 		}
 	}
 
-	/// <summary>A setting that only administrators (user level 6 and up) may change.</summary>
+	/// <summary>
+	/// A setting that only administrators (user level 6 and up) may change. Others see it, read
+	/// only, after ticking "Show all" in the settings window.
+	/// </summary>
 	[AttributeUsage(AttributeTargets.Property)]
-	public class AdminAttribute : Attribute
+	public class AdminAttribute : Attribute, Common.IHide
 	{
+		public bool Hide
+		{
+			get { return !ChildConfig.ShowAll; }
+		}
 	}
 
 	/// <summary>A setting that takes effect after a restart.</summary>
