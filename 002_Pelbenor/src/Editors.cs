@@ -1,14 +1,152 @@
-// SKELETON: placeholder declarations, to be replaced by the real implementation.
 using System;
-using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.Windows.Forms;
 
 namespace Pelbenor
 {
-public partial class EditorBalance : System.Drawing.Design.UITypeEditor { }
-public partial class EditorGraphPosition : System.Drawing.Design.UITypeEditor { }
-public partial class EditorHeaterFractions : System.Drawing.Design.UITypeEditor { }
-public partial class EditorHeaterPID : System.Drawing.Design.UITypeEditor { }
-public partial class EditorOpenFile : System.Drawing.Design.UITypeEditor { }
-public partial class EditorReportFont : System.Drawing.Design.UITypeEditor { }
+	/// <summary>
+	/// Opens FormHeaterPID on the PID table. The table is replaced only when the form ends with OK.
+	/// </summary>
+	public class EditorHeaterPID : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			FormHeaterPID form = new FormHeaterPID(value as HeaterPID[]);
+
+			if (form.ShowDialog() == DialogResult.OK)
+				return form.Items;
+
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// Opens FormHeaterFractions on the fraction program. The program is replaced only when the
+	/// form ends with OK.
+	/// </summary>
+	public class EditorHeaterFractions : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			FormHeaterFractions form = new FormHeaterFractions();
+			form.Items = value as HeaterFraction[];
+			form.Refill();
+
+			if (form.ShowDialog() == DialogResult.OK)
+				return form.Items;
+
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// Opens FormBalance on the balance settings of the profile.
+	/// </summary>
+	public class EditorBalance : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			FormBalance form = new FormBalance(value as Balance);
+
+			if (form.ShowDialog() == DialogResult.OK)
+				return form.Settings;
+
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// Opens FormGraphPosition on the printed graph's rectangle. The bounds exist once a page has
+	/// been laid out; before that there is nothing to edit.
+	/// </summary>
+	public class EditorGraphPosition : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			GraphPosition position = value as GraphPosition;
+
+			if (position == null)
+				return value;
+
+			FormGraphPosition form = new FormGraphPosition(position.Bounds, position.Limits);
+
+			if (form.ShowDialog() == DialogResult.OK)
+			{
+				GraphPosition result = new GraphPosition();
+				result.Bounds = form.GraphPosition;
+				result.Limits = position.Limits;
+				return result;
+			}
+
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// A font dialog over a ReportFont.
+	/// </summary>
+	public class EditorReportFont : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			FontDialog dialog = new FontDialog();
+
+			if (value is ReportFont)
+				dialog.Font = ((ReportFont)value).font;
+
+			if (dialog.ShowDialog() == DialogResult.OK)
+				return new ReportFont(dialog.Font);
+
+			return value;
+		}
+	}
+
+	/// <summary>
+	/// Picks a file for a path setting.
+	/// </summary>
+	public class EditorOpenFile : UITypeEditor
+	{
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.Modal;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			OpenFileDialog dialog = new OpenFileDialog();
+			dialog.Filter = Msg.App.AllFiles;
+			dialog.FileName = value as string;
+
+			if (dialog.ShowDialog() == DialogResult.OK)
+				return dialog.FileName;
+
+			return value;
+		}
+	}
 }

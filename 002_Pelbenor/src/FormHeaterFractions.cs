@@ -167,7 +167,7 @@ namespace Pelbenor
          Fraction.Speed = xTextBoxSpeed.GetInt;
          Fraction.AlternativeGas = xCheckBoxAlternativeGas.Checked;
 
-         var Items = this.Items.ToList();
+         var Items = (this.Items ?? new HeaterFraction[0]).ToList();
          // An existing step with the same number is dropped first, so Add replaces it rather than
          // duplicating the number.
          Items.RemoveAll(item => item.Number == Fraction.Number);

@@ -1,10 +1,39 @@
-// SKELETON: placeholder declarations, to be replaced by the real implementation.
-using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
+using System.ComponentModel;
+using System.Drawing;
+using System.Xml.Serialization;
 
 namespace Pelbenor
 {
-public partial class ReportFont { }
-public partial class ReportFont { public ReportFont() {} public ReportFont(System.Drawing.Font f) { font = f; } public System.Drawing.Font font; }
+	/// <summary>
+	/// A print font that can be stored in XML (report.cfg): the font itself is written as its
+	/// FontConverter text, e.g. "Arial, 9pt, style=Bold".
+	/// </summary>
+	public class ReportFont
+	{
+		[XmlIgnore]
+		public Font font;
+
+		public ReportFont()
+		{
+		}
+
+		public ReportFont(Font font)
+		{
+			this.font = font;
+		}
+
+		public string Value
+		{
+			get { return new FontConverter().ConvertToInvariantString(font); }
+			set { font = (Font)new FontConverter().ConvertFromInvariantString(value); }
+		}
+
+		/// <summary>
+		/// The text the property grid shows.
+		/// </summary>
+		public override string ToString()
+		{
+			return Value;
+		}
+	}
 }
