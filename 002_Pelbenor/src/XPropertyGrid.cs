@@ -1,9 +1,14 @@
-// SKELETON: placeholder declarations, to be replaced by the real implementation.
-using System;
-using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace Pelbenor
 {
-public partial class XPropertyGrid : System.Windows.Forms.PropertyGrid { }
+	/// <summary>
+	/// The property grid of the settings window. It shows a ConfigWrapper, which supplies the
+	/// translated names, descriptions, defaults and read-only states.
+	/// </summary>
+	[DesignerCategory("Code")]
+	public class XPropertyGrid : PropertyGrid
+	{
+	}
 }
