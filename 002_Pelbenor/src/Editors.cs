@@ -6,15 +6,21 @@ using System.Windows.Forms;
 namespace Pelbenor
 {
 	/// <summary>
-	/// Opens FormHeaterPID on the PID table. The table is replaced only when the form ends with OK.
+	/// An editor that opens a window on the setting.
 	/// </summary>
-	public class EditorHeaterPID : UITypeEditor
+	public abstract class EditorDialog : UITypeEditor
 	{
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
 		{
 			return UITypeEditorEditStyle.Modal;
 		}
+	}
 
+	/// <summary>
+	/// Opens FormHeaterPID on the PID table. The table is replaced only when the form ends with OK.
+	/// </summary>
+	public class EditorHeaterPID : EditorDialog
+	{
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			FormHeaterPID form = new FormHeaterPID(value as HeaterPID[]);
@@ -30,13 +36,8 @@ namespace Pelbenor
 	/// Opens FormHeaterFractions on the fraction program. The program is replaced only when the
 	/// form ends with OK.
 	/// </summary>
-	public class EditorHeaterFractions : UITypeEditor
+	public class EditorHeaterFractions : EditorDialog
 	{
-		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
-		{
-			return UITypeEditorEditStyle.Modal;
-		}
-
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			FormHeaterFractions form = new FormHeaterFractions();
@@ -53,13 +54,8 @@ namespace Pelbenor
 	/// <summary>
 	/// Opens FormBalance on the balance settings of the profile.
 	/// </summary>
-	public class EditorBalance : UITypeEditor
+	public class EditorBalance : EditorDialog
 	{
-		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
-		{
-			return UITypeEditorEditStyle.Modal;
-		}
-
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			FormBalance form = new FormBalance(value as Balance);
@@ -75,13 +71,8 @@ namespace Pelbenor
 	/// Opens FormGraphPosition on the printed graph's rectangle. The bounds exist once a page has
 	/// been laid out; before that there is nothing to edit.
 	/// </summary>
-	public class EditorGraphPosition : UITypeEditor
+	public class EditorGraphPosition : EditorDialog
 	{
-		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
-		{
-			return UITypeEditorEditStyle.Modal;
-		}
-
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			GraphPosition position = value as GraphPosition;
@@ -106,13 +97,8 @@ namespace Pelbenor
 	/// <summary>
 	/// A font dialog over a ReportFont.
 	/// </summary>
-	public class EditorReportFont : UITypeEditor
+	public class EditorReportFont : EditorDialog
 	{
-		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
-		{
-			return UITypeEditorEditStyle.Modal;
-		}
-
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			FontDialog dialog = new FontDialog();
@@ -130,13 +116,8 @@ namespace Pelbenor
 	/// <summary>
 	/// Picks a file for a path setting.
 	/// </summary>
-	public class EditorOpenFile : UITypeEditor
+	public class EditorOpenFile : EditorDialog
 	{
-		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
-		{
-			return UITypeEditorEditStyle.Modal;
-		}
-
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			OpenFileDialog dialog = new OpenFileDialog();
