@@ -115,9 +115,9 @@ namespace Pelbenor
 				_descriptions = new Dictionary<string, string>();
 				_filesType = type;
 
-				try
+				foreach (string file in EnumerateFilesUnsafe())
 				{
-					foreach (string file in EnumerateFilesUnsafe())
+					try
 					{
 						// Only the name and description are read, so the setters of the saved
 						// settings do not run.
@@ -131,10 +131,10 @@ namespace Pelbenor
 						_files[name] = file;
 						_descriptions[name] = xml.DocumentElement["Description"].InnerText;
 					}
-				}
-				catch (Exception e)
-				{
-					App.DumpError(e, "ConfigBase.Enumerate");
+					catch (Exception e)
+					{
+						App.DumpError(e, "ConfigBase.Enumerate(" + file + ")");
+					}
 				}
 			}
 
