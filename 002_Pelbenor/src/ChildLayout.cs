@@ -1,10 +1,22 @@
-// SKELETON: placeholder declarations, to be replaced by the real implementation.
-using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
+using System.Xml.Serialization;
 
 namespace Pelbenor
 {
-public partial class ChildLayout { }
-public partial class ChildLayout { public int X, Y, W, H; public bool V; }
+	/// <summary>
+	/// Bounds and visibility of one child window in one of the ten layouts. Layout keeps ten of
+	/// them per window in the profile and writes the current one on every move, resize and show.
+	/// </summary>
+	public class ChildLayout
+	{
+		[XmlAttribute]
+		public int X = 0;
+		[XmlAttribute]
+		public int Y = 0;
+		[XmlAttribute]
+		public int W = 0;
+		[XmlAttribute]
+		public int H = 0;
+		[XmlAttribute]
+		public bool V = false;
+	}
 }
