@@ -67,8 +67,9 @@ namespace Pelbenor
 		{
 			base.OnHandleCreated(e);
 			// Needs the native handle, so it runs after base creation; applies the Explorer visual
-			// style to the list.
-			SetWindowTheme(this.Handle, "explorer", null);
+			// style to the list. Without uxtheme (not Windows) the list keeps its plain look.
+			try { SetWindowTheme(this.Handle, "explorer", null); }
+			catch (DllNotFoundException) { }
 		}
 
 		/// <summary>
