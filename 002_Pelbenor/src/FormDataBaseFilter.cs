@@ -277,7 +277,7 @@ namespace Pelbenor
 			// whose handlers write into _state.
 			_state = Profile.Instance.FormDataBaseFilterState;
 			Location = new Point(_state.Left, _state.Top);
-			Size = new Size(_state.Width, _state.Height);
+			Size = new Size(Math.Max(_state.Width, MinimumSize.Width), Math.Max(_state.Height, MinimumSize.Height));
 			splitter.SplitPosition = _state.Splitter;
 
 			DataView dataView = Devices.Current.Results.DefaultView;

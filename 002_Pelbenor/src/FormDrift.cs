@@ -551,7 +551,7 @@ namespace Pelbenor
             // The handlers below write position, size, colours and flags into this state object.
             _state = Profile.Instance.FormDriftState;
             Location = new Point(_state.Left, _state.Top);
-            Size = new Size(_state.Width, _state.Height);
+            Size = new Size(Math.Max(_state.Width, MinimumSize.Width), Math.Max(_state.Height, MinimumSize.Height));
             if (_state.Maximized) WindowState = FormWindowState.Maximized;
             holor1.BackColor = Color.FromArgb(_state.Color1);
             holor2.BackColor = Color.FromArgb(_state.Color2);

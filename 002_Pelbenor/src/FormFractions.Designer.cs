@@ -125,7 +125,7 @@ namespace Pelbenor
             _state = Profile.Instance.FormFractionsState;
 
             Location = new System.Drawing.Point(_state.Left, _state.Top);
-            Size = new System.Drawing.Size(_state.Width, _state.Height);
+            Size = new System.Drawing.Size(System.Math.Max(_state.Width, MinimumSize.Width), System.Math.Max(_state.Height, MinimumSize.Height));
             if (_state.Maximized) WindowState = System.Windows.Forms.FormWindowState.Maximized;
 
             holor1.BackColor = System.Drawing.Color.FromArgb(_state.Color1);

@@ -82,7 +82,7 @@ namespace Pelbenor
             this.Icon = App.Icon;
             // состояние экранной формы
             Location = new Point(Profile.Instance.FormLIMSState.Left, Profile.Instance.FormLIMSState.Top);
-            Size = new Size(Profile.Instance.FormLIMSState.Width, Profile.Instance.FormLIMSState.Height);
+            Size = new Size(Math.Max(Profile.Instance.FormLIMSState.Width, MinimumSize.Width), Math.Max(Profile.Instance.FormLIMSState.Height, MinimumSize.Height));
             // кнопки
             checkBoxDelete.Checked = Profile.Instance.FormLIMSState.Delete;
             // данные

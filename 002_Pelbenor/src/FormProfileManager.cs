@@ -393,7 +393,7 @@ namespace Pelbenor
       // Состояние окна
       _state = ConfigGlobal.Instance.FormProfileManagerState;
       this.Location = new Point(_state.Left, _state.Top);
-      this.Size = new Size(_state.Width, _state.Height);
+      this.Size = new Size(Math.Max(_state.Width, MinimumSize.Width), Math.Max(_state.Height, MinimumSize.Height));
       if(_state.Maximized)
         this.WindowState = FormWindowState.Maximized;
       hider.IsReduced = _state.Reduced;

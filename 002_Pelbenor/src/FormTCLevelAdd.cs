@@ -280,7 +280,7 @@ namespace Pelbenor
             // _state.
             _state = Profile.Instance.FormTCLevelAddState;
             this.Location = new Point(_state.Left, _state.Top);
-            this.Size = new Size(_state.Width, _state.Height);
+            this.Size = new Size(Math.Max(_state.Width, MinimumSize.Width), Math.Max(_state.Height, MinimumSize.Height));
             this.hider.IsReduced = _state.Reduced;
         }
         #endregion        

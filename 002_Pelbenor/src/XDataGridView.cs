@@ -10,6 +10,38 @@ namespace Pelbenor
 	public class XDataGridView : DataGridView
 	{
         /// <summary>
+        /// Mono's grid sizes an AllCells column before the new-row line has a cell for every
+        /// column, and throws: columns are added unsized and take their size modes once all of a
+        /// range is in.
+        /// </summary>
+        private class ColumnCollection : DataGridViewColumnCollection
+        {
+            public ColumnCollection(DataGridView grid) : base(grid) { }
+
+            public override int Add(DataGridViewColumn column)
+            {
+                AddRange(column);
+                return column.Index;
+            }
+
+            public override void AddRange(params DataGridViewColumn[] columns)
+            {
+                DataGridViewAutoSizeColumnMode[] modes = Array.ConvertAll(columns, c => c.AutoSizeMode);
+                foreach (DataGridViewColumn c in columns)
+                {
+                    c.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+                    base.Add(c);
+                }
+                for (int i = 0; i < columns.Length; i++) columns[i].AutoSizeMode = modes[i];
+            }
+        }
+
+        protected override DataGridViewColumnCollection CreateColumnsInstance()
+        {
+            return new ColumnCollection(this);
+        }
+
+        /// <summary>
         /// These redeclarations only set designer defaults that match the constructor, so the
         /// designer does not serialise them.
         /// </summary>
