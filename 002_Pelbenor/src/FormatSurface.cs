@@ -1,9 +1,24 @@
-// SKELETON: placeholder declarations, to be replaced by the real implementation.
 using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
 
 namespace Pelbenor
 {
-public class FormatSurface : ICustomFormatter { public string Format(string f, object a, IFormatProvider p) { return Format(a); } public static string Format(object a) { return "" + a; } }
+	/// <summary>
+	/// Shows the weight column of the surface-carbon models. It holds the entered surface (cm²)
+	/// or weight (mg) divided by 100, which the models calculate with; the entered value is
+	/// shown, as FormatWeight shows it.
+	/// </summary>
+	public class FormatSurface : ICustomFormatter
+	{
+		public string Format(string format, object arg, IFormatProvider formatProvider)
+		{
+			if(arg.GetType()!=typeof(double))
+				return "!"+arg.ToString();
+			return FormatWeight.Format((double)arg*100);
+		}
+
+		public static string Format(object val)
+		{
+			return new FormatSurface().Format(null,val,null);
+		}
+	}
 }
