@@ -179,7 +179,7 @@ namespace Pelbenor
 				for(int i = 0; i < Channel.Instance.Count; i++)  blob.Averages[i] = ChildBaseLineOld.Average(i);
 				// The H baseline is scaled before any sample is taken. The SensitiveFactor setter
 				// keeps it at 1 or more, so this never lowers the average.
-				blob.Averages[Channel.Instance.ChannelOfElement('H')] *= config.SensitiveFactor;
+				if(Channel.Instance.IsElement('H')) blob.Averages[Channel.Instance.ChannelOfElement('H')] *= config.SensitiveFactor;
 				// Only channels 0 to 2 are enabled from config. Index 3 is never set here and is
 				// read only for the info text.
 				if(Channel.Instance.IsChannel(0) && config.Channel1) blob.Channels[0] = true;

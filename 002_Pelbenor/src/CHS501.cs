@@ -382,7 +382,7 @@ namespace Pelbenor
 					blob.Averages[i] = ChildBaseLineOld.Average(i);
 				// Only the hydrogen channel baseline is scaled. SensitiveFactor is clamped to at
 				// least 1, so this can raise the H average but never lower it.
-				blob.Averages[Channel.Instance.ChannelOfElement('H')] *= config.SensitiveFactor;
+				if(Channel.Instance.IsElement('H')) blob.Averages[Channel.Instance.ChannelOfElement('H')] *= config.SensitiveFactor;
 				if(Channel.Instance.IsChannel(0) && config.Channel1)
 					blob.Channels[0] = true;
 				if(Channel.Instance.IsChannel(1) && config.Channel2)

@@ -647,7 +647,7 @@ namespace Pelbenor
                 }
                 // The H-channel baseline is scaled by SensitiveFactor, which the config keeps at 1
                 // or more. At 1 the average is unchanged.
-                blob.Averages[Channel.Instance.ChannelOfElement('H')] *= startConfig.SensitiveFactor;
+                if (Channel.Instance.IsElement('H')) blob.Averages[Channel.Instance.ChannelOfElement('H')] *= startConfig.SensitiveFactor;
                 if (Channel.Instance.IsChannel(0) && startConfig.Channel1) blob.Channels[0] = true;
                 if (Channel.Instance.IsChannel(1) && startConfig.Channel2) blob.Channels[1] = true;
                 if (Channel.Instance.IsChannel(2) && startConfig.Channel3) blob.Channels[2] = true;
