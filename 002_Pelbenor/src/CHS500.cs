@@ -596,7 +596,7 @@ namespace Pelbenor
 			}
 			if(Channel.Instance.IsElement('H'))
 			{
-				double result = Common.GetResult('H', blob, false);
+				double result = Common.GetResult('H', blob, true);
 				limsData.AddResult(LimsData.Element.h, result);
 				// Example: 1.0 of hydrogen exports 9.0 of H2O.
 				double h2o = result * 9; // 18.01528 / 2

@@ -915,7 +915,7 @@ namespace Pelbenor
 			}
 			if(Channel.Instance.IsElement('H'))
 			{
-				double h = Common.GetResult('H', b, false);
+				double h = Common.GetResult('H', b, true);
 				ld.AddResult(LimsData.Element.h, h);
 				// Water from hydrogen with a factor of 9. For example, 0.4 gives 3.6.
 				double h2o = h * 9;

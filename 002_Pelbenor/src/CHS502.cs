@@ -1079,7 +1079,7 @@ namespace Pelbenor
             }
             if (Channel.Instance.IsElement('H'))
             {
-                double h = Common.GetResult('H', blob, false);
+                double h = Common.GetResult('H', blob, true);
                 data.AddResult(LimsData.Element.h, h);
                 // Hydrogen expressed as water: 1.0 % H gives 9.0 % H2O.
                 double h2o = h * 9.0;

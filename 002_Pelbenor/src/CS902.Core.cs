@@ -753,7 +753,7 @@ namespace Pelbenor
 			}
 			if(Channel.Instance.IsElement('H'))
 			{
-				double h = Common.GetResult('H', blobBase, false) / (1 - moisture / 100);
+				double h = Common.GetResult('H', blobBase, true) / (1 - moisture / 100);
 				ld.AddResult(LimsData.Element.h, h);
 			}
 			if(Channel.Instance.IsElement('S'))

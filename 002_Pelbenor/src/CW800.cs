@@ -824,7 +824,7 @@ public class CW800 : DeviceBase
 		BLOBBase blob = GetBLOB(id);
 		LimsData ld = new LimsData();
 
-		double co2 = Common.GetResult('K', blob, false);
+		double co2 = Common.GetResult('K', blob, true);
 		ld.AddResult(LimsData.Element.co2, co2);
 		// 3.664 is the CO2 to carbon mass ratio (44.01 / 12.011); e.g. 10 % CO2 exports as 2.729 %
 		// C.

@@ -854,7 +854,7 @@ namespace Pelbenor
 				limsData.AddResult(LimsData.Element.f24, blob.Fractions[1][3]);
 				limsData.AddResult(LimsData.Element.f25, blob.Fractions[1][4]);
 			}
-			double c = Common.GetResult('K', blob, false);
+			double c = Common.GetResult('K', blob, true);
 			limsData.AddResult(LimsData.Element.co2, c);
 			// 3.664 is the CO2 to C mass ratio (about 44.01 / 12.011), e.g. 3.664 % CO2 gives 1 %
 			// C.

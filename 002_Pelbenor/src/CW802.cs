@@ -1157,7 +1157,7 @@ namespace Pelbenor
             }
 
             // K and W results are exported whether or not the channel layout has those elements.
-            double co2 = Common.GetResult('K', blob, false);
+            double co2 = Common.GetResult('K', blob, true);
             data.AddResult(LimsData.Element.co2, co2);
             // Example: co2 7.328 gives c 2.0.
             double c = co2 / 3.664;

@@ -864,7 +864,7 @@ namespace Pelbenor {
         public override LimsData LimsExport(DateTime id) {
             BLOBBase blob = GetBLOB(id);
             LimsData limsData = new LimsData();
-            double r = Common.GetResult('H', blob, false);
+            double r = Common.GetResult('H', blob, true);
             limsData.AddResult(LimsData.Element.h, r);
             return limsData;
         }
