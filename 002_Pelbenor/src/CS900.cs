@@ -492,8 +492,8 @@ namespace Pelbenor
 
 		#region Analysis
 		/// <summary>
-		/// Runs one measurement and returns false on every path; a finished result is delivered
-		/// through ResultAdd. Each wait returns early when Analysis.IsStop is set.
+		/// Runs one measurement; a finished result is delivered through ResultAdd. Each wait
+		/// returns false early when Analysis.IsStop is set; a run that gets to the end returns true.
 		/// </summary>
 		public override bool AnalysisStart(double sampleWeight, string sampleId)
 		{
@@ -770,7 +770,7 @@ namespace Pelbenor
 				// clear gas saving
 				_flowTime = 0;
 			}
-			return false;
+			return true;
 		}
 		#endregion Analysis
 	

@@ -11,8 +11,9 @@ namespace Pelbenor {
     Config _config = null;
     int _flowTime = 0;
     /// <summary>
-    /// AnalysisStart waits while this flag or _noSwitch is true. Both start as true, so no analysis
-    /// begins before the status updates have seen pressure and the switch.
+    /// AnalysisStart waits while _noSwitch is true, or this flag when gas saving is on (only then
+    /// do the status updates watch the pressure). Both start as true, so no analysis begins
+    /// before the status updates have seen pressure and the switch.
     /// </summary>
     bool _noPressure = true;
     bool _noSwitch = true;
@@ -364,7 +365,7 @@ namespace Pelbenor {
         // ---
         Config config = (Config)_config.Clone();
         // ---
-        while (_noPressure || _noSwitch) {
+        while ((_noPressure && Profile.Instance.GasSaving) || _noSwitch) {
           comWait.Wait();
           if (Analysis.IsStop) return false;
         }
@@ -503,8 +504,7 @@ namespace Pelbenor {
         if (config.AnalysisStopBeep) Beep.Play(false, config.BeepWav);
         // ---
       }
-      // Every path returns false, including a completed analysis.
-      return false;
+      return true;
     }
     // --------------------------------------------------
     public override void DataInit() {
