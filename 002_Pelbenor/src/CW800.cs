@@ -166,8 +166,8 @@ public class CW800 : DeviceBase
 			// Save Vref and Temperature Eeprom values to measurement
 			Common.StartupCheckEeprom(0);
 			// Status variables
-			_noSwitch = (Com.DigitalInputs & 0x0002) == 0;
-			_noPressure = (Com.DigitalInputs & 0x0001) == 0;
+			_noSwitch = (Com.DigitalInputs & 0x0002) != 0;
+			_noPressure = (Com.DigitalInputs & 0x0001) != 0;
 			_gasSaving = false;
 		}
 		return true;
