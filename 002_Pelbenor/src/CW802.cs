@@ -1436,10 +1436,10 @@ namespace Pelbenor
             }
 
             /// <summary>
-            /// Two entries, edited through HeaterGas1 and HeaterGas2. The getter returns the field
-            /// itself, so holders of the array see later edits.
+            /// One entry per channel; HeaterGas1 and HeaterGas2 edit the first two, the others stay
+            /// 1. The getter returns the field itself, so holders of the array see later edits.
             /// </summary>
-            private double[] _heaterGas = new double[] { 1, 1 };
+            private double[] _heaterGas = new double[] { 1, 1, 1, 1 };
             [Browsable(false)]
             public double[] HeaterGasArray
             { get { return _heaterGas; } }
