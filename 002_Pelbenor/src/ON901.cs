@@ -25,7 +25,7 @@ namespace Pelbenor {
 			public BLOB() : base() { }
 			/// <summary>
 			/// Only Create stamps the version. A BLOB built with the parameterless constructor, as
-			/// AnalysisStart does, keeps Version null.
+			/// deserialization does, keeps Version null until it is read.
 			/// </summary>
 			public static new BLOB Create() { // Конструктор
 				BLOB blob = new BLOB();
@@ -419,7 +419,7 @@ namespace Pelbenor {
 				data = new ArrayList[Channel.Instance.Count];
 				// The capacity is only a preallocation; the lists grow past TimeMin.
 				for (int i = 0; i < Channel.Instance.Count; i++) data[i] = new ArrayList(cfg.TimeMinArray[i] * 2);
-				blob = new BLOB();
+				blob = BLOB.Create();
 				blob.SampleID = sampleId;
 				blob.SampleWeight = sampleWeight;
 				blob.TimeMax = cfg.TimeMax;
