@@ -1366,7 +1366,7 @@ namespace Pelbenor
                     
                     // The run is interrupted on the same gas pressure, water and overheating
                     // inputs that the status handler alarms on.
-                    if ( ( PelbenorCom.DigitalInputs & 0x01 ) != 0 || ( Com.DigitalInputs & 0x02 ) != 0 || ( Com.DigitalInputs & 0x04 ) != 0 )
+                    if ( ( PelbenorCom.DigitalInputs & 0x01 ) != 0 || ( PelbenorCom.DigitalInputs & 0x02 ) != 0 || ( PelbenorCom.DigitalInputs & 0x04 ) != 0 )
                     {
                         ChildStatus.SetStatus(Msg.Status.Error.Terminated, true);
                         Analysis.Interrupt();
