@@ -383,7 +383,7 @@ namespace Pelbenor
                 #endregion
 
                 #region Wait for baseline
-                ChildStatus.SetStatus(Msg.Status.Error.Flow, true);
+                ChildStatus.SetStatus(Msg.Status.Beep, false);
                 // This first beep sounds only if the operator has to wait for the baseline.
                 if (config.AnalysisStartBeep && !ChildBaseLineOld.IsStable)
                     Beep.Play(true, config.BeepWav);
