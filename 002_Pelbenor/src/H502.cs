@@ -68,8 +68,8 @@ namespace Pelbenor {
                 else if (Heater.Temperature < _config.WaterCoolingThreshold) if ((PelbenorCom.DigitalOutputs & 0x10u) != 0) PelbenorCom.SetOut(0, 0x10u);
             }
             // Outside an analysis, the piercer and furnace outputs 0x40, 0x80, 0x400 and 0x800 are
-            // cleared together whenever at least one of them is off.
-            if (!Analysis.IsRunning) if ((PelbenorCom.DigitalOutputs & 0x40u) == 0 || (PelbenorCom.DigitalOutputs & 0x80u) == 0 || (PelbenorCom.DigitalOutputs & 0x400u) == 0 || (PelbenorCom.DigitalOutputs & 0x800u) == 0) PelbenorCom.SetOut(0, 0xCC0u);
+            // cleared together whenever at least one of them is on.
+            if (!Analysis.IsRunning) if ((PelbenorCom.DigitalOutputs & 0x40u) != 0 || (PelbenorCom.DigitalOutputs & 0x80u) != 0 || (PelbenorCom.DigitalOutputs & 0x400u) != 0 || (PelbenorCom.DigitalOutputs & 0x800u) != 0) PelbenorCom.SetOut(0, 0xCC0u);
         }
 
         void PelbenorCom_EEPROMUpdated() {

@@ -1095,7 +1095,7 @@ namespace Pelbenor
                     subItem = new ChildReport.SubItemInfo();
                     subItem.Name = Extension.AddIndex(Extension.AddIndex(Msg.Column.Fraction, i), j);
                     subItem.Value = vrow["fraction" + i.ToString() + j.ToString()];
-                    subItem.Text = FormatResult.Format(subItem.Value);
+                    subItem.Text = FormatX.Format(subItem.Value);
                     if ((double)subItem.Value >= 1000) subItem.Value = double.NaN;
                     if (ShouldBeHidden(blob)) { subItem.Value = double.NaN; subItem.Text = ""; }
                     list.Add(subItem);
