@@ -6,7 +6,7 @@ namespace Pelbenor
 	/// Started from standstill it is blocked while it spins up; analyses and the idle slow-down
 	/// wait for it.
 	/// </summary>
-	public static class Blower
+	public static partial class Blower
 	{
 		const byte _full = 255;
 		const byte _slow = 100;

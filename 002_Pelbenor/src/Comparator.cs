@@ -9,7 +9,7 @@ namespace Pelbenor
 	/// to TimeMax. Every channel stops at TimeMax. The analysis ends when every measured channel
 	/// has stopped. While a fraction program runs, the program ends the analysis instead.
 	/// </summary>
-	public class Comparator
+	public partial class Comparator
 	{
 		/// <summary>
 		/// Channels that take no more samples.

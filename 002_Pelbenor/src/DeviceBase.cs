@@ -10,7 +10,7 @@ namespace Pelbenor
 	/// the results in the profile's storage (DataBase), loads and saves config.xml and computes
 	/// calibration, base calibration and blank factors from stored results.
 	/// </summary>
-	public abstract class DeviceBase
+	public abstract partial class DeviceBase
 	{
 		/// <summary>
 		/// The selected results: id (DateTime, primary key), the hidden serialized blob and the

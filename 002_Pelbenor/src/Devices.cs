@@ -9,7 +9,7 @@ namespace Pelbenor
 	/// under its family, the display name: the model name with its last digit 0 ("CS902" is a
 	/// "CS900"). Names listed here without a class are not offered.
 	/// </summary>
-	public static class Devices
+	public static partial class Devices
 	{
 		static readonly string[] _names =
 		{

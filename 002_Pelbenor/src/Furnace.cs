@@ -8,7 +8,7 @@ namespace Pelbenor
 	/// cleared opens it. After a move the furnace is busy for the time the cylinder needs, 3 s to
 	/// open and 1 s to close; Finished is raised on the main window's thread when it is done.
 	/// </summary>
-	public static class Furnace
+	public static partial class Furnace
 	{
 		const int _openTime = 3000;
 		const int _closeTime = 1000;

@@ -15,7 +15,7 @@ namespace Pelbenor
 	/// IHeaterCurrent and a current setpoint cap that duty with a second PID on the heater current.
 	/// With a Maxthermo controller the setpoint goes to it and no PWM is sent.
 	/// </summary>
-	public static class Heater
+	public static partial class Heater
 	{
 		static int _setpoint;
 		static int _speed;

@@ -6,7 +6,7 @@ namespace Pelbenor
 	/// Results of one analysis for the LIMS export: element results in the order they were added,
 	/// and free name/value pairs. Element names become the XML element text.
 	/// </summary>
-	public class LimsData
+	public partial class LimsData
 	{
 		public enum Element { c, co2, h, h2o, s, so3, so4, o, n, f11, f12, f13, f14, f15, f21, f22, f23, f24, f25, f31, f32, f33, f34, f35, f41, f42, f43, f44, f45 }
 
