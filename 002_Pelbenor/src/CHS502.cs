@@ -647,7 +647,7 @@ namespace Pelbenor
                 }
                 // The H-channel baseline is scaled by SensitiveFactor, which the config keeps at 1
                 // or more. At 1 the average is unchanged.
-                blob.Averages[Channel.Instance.ChannelOfElement('H')] *= startConfig.SensitiveFactor;
+                if (Channel.Instance.IsElement('H')) blob.Averages[Channel.Instance.ChannelOfElement('H')] *= startConfig.SensitiveFactor;
                 if (Channel.Instance.IsChannel(0) && startConfig.Channel1) blob.Channels[0] = true;
                 if (Channel.Instance.IsChannel(1) && startConfig.Channel2) blob.Channels[1] = true;
                 if (Channel.Instance.IsChannel(2) && startConfig.Channel3) blob.Channels[2] = true;
@@ -1079,7 +1079,7 @@ namespace Pelbenor
             }
             if (Channel.Instance.IsElement('H'))
             {
-                double h = Common.GetResult('H', blob, false);
+                double h = Common.GetResult('H', blob, true);
                 data.AddResult(LimsData.Element.h, h);
                 // Hydrogen expressed as water: 1.0 % H gives 9.0 % H2O.
                 double h2o = h * 9.0;

@@ -1157,7 +1157,7 @@ namespace Pelbenor
             }
 
             // K and W results are exported whether or not the channel layout has those elements.
-            double co2 = Common.GetResult('K', blob, false);
+            double co2 = Common.GetResult('K', blob, true);
             data.AddResult(LimsData.Element.co2, co2);
             // Example: co2 7.328 gives c 2.0.
             double c = co2 / 3.664;
@@ -1436,10 +1436,10 @@ namespace Pelbenor
             }
 
             /// <summary>
-            /// Two entries, edited through HeaterGas1 and HeaterGas2. The getter returns the field
-            /// itself, so holders of the array see later edits.
+            /// One entry per channel; HeaterGas1 and HeaterGas2 edit the first two, the others stay
+            /// 1. The getter returns the field itself, so holders of the array see later edits.
             /// </summary>
-            private double[] _heaterGas = new double[] { 1, 1 };
+            private double[] _heaterGas = new double[] { 1, 1, 1, 1 };
             [Browsable(false)]
             public double[] HeaterGasArray
             { get { return _heaterGas; } }
