@@ -561,7 +561,7 @@ namespace Pelbenor
       // This runs only on the UI thread. Calls that arrive from another thread are dropped without
       // updating the info box.
       if(!FormMain.Instance.InvokeRequired)
-        textBoxInfo.Lines = Devices.Current.CurrentChanged(GetSelection());
+        textBoxInfo.Lines = Devices.Current.CurrentChanged(GetSelection()) ?? new string[0];
     }
     //==========================================================
     private void huttonBase_Click(object sender, System.EventArgs e)

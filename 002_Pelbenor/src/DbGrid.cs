@@ -42,8 +42,19 @@ namespace Pelbenor
             }
         }
 
+        /// <summary>
+        /// Mono's grid refuses a current row while it has none, where an empty list gives -1.
+        /// </summary>
+        public new int CurrentRowIndex
+        {
+            get { return base.CurrentRowIndex; }
+            set { if (value >= 0) base.CurrentRowIndex = value; }
+        }
+
         public void ScrollToCurrent()
         {
+            // Mono's grid throws when it scrolls with no row.
+            if (CurrentRowIndex < 0) return;
             GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, CurrentRowIndex));
         }
 
