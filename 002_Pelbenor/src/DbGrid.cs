@@ -51,6 +51,13 @@ namespace Pelbenor
             set { if (value >= 0) base.CurrentRowIndex = value; }
         }
 
+        protected override void OnEnter(System.EventArgs e)
+        {
+            // Mono's grid starts editing its current cell on entry, and throws while it has no row.
+            if (CurrentRowIndex < 0 || DataSource == null || BindingContext[DataSource, DataMember].Count == 0) return;
+            base.OnEnter(e);
+        }
+
         public void ScrollToCurrent()
         {
             // Mono's grid throws when it scrolls with no row.

@@ -77,7 +77,7 @@ public class FormMain : System.Windows.Forms.Form
         toolBarButtonLayout.ToolTipText = Lngo.Txt("FormMain.ToolBar.Layout");
         _state = Profile.Instance.FormMainState;
         Location = new System.Drawing.Point(_state.Left, _state.Top);
-        Size = new Size(_state.Width, _state.Height);
+        Size = new Size(Math.Max(_state.Width, MinimumSize.Width), Math.Max(_state.Height, MinimumSize.Height));
         if(_state.Maximized) WindowState = FormWindowState.Maximized;
         Profile.Instance.BalanceSettings.Start();
         Devices.Current.Init(this, true);

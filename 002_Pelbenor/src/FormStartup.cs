@@ -56,7 +56,8 @@ namespace Pelbenor
       comboBoxCom.SelectedIndex = comboBoxCom.Items.IndexOf(Profile.Instance.CommunicationPort);
       if (App.UserLevel > 5) groupBoxPowerUser.Visible = true;
 
-      TestStart();
+      // The test starts once the window exists, so that its messages reach it through Invoke.
+      Load += (sender, e) => TestStart();
     }
     private void FormStartup_Move(object sender, EventArgs e)
     {
