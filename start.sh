@@ -38,4 +38,9 @@ sleep 1
 
 export MONO_IOMAP=all LD_PRELOAD=$top/stubs/ptyshim.so PATH=$top/stubs:$PATH
 cd "$run"
-if [ -n "${DISPLAY:-}" ]; then mono Pelbenor.exe "$@"; else xvfb-run -a -s "-screen 0 1280x1024x24" mono Pelbenor.exe "$@"; fi
+if [ -n "${DISPLAY:-}" ]; then
+	mono Pelbenor.exe "$@"
+else
+	# Xvfb has no window manager; openbox, where installed, lets the main window maximize.
+	xvfb-run -a -s "-screen 0 1280x1024x24" bash -c '{ command -v openbox >/dev/null && openbox & } ; mono Pelbenor.exe "$@"' pelbenor "$@"
+fi
