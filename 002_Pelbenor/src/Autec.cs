@@ -285,8 +285,9 @@ namespace Pelbenor
 					buffer2.Add(Encoding.ASCII.GetBytes(Channel.Instance.Channels.PadRight(4).ToCharArray())[1]);
 					buffer2.Add(Encoding.ASCII.GetBytes(Channel.Instance.Channels.PadRight(4).ToCharArray())[2]);
 					buffer2.Add(Encoding.ASCII.GetBytes(Channel.Instance.Channels.PadRight(4).ToCharArray())[3]);
-					buffer2.Add(Devices.Current.GetConfig().TimeMin);
-					buffer2.Add(Devices.Current.GetConfig().TimeMax);
+					// One byte each: times above 255 s are sent as 255.
+					buffer2.Add(Math.Min(Devices.Current.GetConfig().TimeMin, 255));
+					buffer2.Add(Math.Min(Devices.Current.GetConfig().TimeMax, 255));
 					buffer2.Add(Devices.Current.GetConfig().Channel1);
 					buffer2.Add(Devices.Current.GetConfig().Channel2);
 					buffer2.Add(Devices.Current.GetConfig().Channel3);
@@ -598,9 +599,8 @@ namespace Pelbenor
 				case 12:
 					if (!Analysis.IsRunning && !Furnace.IsBusy)
 					{
-						// & binds tighter than |, so this keeps only bit 0x8000 of the current
-						// outputs and then sets bits 0x0008 and 0x0004.
-						if (Devices.IsOldCom) Com.DigitalOutputs = Com.DigitalOutputs & 0x8000 | 0x0008 | 0x0004;
+						// Sets bits 0x0008 and 0x0004 and keeps the other outputs, on both boards.
+						if (Devices.IsOldCom) Com.SendDigitalOutputs(0x000C, 0x0000);
 						else PelbenorCom.SetOut(0x000C, 0x0000);
 						writeBytes = new byte[] { 12, 1 };
 					}
