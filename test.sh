@@ -16,12 +16,15 @@ fi
 if ! dotnet build Pelbenor.slnx -nologo -v q 2>&1 | tail -3; then echo "0 passed, 1 failed"; exit 1; fi
 [ -f 002_Pelbenor/Bin/Pelbenor.exe ] || { echo "0 passed, 1 failed"; exit 1; }
 
+# The link tests open a pseudo-terminal as a serial port, which Mono does through the pty shim.
+gcc -shared -fPIC -o stubs/ptyshim.so stubs/ptyshim.c -ldl || { echo "0 passed, 1 failed"; exit 1; }
+
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 bin=tests/Pelbenor.Tests/bin/Debug/net48
 export MONO_IOMAP=all
 # The tests keep the registry values they write (passwords) out of the machine's registry.
 export MONO_REGISTRY_PATH=$(mktemp -d)
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
+xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptyshim.so" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
 python3 - <<'PY'
 import xml.etree.ElementTree as ET, sys
 try:
