@@ -24,11 +24,12 @@ bin=tests/Pelbenor.Tests/bin/Debug/net48
 export MONO_IOMAP=all
 # The tests keep the registry values they write (passwords) out of the machine's registry.
 export MONO_REGISTRY_PATH=$(mktemp -d)
-xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptyshim.so" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
-python3 - <<'PY'
+results=$MONO_REGISTRY_PATH/tests.xml
+xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptyshim.so" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml "$results" -noshadow | tail -40
+python3 - "$results" <<'PY'
 import xml.etree.ElementTree as ET, sys
 try:
-    r = ET.parse('/tmp/pelbenor-tests.xml').getroot().find('assembly')
+    r = ET.parse(sys.argv[1]).getroot().find('assembly')
     p, f = int(r.get('passed')), int(r.get('failed')) + int(r.get('errors', 0))
 except Exception:
     p, f = 0, 1
