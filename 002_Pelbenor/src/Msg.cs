@@ -97,7 +97,7 @@ namespace Pelbenor
 					public static string BaseCalibration = "Base calibration";
 					public static string Blank = "Blank";
 					public static string Calibration = "Calibration";
-					public static string Caption = "Caption";
+					public static string Caption = "Calibration report";
 					public static string Channel = "Channel";
 					public static string Units = "Units";
 				}
@@ -175,7 +175,7 @@ namespace Pelbenor
 		public class Pdf
 		{
 			public static string Open = "The PDF file could not be written.";
-			public static string Show = "Open the PDF file?";
+			public static string Show = "The PDF file is written, but no program could show it:";
 		}
 		public class Popup
 		{

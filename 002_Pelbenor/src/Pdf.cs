@@ -20,11 +20,13 @@ namespace Pelbenor
         {
             string file = Path.Combine(Profile.Instance.FullPath, CalibrationReport);
             Document document = new Document(PageSize.A4);
+            FileStream stream;
             try
             {
                 // If the file cannot be created, the method returns before Open, so no document
                 // needs closing.
-                PdfWriter.GetInstance(document, new FileStream(file, FileMode.Create));
+                stream = new FileStream(file, FileMode.Create);
+                PdfWriter.GetInstance(document, stream);
             }
             catch
             {
@@ -183,6 +185,8 @@ namespace Pelbenor
             }
 
             document.Close();
+            // iTextSharp.LGPLv2.Core leaves the stream open, so the next PDF could not replace the file.
+            stream.Close();
 
             // The viewer is started only after Close has finished writing the file.
             ShowPdf(file);
