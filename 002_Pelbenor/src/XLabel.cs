@@ -118,5 +118,12 @@ namespace Pelbenor
             _timerTip.Stop();
             base.OnMouseLeave(e);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            // A tip timer started under the mouse would show its tip on the closed label and throw.
+            if (disposing) _timerTip.Dispose();
+            base.Dispose(disposing);
+        }
 	}
 }
