@@ -8,6 +8,8 @@ need=""
 for c in mono:mono-complete xvfb-run:xvfb gcc:gcc python3:python3; do
 	command -v "${c%%:*}" >/dev/null 2>&1 || need="$need ${c#*:}"
 done
+# Printing and the print preview go through CUPS under Mono: a PDF printer (cups-pdf) stands in.
+[ -x /usr/sbin/cupsd ] && [ -e /usr/lib/cups/backend/cups-pdf ] || need="$need cups printer-driver-cups-pdf"
 [ -e /usr/lib/libgdiplus.so ] || [ -e /usr/lib/x86_64-linux-gnu/libgdiplus.so.0 ] || [ -n "$(ls /usr/lib/*/libgdiplus.so* 2>/dev/null)" ] || need="$need libgdiplus"
 if [ -n "$need" ]; then
 	apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
@@ -15,6 +17,10 @@ fi
 
 if ! dotnet build Pelbenor.slnx -nologo -v q 2>&1 | tail -3; then echo "0 passed, 1 failed"; exit 1; fi
 [ -f 002_Pelbenor/Bin/Pelbenor.exe ] || { echo "0 passed, 1 failed"; exit 1; }
+
+# Mono looks for printers once, so the scheduler runs, with a default printer, before the tests.
+lpstat -r 2>/dev/null | grep -q "is running" || { cupsd; for i in 1 2 3 4 5; do lpstat -r 2>/dev/null | grep -q "is running" && break; sleep 1; done; }
+lpstat -d 2>/dev/null | grep -q ": " || { lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd && lpadmin -d PDF; }
 
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 bin=tests/Pelbenor.Tests/bin/Debug/net48
