@@ -74,9 +74,9 @@ namespace Pelbenor
 						// "AB12345XY" gives "12345". A message that is too short throws, and the
 						// exception is logged.
 						string id = _idLength > 0 ? message.Substring(_id, _idLength) : message.Substring(_id);
-						// The cancel payload drops IDCancel.Length characters from the start of
-						// the whole message, not of the id. No weight event follows.
-						if (_idCancel.Length > 0 && id.StartsWith(_idCancel)) { DoEvent(EventType.IdCancel, message.Substring(IDCancel.Length)); return; }
+						// The cancel payload is the id without the IDCancel prefix. No weight event
+						// follows.
+						if (_idCancel.Length > 0 && id.StartsWith(_idCancel)) { DoEvent(EventType.IdCancel, id.Substring(IDCancel.Length)); return; }
 						DoEvent(EventType.Id, id);
 					}
 					if (_weight != -1)
@@ -99,11 +99,11 @@ namespace Pelbenor
 		{
 			// Polled on each tick. The file is deleted after all of its lines are read, so each
 			// file is handled once.
-			if (!System.IO.File.Exists(_filePath)) return;
 			string directory = System.IO.Directory.GetCurrentDirectory();
 			try
 			{
 				System.IO.Directory.SetCurrentDirectory(Profile.Instance.FullPath);
+				if (!System.IO.File.Exists(_filePath)) return;
 				using (StreamReader sr = new StreamReader(_filePath))
 				{
 					while (sr.Peek() >= 0)
@@ -216,7 +216,7 @@ namespace Pelbenor
 						if (param == "idlength") { _idLength = int.Parse(valuelc); continue; }
 						if (param == "weight") { _weight = int.Parse(valuelc); continue; }
 						if (param == "weightlength") { _weightLength = int.Parse(valuelc); continue; }
-						if (param == "path") { _filePath = valuelc; continue; }
+						if (param == "path") { _filePath = value.Trim(); continue; }
 						if (param == "interval") { _fileInterval = int.Parse(valuelc); continue; }
 						if (param == "type")
 						{
