@@ -8,7 +8,7 @@ using System.Windows.Forms;
 namespace Pelbenor
 {
 	/// <summary>
-	/// Static exporter. Record IDs queue in _ids, and each Generate call turns the oldest one into
+	/// Static exporter. Record IDs for TCP queue in _ids, and each Generate call turns one id into
 	/// one block of text laid out by _items. Settings come from the file named in the device config
 	/// and are reloaded only when that file name changes.
 	/// </summary>
@@ -68,9 +68,10 @@ namespace Pelbenor
 			// anything.
 			if (manual && !_exportManual) return;
 			if (!manual && !_exportAuto) return;
-			foreach (DateTime id in ids) _ids.Add(id);
+			if (_fileEnabled) ExportFile(ids);
 			if (_tcpEnabled)
 			{
+				foreach (DateTime id in ids) _ids.Add(id);
 				if (_tcpConnectOnce)
 				{
 					if (_tcpTimerConnect.Enabled) return;
@@ -82,7 +83,6 @@ namespace Pelbenor
 				}
 				else ExportTcp();
 			}
-			if (_fileEnabled) ExportFile();
 		}
 
 		private static void TcpConnect()
@@ -93,11 +93,13 @@ namespace Pelbenor
 
 		/// <summary>
 		/// Sends one record per Send. A failed send discards the whole queue, not just the current
-		/// record.
+		/// record. The id leaves the queue before anything can throw.
 		/// </summary>
 		private static void ExportTcp()
 		{
-			string data = Generate();
+			DateTime id = (DateTime)_ids[0];
+			_ids.RemoveAt(0);
+			string data = Generate(id);
 			if (!_tcp.Send(data))
 			{
 				_ids.Clear();
@@ -127,12 +129,12 @@ namespace Pelbenor
 		}
 
 		/// <summary>
-		/// Drains the whole queue into a single file.
+		/// Writes all the records into a single file.
 		/// </summary>
-		private static void ExportFile()
+		private static void ExportFile(DateTime[] ids)
 		{
 			string data = "";
-			while (_ids.Count > 0) data += Generate();
+			foreach (DateTime id in ids) data += Generate(id);
 			// The path is a format string with the current time as {0}, so
 			// "out_{0:yyyyMMddHHmmss}.txt" gives one file per export.
 			string filename = string.Format(_filePath, DateTime.Now);
@@ -158,11 +160,7 @@ namespace Pelbenor
 			}
 		}
 
-		/// <summary>
-		/// The id leaves the queue before anything can throw. A broken record is therefore skipped
-		/// and cannot stall the while loop in ExportFile.
-		/// </summary>
-		private static string Generate()
+		private static string Generate(DateTime id)
 		{
 			// syntax names the step being processed, so the error log and message show where a
 			// record failed. On failure, the text built so far is still returned.
@@ -170,8 +168,6 @@ namespace Pelbenor
 			string data = "";
 			try
 			{
-				DateTime id = (DateTime)_ids[0];
-				_ids.RemoveAt(0);
 				BLOBBase blob = Devices.Current.GetBLOB(id);
 				double[][] graphs = Common.DecodeForCalculation(blob.Data);
 				syntax = "array";
