@@ -116,7 +116,7 @@ namespace Pelbenor
 						string[] parts = blob.SampleID.Split(new char[] { ' ' });
 						int number = int.Parse(parts[parts.Length - 1], App.NumberFormat);
 						string id1 = string.Join(" ", parts, 0, parts.Length - 1);
-						if (parts[parts.Length-2] == "-" || parts[parts.Length-2] == "/")
+						if (parts.Length > 1 && (parts[parts.Length-2] == "-" || parts[parts.Length-2] == "/"))
 							id1 = string.Join(" ", parts, 0, parts.Length - 2);
 						xml.WriteElementString("id", id1);
 						xml.WriteElementString("number", number.ToString());
