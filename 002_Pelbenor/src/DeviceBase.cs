@@ -200,7 +200,8 @@ namespace Pelbenor
 		}
 
 		/// <summary>
-		/// Stores the result, adds its row to the table and returns its id, the time it was added.
+		/// Stores the result, adds its row to the table, hands it to the LIMS auto export and returns
+		/// its id, the time it was added.
 		/// Called on the analysis thread; the table is changed on the main window's thread.
 		/// </summary>
 		protected DateTime ResultAdd(BLOBBase blob)
@@ -214,6 +215,8 @@ namespace Pelbenor
 				row["blob"] = data;
 				UpdateRow(row);
 				_results.Rows.Add(row);
+				Lims.ExportResult(id);
+				Pelbenor.LimsExport.Export(false, new DateTime[] { id });
 			};
 			if (FormMain.Instance != null && FormMain.Instance.InvokeRequired)
 				FormMain.Instance.Invoke(add);
