@@ -145,10 +145,11 @@ public class AutecTests
 		public void Dispose()
 		{
 			_main.Close();
-			// The link notices the close within one read timeout; the flag also ends it when a
-			// failed test left an analysis that keeps the window open.
+			// The link notices the flag within one read timeout, or one idle second when it has no
+			// port; the flag also ends it when a failed test left an analysis that keeps the
+			// window open. It must have ended before the flag is put back.
 			_statics[8].SetValue(null, true);
-			Thread.Sleep(1000);
+			Thread.Sleep(1500);
 			((IDisposable)_statics[7].GetValue(null))?.Dispose();
 			_main.Dispose();
 			Master.Dispose();

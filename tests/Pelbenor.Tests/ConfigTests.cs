@@ -124,6 +124,7 @@ public class ConfigTests
 	{
 		string folder = NewFolder();
 		typeof(Profile).GetField("_name", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Profile.Instance, folder);
+		Profile.Instance.Channels = new Channel { Channels = "CS" };
 		Devices.Current = new CS802();
 		ConfigBase current = Devices.Current.GetConfig();
 		current.Serialize(Path.Combine(folder, "config.xml"));

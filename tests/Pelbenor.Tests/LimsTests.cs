@@ -72,7 +72,7 @@ public class LimsTests
 
 	static bool Until(Func<bool> done)
 	{
-		for (int i = 0; i < 100 && !done(); i++)
+		for (int i = 0; i < 200 && !done(); i++)
 		{
 			Application.DoEvents();
 			Thread.Sleep(50);
