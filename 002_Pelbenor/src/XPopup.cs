@@ -59,6 +59,8 @@ namespace Pelbenor
 			_host = new ToolStripControlHost(this);
 			_host.Padding = _host.Margin = Padding.Empty;
 			_host.AutoSize = false;
+			// Mono centres the control in a host item of its own size; at the top left it fills the drop-down.
+			_host.ControlAlign = ContentAlignment.TopLeft;
 			_popup.Items.Add(_host);
 		}
 
