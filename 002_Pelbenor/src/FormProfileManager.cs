@@ -478,9 +478,10 @@ namespace Pelbenor
     {
       if(listView.SelectedItems.Count > 0)
       {
-        Profile.Load(listView.SelectedItems[0].Text);
-        // If the lock fails, the window stays open. If it succeeds, OK is returned.
-        if(!Profile.Lock())
+        // If the load or the lock fails, the window stays open. If both succeed, OK is returned.
+        if(!Profile.Load(listView.SelectedItems[0].Text))
+          FormMessage.Show(Msg.App.ProfileError + "\n\n" + listView.SelectedItems[0].Text, MessageBoxButtons.OK);
+        else if(!Profile.Lock())
           MessageBox.Show(
             Lngo.Txt("FormProfileManager.Message.Lock.Text"), 
             Lngo.Txt("FormProfileManager.Message.Lock.Caption"), 
@@ -581,6 +582,8 @@ namespace Pelbenor
       langs.Insert(0, "");
       foreach(string lang in (string[])langs.ToArray(typeof(string)))
       {
+        // Only culture folders name languages; others (x86, x64 of the native libraries) are skipped.
+        if(Lngo.CultureName(lang) == null) continue;
         MenuItem mi = new MenuItem(string.Format("{0} [{1}]", Lngo.Txt("FormProfileManager.Menu.id" + lang), lang));
         mi.Click += new EventHandler(menuItem_Click);
         if(lang == Lngo.Culture)
@@ -683,14 +686,15 @@ namespace Pelbenor
           // Level 9 is the strongest compression.
           os.SetLevel(9);
           ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-          foreach(string fn in Directory.GetFiles(Profile.Instance.FullPath))
+          // The results lie in a folder of the profile's folder, so subfolders are included.
+          foreach(string fn in Directory.GetFiles(Profile.Instance.FullPath, "*", SearchOption.AllDirectories))
           {
             FileStream fs = File.OpenRead(fn);
             byte[] buf = new byte[fs.Length];
             fs.Read(buf, 0, buf.Length);
             fs.Close();
             // Every file is placed under a folder named after the profile inside the archive.
-            ICSharpCode.SharpZipLib.Zip.ZipEntry ze = new ICSharpCode.SharpZipLib.Zip.ZipEntry(Profile.Instance.Name + "/" + System.IO.Path.GetFileName(fn));
+            ICSharpCode.SharpZipLib.Zip.ZipEntry ze = new ICSharpCode.SharpZipLib.Zip.ZipEntry(Profile.Instance.Name + "/" + fn.Substring(Profile.Instance.FullPath.Length + 1).Replace('\\', '/'));
             ze.DateTime = DateTime.Now;
             // The size and CRC are set on the entry before PutNextEntry.
             ze.Size = buf.Length;
@@ -722,7 +726,15 @@ namespace Pelbenor
 
     private void menuItemBrowse_Click(object sender, System.EventArgs e)
     {
-      System.Diagnostics.Process.Start(App.PathProfiles);
+      // Without a file browser for the folder (Linux may have no handler) the failure is only logged.
+      try
+      {
+        System.Diagnostics.Process.Start(App.PathProfiles);
+      }
+      catch(Exception ex)
+      {
+        App.DumpError(ex, "Browse");
+      }
     }
 
     private void menuItemRefresh_Click(object sender, System.EventArgs e)
