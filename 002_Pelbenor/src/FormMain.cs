@@ -54,6 +54,15 @@ public class FormMain : System.Windows.Forms.Form
     private static FormMain _instance = null;
     private static int _closeCounter = 0;
     private FormState _state = null;
+    private bool _closing = false;
+
+    /// <summary>
+    /// Set once the main window closes: its windows are hidden then, which changes no layout.
+    /// </summary>
+    public static bool IsClosing
+    {
+        get { return _instance._closing; }
+    }
 
     public static string Status
     {
@@ -473,7 +482,9 @@ public class FormMain : System.Windows.Forms.Form
         }
         else // close child forms
         {
-            _state.Maximized = (WindowState == FormWindowState.Maximized);
+            _closing = true;
+            // Mono on 64 bits reads no maximized state back from the window manager: a window covering the screen counts as maximized there.
+            _state.Maximized = (WindowState == FormWindowState.Maximized) || (Type.GetType("Mono.Runtime") != null && Bounds.Contains(Screen.FromControl(this).WorkingArea));
             Profile.Instance.LayoutNumber = Pelbenor.Layout.Current;
             Pelbenor.Layout.Current = 0;
             foreach(FormChild f in this.MdiChildren) f.OnCloseChild();
@@ -617,8 +628,8 @@ public class FormMain : System.Windows.Forms.Form
     private void menuItemImport_Click(object sender, System.EventArgs e)
     {
         OpenFileDialog dlg = new OpenFileDialog();
-        dlg.InitialDirectory = System.IO.Path.GetDirectoryName(
-                               System.IO.Path.GetDirectoryName(Application.ExecutablePath))+"\\Library\\";
+        dlg.InitialDirectory = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(
+                               System.IO.Path.GetDirectoryName(Application.ExecutablePath)), "Library");
         dlg.Filter = "Layouts (*.layout)|*.layout|All files (*.*)|*.*";
         dlg.FileName = "Layouts";
         if(dlg.ShowDialog() == DialogResult.OK)
@@ -640,6 +651,10 @@ public class FormMain : System.Windows.Forms.Form
     private void toolBar_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
     {
         if(e.Button == MouseButtons.Right && (ModifierKeys & Keys.Control) != 0) FormAlarm.AlarmDeviceOff();
+        // Mono sizes a vertical tool bar without the drop-down arrows, so a right click opens a button's menu there.
+        else if(e.Button == MouseButtons.Right && Type.GetType("Mono.Runtime") != null)
+            foreach(ToolBarButton button in toolBar.Buttons)
+                if(button.DropDownMenu != null && button.Rectangle.Contains(e.Location)) ((ContextMenu)button.DropDownMenu).Show(toolBar, e.Location);
     }
 
     private void menuItemAbout_Click(object sender, System.EventArgs e)

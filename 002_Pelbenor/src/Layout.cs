@@ -181,6 +181,7 @@ namespace Pelbenor
 
         private static void ChildWindow_VisibleChanged(object sender, EventArgs e)
         {
+            if (FormMain.IsClosing) return;
             FormChild form = sender as FormChild;
             LayoutWindow lw = FindWindow(form.Name);
 
@@ -272,9 +273,8 @@ namespace Pelbenor
                         LayoutWindow window = FindWindow(iw.Name);
                         if (window != null && window.Instance != null)
                         {
-                            window.Layouts = new ChildLayout[10];
                             // Reads at most ten slots. If the file has fewer, the remaining slots
-                            // stay unset.
+                            // keep their layouts.
                             for (int i = 0; i < window.Layouts.Length && i < iw.Layouts.Length; i++)
                             {
                                 window.Layouts[i] = new ChildLayout();
