@@ -113,5 +113,17 @@ namespace Pelbenor
 				if (!filter(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file)))
 					return;
 		}
+
+		/// <summary>
+		/// Replaces the library by the given standards, one file per standard named by its id.
+		/// </summary>
+		public static void StandardsSave(Standard[] standards)
+		{
+			Directory.CreateDirectory(App.PathStandards);
+			foreach (string file in Directory.GetFiles(App.PathStandards, "*.xml"))
+				File.Delete(file);
+			foreach (Standard standard in standards)
+				File.WriteAllBytes(Path.Combine(App.PathStandards, standard.Id + ".xml"), standard.Serialize());
+		}
 	}
 }

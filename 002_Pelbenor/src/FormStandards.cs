@@ -35,13 +35,13 @@ namespace Pelbenor {
                 Size = new Size(ConfigGlobal.Instance.FormStandardsW, ConfigGlobal.Instance.FormStandardsH);
             }
 
+            // Do it (before binding: Mono's grid fails on rows added to a bound list)
+            DataBase.StandardsSelect(Filter);
+
             // Bind
             bindingSourceStandard.DataSource = _standards;
             bindingSourceElement.DataSource = _elements;
             bindingSourceElementName.DataSource = Enum.GetValues(typeof(Channel.Element));
-
-            // Do it
-            DataBase.StandardsSelect(Filter);
         }
 
         private bool Filter(string id, byte[] data) {
@@ -70,6 +70,16 @@ namespace Pelbenor {
         }
 
         private void xButtonOk_Click(object sender, EventArgs e) {
+            // The elements of the current standard are written back first, as on a change of standard.
+            if (_current != null) _current.Elements = _elements.ToArray();
+
+            try {
+                DataBase.StandardsSave(_standards.Where(standard => !string.IsNullOrEmpty(standard.Id)).ToArray());
+                DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex) {
+                App.DumpError(ex, "Standards save");
+            }
         }
 
         private void xButtonCancel_Click(object sender, EventArgs e) {
@@ -94,6 +104,9 @@ namespace Pelbenor {
             // the next change.
             _current = null;
 
+            // The list is refilled silently and the grid bound again once: Mono's grid fails on
+            // rows added to a bound list one by one.
+            _elements.RaiseListChangedEvents = false;
             _elements.Clear();
 
             // Type
@@ -114,6 +127,9 @@ namespace Pelbenor {
 
                 xDataGridViewElement.Visible = true;
             }
+
+            _elements.RaiseListChangedEvents = true;
+            _elements.ResetBindings();
         }
 
         private void xDataGridViewElement_DataError(object sender, DataGridViewDataErrorEventArgs e) {

@@ -67,6 +67,8 @@ namespace Pelbenor
 			}
 		}
 
+		// Channel.Element is "Element" to XmlSerializer too, which rejects two types of one name.
+		[XmlType("StandardElement")]
 		public class Element
 		{
 			private Channel.Element _name;
