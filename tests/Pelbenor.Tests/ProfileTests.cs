@@ -1,0 +1,191 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ICSharpCode.SharpZipLib.Zip;
+using Pelbenor;
+using Xunit;
+
+public class ProfileTests
+{
+	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+	/// <summary>
+	/// Keeps the statics these tests change (profile, device, main window, language flag, layout
+	/// slot, the events the windows subscribe to) and puts them back on Dispose.
+	/// </summary>
+	sealed class Kept : IDisposable
+	{
+		static readonly FieldInfo[] _fields = { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(Devices).GetField("Current"), typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static), typeof(Pelbenor.Layout).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(ConfigBase).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static), typeof(Profile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static) };
+		readonly object[] _values = _fields.Select(field => field.GetValue(null)).ToArray();
+
+		public Kept()
+		{
+			App.IsOfflineMode = true;
+			_fields[3].SetValue(null, true);
+		}
+
+		public void Dispose()
+		{
+			for (int i = 0; i < _fields.Length; i++) _fields[i].SetValue(null, _values[i]);
+		}
+	}
+
+	/// <summary>A profile made as the new-profile dialog makes it, for the family's model.</summary>
+	static string CreateProfile(string family, string model)
+	{
+		string name = "profile-test-" + Guid.NewGuid().ToString("N");
+		using (FormProfileNew form = new FormProfileNew())
+		{
+			((TextBox)typeof(FormProfileNew).GetField("xTextBoxName", Private).GetValue(form)).Text = name;
+			((ComboBox)typeof(FormProfileNew).GetField("xComboBoxDevice", Private).GetValue(form)).SelectedItem = family;
+			((ComboBox)typeof(FormProfileNew).GetField("xComboBoxType", Private).GetValue(form)).SelectedItem = model;
+			typeof(FormProfileNew).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+		}
+		return name;
+	}
+
+	[Fact]
+	public void ProfileCreatedForAModelLoadsAgainWithItsDevice()
+	{
+		using (new Kept())
+		{
+			string name = CreateProfile("CS800", "CS802");
+			try
+			{
+				Devices.SelectDevice("CS902");
+				Assert.True(Profile.Load(name));
+				Assert.Equal("CS802", Devices.Current.GetName);
+				Assert.Equal("CS", Profile.Instance.Channels.Channels);
+			}
+			finally
+			{
+				Directory.Delete(Path.Combine(App.PathProfiles, name), true);
+			}
+		}
+	}
+
+	[Fact]
+	public void ExportedLayoutRestoresThePlacesAndShortFilesAndClosingLeaveTheOtherSlots()
+	{
+		using (new Kept())
+		{
+			string name = CreateProfile("CS900", "CS902");
+			string file = Path.Combine(Path.GetTempPath(), name + ".layout");
+			try
+			{
+				Assert.True(Profile.Load(name));
+				DataBase.CheckProfile();
+				Devices.Current.DataInit();
+				using (FormMain main = new FormMain())
+				{
+					main.Show();
+					FormChild analysis = main.MdiChildren.OfType<ChildAnalysis>().Single();
+					Pelbenor.Layout.Current = 0;
+					analysis.Location = new Point(10, 20);
+					Pelbenor.Layout.Export(file);
+					analysis.Location = new Point(300, 200);
+					Pelbenor.Layout.Import(file);
+					Assert.Equal(new Point(10, 20), analysis.Location);
+
+					// A file with one slot of one window: the other nine slots stay as they were.
+					Pelbenor.Layout.Current = 1;
+					analysis.Location = new Point(30, 40);
+					Pelbenor.Layout.Current = 0;
+					Pelbenor.Layout.LayoutExport.Window window = new Pelbenor.Layout.LayoutExport.Window { Name = analysis.Name,
+						Layouts = new[] { new Pelbenor.Layout.LayoutExport.Window.Layout { Left = 5, Top = 6, Width = 600, Height = 400, Visible = true } } };
+					App.Serialize(file, new Pelbenor.Layout.LayoutExport { Windows = new[] { window } });
+					Pelbenor.Layout.Import(file);
+					Assert.Equal(new Point(5, 6), analysis.Location);
+					Pelbenor.Layout.Current = 1;
+					Assert.Equal(new Point(30, 40), analysis.Location);
+
+					// Closing the main window hides its windows; the layouts keep them shown.
+					main.Close();
+					Assert.True(Profile.Instance.LayoutData.Single(w => w.Name == analysis.Name).Layouts[0].V);
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+				Directory.Delete(Path.Combine(App.PathProfiles, name), true);
+			}
+		}
+	}
+
+	[Fact]
+	public void BackupZipHoldsTheProfilesFilesAndResultsUnderItsName()
+	{
+		using (new Kept())
+		{
+			string name = CreateProfile("CS900", "CS902");
+			Assert.True(Profile.Load(name));
+			DataBase.CheckProfile();
+			DataBase.Add(new byte[] { 1, 2, 3 });
+			try
+			{
+				using (FormProfileManager manager = new FormProfileManager())
+				{
+					// The save dialog is accepted as it opens: the archive goes to the temporary folder.
+					Timer accept = new Timer { Interval = 500 };
+					accept.Tick += (s, e) => { accept.Stop(); Application.OpenForms.Cast<Form>().Last(f => f.AcceptButton != null).AcceptButton.PerformClick(); };
+					accept.Start();
+					typeof(FormProfileManager).GetMethod("menuItemBackup_Click", Private).Invoke(manager, new object[] { null, EventArgs.Empty });
+				}
+				string zip = Directory.GetFiles(Path.GetTempPath(), name + " *").Single();
+				using (ZipFile archive = new ZipFile(zip))
+				{
+					string[] entries = archive.Cast<ZipEntry>().Select(entry => entry.Name).ToArray();
+					Assert.Contains(name + "/profile.xml", entries);
+					Assert.Contains(name + "/config.xml", entries);
+					Assert.Contains(name + "/results/" + DateTime.Now.ToString("yyyyMMdd") + ".dat", entries);
+				}
+				File.Delete(zip);
+			}
+			finally
+			{
+				Directory.Delete(Path.Combine(App.PathProfiles, name), true);
+			}
+		}
+	}
+
+	[Fact]
+	public void StandardsSavedWithOkAreReadBackWithTheirElements()
+	{
+		using (new Kept())
+		{
+			Directory.CreateDirectory(App.PathStandards);
+			string[] kept = Directory.GetFiles(App.PathStandards, "*.xml");
+			byte[][] keptData = kept.Select(File.ReadAllBytes).ToArray();
+			string id = "test-" + Guid.NewGuid().ToString("N");
+			File.WriteAllBytes(Path.Combine(App.PathStandards, id + ".xml"),
+				new Standard(id, "Steel", new[] { new Standard.Element(Channel.Element.C, "%", 0.5, 0.48, 0.52) }).Serialize());
+			try
+			{
+				using (FormStandards form = new FormStandards())
+				{
+					((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id).Description = "Iron";
+					typeof(FormStandards).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+					Assert.Equal(DialogResult.OK, form.DialogResult);
+				}
+				using (FormStandards form = new FormStandards())
+				{
+					Standard standard = ((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id);
+					Assert.Equal("Iron", standard.Description);
+					Assert.Equal(0.5, standard.Elements.Single().Standard);
+				}
+			}
+			finally
+			{
+				File.Delete(Path.Combine(App.PathStandards, id + ".xml"));
+				for (int i = 0; i < kept.Length; i++) File.WriteAllBytes(kept[i], keptData[i]);
+			}
+		}
+	}
+}
