@@ -155,6 +155,13 @@ namespace Pelbenor
 				e.Cancel = true;
 				return;
 			}
+			// Mono closes the drop-down on Enter in a text box (item clicked) and on a focus move
+			// inside the popup (application focus changed).
+			if ((e.CloseReason == ToolStripDropDownCloseReason.ItemClicked || e.CloseReason == ToolStripDropDownCloseReason.AppFocusChange) && ContainsFocus)
+			{
+				e.Cancel = true;
+				return;
+			}
 			if (_animation)
 			{
 				// hide parent popup control
