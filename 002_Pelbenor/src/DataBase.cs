@@ -120,10 +120,12 @@ namespace Pelbenor
 		public static void StandardsSave(Standard[] standards)
 		{
 			Directory.CreateDirectory(App.PathStandards);
+			string[] files = Array.ConvertAll(standards, standard => Path.Combine(App.PathStandards, standard.Id + ".xml"));
+			for (int i = 0; i < standards.Length; i++)
+				File.WriteAllBytes(files[i], standards[i].Serialize());
 			foreach (string file in Directory.GetFiles(App.PathStandards, "*.xml"))
-				File.Delete(file);
-			foreach (Standard standard in standards)
-				File.WriteAllBytes(Path.Combine(App.PathStandards, standard.Id + ".xml"), standard.Serialize());
+				if (Array.IndexOf(files, file) < 0)
+					File.Delete(file);
 		}
 	}
 }
