@@ -113,5 +113,19 @@ namespace Pelbenor
 				if (!filter(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file)))
 					return;
 		}
+
+		/// <summary>
+		/// Replaces the library by the given standards, one file per standard named by its id.
+		/// </summary>
+		public static void StandardsSave(Standard[] standards)
+		{
+			Directory.CreateDirectory(App.PathStandards);
+			string[] files = Array.ConvertAll(standards, standard => Path.Combine(App.PathStandards, standard.Id + ".xml"));
+			for (int i = 0; i < standards.Length; i++)
+				File.WriteAllBytes(files[i], standards[i].Serialize());
+			foreach (string file in Directory.GetFiles(App.PathStandards, "*.xml"))
+				if (Array.IndexOf(files, file) < 0)
+					File.Delete(file);
+		}
 	}
 }

@@ -59,6 +59,8 @@ namespace Pelbenor
 			_host = new ToolStripControlHost(this);
 			_host.Padding = _host.Margin = Padding.Empty;
 			_host.AutoSize = false;
+			// Mono centres the control in a host item of its own size; at the top left it fills the drop-down.
+			_host.ControlAlign = ContentAlignment.TopLeft;
 			_popup.Items.Add(_host);
 		}
 
@@ -149,6 +151,13 @@ namespace Pelbenor
 			// With Stay set, only Close() (as called by Hide) may close the popup; outside clicks,
 			// keyboard and focus changes are cancelled.
 			if (_stay == true && e.CloseReason != ToolStripDropDownCloseReason.CloseCalled)
+			{
+				e.Cancel = true;
+				return;
+			}
+			// Mono closes the drop-down on Enter in a text box (item clicked) and on a focus move
+			// inside the popup (application focus changed).
+			if ((e.CloseReason == ToolStripDropDownCloseReason.ItemClicked || e.CloseReason == ToolStripDropDownCloseReason.AppFocusChange) && ContainsFocus)
 			{
 				e.Cancel = true;
 				return;
