@@ -71,11 +71,12 @@ namespace Pelbenor
 		}
 
 		/// <summary>
-		/// Heating rate in °C/min for the next setpoints; 0 steps at once.
+		/// Heating rate in °C/min for the next setpoints; 0 steps at once. The fraction program
+		/// sets it just after a stage's Setpoint, so the ramp of that stage starts here.
 		/// </summary>
 		public static int Speed
 		{
-			set { _speed = value; }
+			set { _speed = value; _ramp = _speed > 0 ? Temperature : _setpoint; }
 		}
 
 		/// <summary>
