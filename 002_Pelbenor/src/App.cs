@@ -251,6 +251,7 @@ public class App
 				LimsImport.Init(x);
 				LimsExport.Init(x);
 				FormLIMS.Init();
+				Monitor.Init();
 				if (!IsOfflineMode && !Devices.IsOldCom) PelbenorCom.ConnectConfirm();
 				x.ShowDialog();
 				_isClosing = true;
