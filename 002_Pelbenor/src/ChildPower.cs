@@ -157,6 +157,9 @@ namespace Pelbenor
 					i < dataGrid.TableStyles[0].GridColumnStyles.Count; i++)
 					dataGrid.TableStyles[0].GridColumnStyles[i].Width = _state.Columns[i];
 			}
+			// Mono's grid drops the first row added to an empty table while it has no handle, and
+			// this window starts hidden: the handle is made before the table is first filled.
+			IntPtr handle = dataGrid.Handle;
 			// Every config change refills the fields, the table and the graph.
 			ConfigBase.Changed += new Action(UpdateFromConfig);
 		}
