@@ -121,7 +121,7 @@ namespace Pelbenor
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			OpenFileDialog dialog = new OpenFileDialog();
-			dialog.Filter = Msg.App.AllFiles;
+			dialog.Filter = Msg.App.AllFiles + " (*.*)|*.*";
 			dialog.FileName = value as string;
 
 			if (dialog.ShowDialog() == DialogResult.OK)

@@ -18,7 +18,7 @@ namespace Pelbenor
 
 		public class App
 		{
-			public static string AllFiles = "All files (*.*)|*.*";
+			public static string AllFiles = "All files";
 			public static string ApplicationError = "The application file could not be read.";
 			public static string ConfigError = "The device configuration could not be read.";
 			public static string NumberFormatInfMinus = "-Inf";
