@@ -113,12 +113,12 @@ namespace Pelbenor
         public static void Error()
         {
             // This follows the Windows sound scheme, not the files in App.PathSounds.
-            System.Media.SystemSounds.Beep.Play();
+            SystemSound(System.Media.SystemSounds.Beep);
         }
         //warning sound
         public static void Warning()
         {
-            System.Media.SystemSounds.Exclamation.Play();
+            SystemSound(System.Media.SystemSounds.Exclamation);
         }
 
         /// <summary>
@@ -136,18 +136,36 @@ namespace Pelbenor
         [DllImport("kernel32.dll", EntryPoint = "Beep")]
         private static extern int DoBeepNative(int nFreq, int nDuration);
 
-        // Mono has neither the speaker beep nor winmm: the system beep stands in for both (its
-        // SoundPlayer waits for ever where no sound device answers).
+        // Mono has neither the speaker beep nor winmm, and its system sounds play through a
+        // SoundPlayer whose thread spins for ever where no sound device answers: the console beep
+        // stands in for all three. The calls still take as long as on Windows: the beep its
+        // duration, a file played without Async its length.
+        private static void SystemSound(System.Media.SystemSound sound)
+        {
+            if (Type.GetType("Mono.Runtime") != null) Console.Beep();
+            else sound.Play();
+        }
+
         private static void DoBeep(int nFreq, int nDuration)
         {
             try { DoBeepNative(nFreq, nDuration); }
-            catch (TypeLoadException) { System.Media.SystemSounds.Beep.Play(); }
+            catch (TypeLoadException) { Console.Beep(); System.Threading.Thread.Sleep(nDuration); }
         }
 
         private static void PlaySound(string file, int mod, PlaySoundFlags flags)
         {
             try { PlaySoundNative(file, mod, flags); }
-            catch (TypeLoadException) { System.Media.SystemSounds.Beep.Play(); }
+            catch (TypeLoadException)
+            {
+                Console.Beep();
+                // The data after the 44-byte header over the byte rate at offset 28.
+                if ((flags & PlaySoundFlags.Async) == 0 && File.Exists(file))
+                    using (BinaryReader wav = new BinaryReader(File.OpenRead(file)))
+                    {
+                        wav.BaseStream.Position = 28;
+                        System.Threading.Thread.Sleep((int)((wav.BaseStream.Length - 44) * 1000 / Math.Max(1, wav.ReadInt32())));
+                    }
+            }
         }
         
         /// <summary>
