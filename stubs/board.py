@@ -44,6 +44,7 @@ MODELS = {
 RISE = dict.fromkeys('CHS500 CHS501 CS2001 CS500 CS501 CS800 CS801 CS900 CW800 CW801 SC500 SC800 '
                      'ON900 ON901'.split(), {0, 1, 2, 3})
 RISE.update(OH900={0, 1}, ONH2000={0, 1})
+TC = 'H500 OH900 ON900 ONH2000 H501 ON901 ONH2001'.split()    # Com.DeviceTC
 
 # Steady channels in volts as the host decodes them (engineering values where the code gives
 # no scaling; ChildState, which reads most of them, is not in the tree). Override with --adc.
@@ -97,6 +98,10 @@ class Board:
         self.loader_bit = 0x10000 if self.proto == 'v2' else 0x4000
         self.inputs = a.inputs if a.inputs is not None else self.ready_bit
         self.rise = a.rise if a.rise is not None else RISE.get(a.model, set())
+        # DAC trimming each ADC 0-3. On TC models the host swaps ADC 2/3 (the old board also
+        # 0/1) and DAC 0/1, so each DAC trims the ADC the host reads under the DAC's number;
+        # there DAC 3 is furnace power and ADC 2, the host's ADC 3, is trimmed by none.
+        self.trim = ({0: 0, 1: 1, 3: 2} if self.old else {0: 1, 1: 0, 3: 2}) if a.model in TC else {0: 0, 1: 1, 2: 2, 3: 3}
         self.temp = a.temp
         self.peak_at = None
         self.loader_at = None
@@ -124,7 +129,7 @@ class Board:
             bump = self.a.peak * (1 - math.cos(2 * math.pi * (now - self.peak_at) / self.a.width)) / 2
             v += bump if ch in self.rise else -bump
         v += random.uniform(-self.a.noise, self.a.noise)
-        return v + (self.dac[ch] * 20 / 4096 - 10)      # the DAC offsets its channel
+        return v + (self.dac[self.trim[ch]] * 20 / 4096 - 10 if ch in self.trim else 0)
 
     def volts(self, ch, now):
         if ch < 4:
