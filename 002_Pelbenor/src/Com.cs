@@ -63,7 +63,7 @@ namespace Pelbenor
         /// </summary>
         static bool _deviceTC = false;
 
-        static string[] _csv = new string[(int)CSV.Max];
+        static string[] _csv = new string[(int)CSV.Max + 1];
         static object _csvLock = new object();
 
         #region Exported values

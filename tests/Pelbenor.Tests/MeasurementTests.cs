@@ -73,7 +73,7 @@ public class MeasurementTests
 		/// </summary>
 		public static string[][] Logged(string entry, string column, int count)
 		{
-			string[] file = Directory.GetFiles(Profile.Instance.FullPath, "unicom*.csv");
+			string[] file = Directory.GetFiles(Profile.Instance.FullPath, Devices.IsOldCom ? "com2*.csv" : "unicom*.csv");
 			if (file.Length == 0) return new string[0][];
 			string[][] lines = File.ReadAllLines(file[0]).Select(line => line.Split(';')).ToArray();
 			int info = Array.IndexOf(lines[0], "Info"), from = Array.IndexOf(lines[0], column);
@@ -169,8 +169,8 @@ public class MeasurementTests
 	[Fact]
 	public void BaselineMonitorBringsAnOffsetChannelBackByItsDac()
 	{
-		using (Main main = new Main("CS501", "CS"))
-		using (Board board = new Board())
+		using (Main main = new Main("CS500", "CS"))
+		using (new Board())
 		{
 			ChildBaseLineOld window = main.Child<ChildBaseLineOld>();
 			ChildComTest.IsLog = true;
