@@ -252,6 +252,7 @@ public class App
 				LimsExport.Init(x);
 				FormLIMS.Init();
 				Autec.Start();
+				Monitor.Init();
 				if (!IsOfflineMode && !Devices.IsOldCom) PelbenorCom.ConnectConfirm();
 				x.ShowDialog();
 				_isClosing = true;
