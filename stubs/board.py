@@ -12,6 +12,7 @@ import argparse, errno, math, os, random, select, signal, struct, sys, time, tty
 
 VOLT = 0.000305                     # one ADC count, both boards
 OLD_DIV = [256] * 4 + [22] * 4 + [21] * 6 + [10.5] * 2   # Com.cs status divisors per channel
+LINE = 1920                         # bytes/s the board sends: 19200 baud 8N1, as both hosts open it
 
 # model: (protocol, power-on outputs, EEPROM mask, trigger outputs, extra ADC volts)
 # protocol old = Com.cs; v1 = "3.x" board; v2 = "pelbenor1.x" board (PelbenorCom.cs).
@@ -326,11 +327,13 @@ def main():
     print('%s board %s (%s) on %s -> %s' % (a.model, b.version if not b.old else 'old', b.proto, link, name), flush=True)
 
     host = False
-    next_tick = last = time.time()
+    next_tick = last = free = time.time()              # free: when the line has sent the last write
     try:
         while True:
             now = time.time()
-            r, w, _ = select.select([master], [master] if b.out and host else [], [], max(0.0, next_tick - now))
+            send = b.out and host
+            r, w, _ = select.select([master], [master] if send and now >= free else [], [],
+                                    max(0.0, min(next_tick, free if send else next_tick) - now))
             now = time.time()
             if r or now >= next_tick:
                 try:
@@ -358,8 +361,9 @@ def main():
                 next_tick = max(next_tick + 0.5, now + 0.1)
             if w and b.out:
                 try:
-                    n = os.write(master, b.out)
+                    n = os.write(master, b.out[:LINE // 10])
                     b.out = b.out[n:]
+                    free = now + n / LINE
                 except BlockingIOError:
                     pass
     except (KeyboardInterrupt, SystemExit):
