@@ -57,7 +57,9 @@ namespace Pelbenor
       if (App.UserLevel > 5) groupBoxPowerUser.Visible = true;
 
       // The test starts once the window exists, so that its messages reach it through Invoke.
-      Load += (sender, e) => TestStart();
+      // Mono raises Load before it records the window's thread (InvokeRequired is false until
+      // then), so the start is posted behind the window's creation.
+      Load += (sender, e) => BeginInvoke(new MethodInvoker(TestStart));
     }
     private void FormStartup_Move(object sender, EventArgs e)
     {
