@@ -413,6 +413,11 @@ public class FormMain : System.Windows.Forms.Form
         child.BarButton = button;
     }
 
+    /// <summary>
+    /// Set once the window goes on to close.
+    /// </summary>
+    public bool IsClosing { get; private set; }
+
     public static FormMain Instance
     {
         get { return _instance; }
@@ -476,6 +481,7 @@ public class FormMain : System.Windows.Forms.Form
             _state.Maximized = (WindowState == FormWindowState.Maximized);
             Profile.Instance.LayoutNumber = Pelbenor.Layout.Current;
             Pelbenor.Layout.Current = 0;
+            IsClosing = true;
             foreach(FormChild f in this.MdiChildren) f.OnCloseChild();
         }
     }

@@ -181,6 +181,9 @@ namespace Pelbenor
 
         private static void ChildWindow_VisibleChanged(object sender, EventArgs e)
         {
+            // Mono hides each child as the main window closes (MdiClient.ChildFormClosed), which
+            // Windows does not; those hides are not the user's layout.
+            if (FormMain.Instance.IsClosing) return;
             FormChild form = sender as FormChild;
             LayoutWindow lw = FindWindow(form.Name);
 
