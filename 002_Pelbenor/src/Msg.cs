@@ -200,12 +200,12 @@ namespace Pelbenor
 		{
 			public static string BallPointDetected = "The serial mouse driver holds the port.";
 			public static string BallPointRetry = "Disable the serial mouse driver and retry?";
-			public static string CellNew = "New cell";
-			public static string CellOld = "Old cell";
+			public static string CellNew = "The board does not report the integrating cell of this device";
+			public static string CellOld = "The board does not report the non-integrating cell of this device";
 			public static string DataBaseLoad = "Loading the database";
-			public static string Eeprom = "EEPROM";
+			public static string Eeprom = "The board's power-on outputs do not suit this device: storing them in its EEPROM";
 			public static string LimsClear = "Clearing LIMS files";
-			public static string Ok = "Self-test passed";
+			public static string Ok = "Database loaded";
 		}
 		public class Status
 		{
