@@ -13,26 +13,30 @@ dotnet build Pelbenor.slnx -nologo -v q >/dev/null || { echo "build failed" >&2;
 [ -f stubs/ptyshim.so ] && [ -f stubs/Installer.exe ] || bash stubs/build.sh || exit 1
 run=002_Pelbenor/Bin
 
-# The last used profile is the newest profile folder; its device and port pick the board.
-read -r model port <<<"$(python3 - <<'PY'
+# The last used profile is the one whose folder or files were written last, as
+# Profile.LastAccess finds it; its device, board port and balance port pick the stand-ins.
+read -r model port balance <<<"$(python3 - <<'PY'
 import glob, os, xml.etree.ElementTree as ET
-files = sorted(glob.glob('002_Pelbenor/Profiles/*/profile.xml'), key=os.path.getmtime)
-device, port = 'CS902', 'COM1'
+def last(d):
+    return max([os.path.getmtime(d)] + [os.path.getmtime(f) for f in glob.glob(d + '/*') if os.path.isfile(f)])
+files = sorted(glob.glob('002_Pelbenor/Profiles/*/profile.xml'), key=lambda f: last(os.path.dirname(f)))
+device, port, balance = 'CS902', 'COM1', 'COM2'
 if files:
     try:
         text = open(files[-1], encoding='utf-8', errors='replace').read()
-        root = ET.fromstring(text[:text.rindex('>', 0, text.rindex('<!--')) + 1])
+        root = ET.fromstring(text[:text.rfind('<!--')] if '<!--' in text else text)
         device = root.findtext('Device') or device
         port = root.findtext('CommunicationPort') or port
+        balance = root.findtext('BalanceSettings/ComPort') or balance
     except Exception:
         pass
-print(device, port)
+print(device, port, balance)
 PY
 )"
 model=${PELBENOR_MODEL:-$model}
 
 python3 stubs/board.py --model "$model" --port "$port" --dir "$run" --peak "${PELBENOR_PEAK:-2.0}" &
-python3 stubs/balance.py --weight "${PELBENOR_WEIGHT:-1.0}" --port COM2 --dir "$run" &
+python3 stubs/balance.py --weight "${PELBENOR_WEIGHT:-1.0}" --port "$balance" --dir "$run" &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 sleep 1
 
