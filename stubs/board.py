@@ -46,9 +46,11 @@ RISE = dict.fromkeys('CHS500 CHS501 CS2001 CS500 CS501 CS800 CS801 CS900 CW800 C
 RISE.update(OH900={0, 1}, ONH2000={0, 1})
 
 # Steady channels in volts as the host decodes them (engineering values where the code gives
-# no scaling; ChildState, which reads most of them, is not in the tree). Override with --adc.
-NEW_ADC = {6: 5.0, 10: 3.23, 11: 5.0, 14: -10.0, 15: -15.0, 16: 100.0, 17: 5.0, 18: -12.0,
-           19: 24.0, 20: 12.0, 23: 5.0, 24: 0.0, 25: 1.2, 26: 5.0, 27: 2.2, 28: 2.5, 29: 2.2}
+# no scaling). ChildState reads flow as volts near the config's NormalFlow (2.4..2.7 V, +-10 %)
+# on ADC 7 (old) / 26 (new), and the new board's atmospheric pressure as the internal ADC's
+# sensor, (0.1518 + V16/V17)/0.010591 kPa: 4.5365 V gives 100 kPa. Override with --adc.
+NEW_ADC = {6: 5.0, 10: 3.23, 11: 5.0, 14: -10.0, 15: -15.0, 16: 4.5365, 17: 5.0, 18: -12.0,
+           19: 24.0, 20: 12.0, 23: 5.0, 24: 0.0, 25: 1.2, 26: 2.5, 27: 2.2, 28: 2.5, 29: 2.2}
 OLD_ADC = {4: 5.25, 5: 5.25, 6: 5.0, 7: 2.5, 8: 2.2, 9: 2.5, 10: 2.2, 11: 2.2, 12: 3.23,
            13: 5.0, 14: -10.0, 15: -15.0}
 # Internal ADC (new CMD 02, old TP frame), wire order: +24 V, +15 V, +10 V, +5 V, pressure kPa
