@@ -42,13 +42,22 @@ namespace Pelbenor
             }
         }
 
+        int _pendingRow = -1;
+
         /// <summary>
-        /// Mono's grid refuses a current row while it has none, where an empty list gives -1.
+        /// Mono's grid refuses a current row while it has none, where an empty list gives -1, and
+        /// before its handle exists, so that row is set once the handle is created.
         /// </summary>
         public new int CurrentRowIndex
         {
             get { return base.CurrentRowIndex; }
-            set { if (value >= 0) base.CurrentRowIndex = value; }
+            set { if (value >= 0 && IsHandleCreated) base.CurrentRowIndex = value; else _pendingRow = value; }
+        }
+
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            CurrentRowIndex = _pendingRow;
         }
 
         protected override void OnEnter(System.EventArgs e)
