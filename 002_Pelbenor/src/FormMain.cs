@@ -519,6 +519,16 @@ public class FormMain : System.Windows.Forms.Form
         LayoutChanged();
     }
 
+    protected override bool ProcessKeyPreview(ref Message m)
+    {
+        // Mono's combo box previews a key and then hands it to its inner text box, which
+        // previews it again: F5 in the id box started two analyses. Windows previews it once.
+        Control control = Control.FromHandle(m.HWnd);
+        if(control is TextBox && control.Parent is ComboBox)
+            return false;
+        return base.ProcessKeyPreview(ref m);
+    }
+
     private void FormMain_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
     {
         if(FKeyPressed != null)
