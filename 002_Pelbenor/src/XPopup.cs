@@ -59,6 +59,9 @@ namespace Pelbenor
 			_host = new ToolStripControlHost(this);
 			_host.Padding = _host.Margin = Padding.Empty;
 			_host.AutoSize = false;
+			// Windows sizes the host item with the control. Mono's item keeps the control's first
+			// size and would centre the scaled or resized control in it, cutting off its top.
+			_host.ControlAlign = ContentAlignment.TopLeft;
 			_popup.Items.Add(_host);
 		}
 
