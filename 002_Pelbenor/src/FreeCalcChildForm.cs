@@ -69,7 +69,9 @@ namespace Pelbenor
             // The timer can still tick after the control is disposed, so showing the hint is
             // skipped then.
             if (this.IsDisposed) return;
-            _toolTip.Show(_tooltip, this, 0, this.Height);
+            // Mono's ToolTip casts the top-level control to Form, which a popup (a
+            // ToolStripDropDown) is not; Windows shows the tip there too.
+            try { _toolTip.Show(_tooltip, this, 0, this.Height); } catch (InvalidCastException) { }
         }
         protected override void OnMouseEnter(EventArgs e)
         {

@@ -30,7 +30,8 @@ namespace Pelbenor
 		{
 			// Stopping first shows the tooltip once per hover instead of on every tick.
 			_timerTip.Stop();
-			_toolTip.Show(_tooltip, this, 0, this.Height);
+			// Mono's ToolTip casts the top-level control to Form, which a popup is not.
+			try { _toolTip.Show(_tooltip, this, 0, this.Height); } catch (InvalidCastException) { }
 		}
 		
 		protected override void OnKeyDown(KeyEventArgs e)

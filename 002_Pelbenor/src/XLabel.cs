@@ -77,7 +77,8 @@ namespace Pelbenor
         private void _timerTip_Tick(object sender, System.EventArgs e)
         {
             _timerTip.Stop();
-            _toolTip.Show(_tooltip, this, 0, Height);
+            // Mono's ToolTip casts the top-level control to Form, which a popup is not.
+            try { _toolTip.Show(_tooltip, this, 0, Height); } catch (System.InvalidCastException) { }
         }
 		
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
