@@ -71,7 +71,12 @@ namespace Pelbenor
         {
             // Mono's grid throws when it scrolls with no row.
             if (CurrentRowIndex < 0) return;
-            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, CurrentRowIndex));
+            // Windows' grid scrolls no further than the last row at the bottom; Mono's scrolls the
+            // row to the top, out of reach of the rows above while they all fit. The rows that fit
+            // are counted from the top.
+            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeDecrement, 0));
+            int last = BindingContext[DataSource, DataMember].Count - VisibleRowCount;
+            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, System.Math.Max(0, System.Math.Min(CurrentRowIndex, last))));
         }
 
         protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
