@@ -465,6 +465,9 @@ namespace Pelbenor
         if(_formFilter.ShowDialog() != DialogResult.OK)
           return;
         groupBoxFilter.Text = text + _formFilter.FilterCaption;
+        // Unbound while the table is refilled, as for today: Mono's grid refilled under it ignores
+        // every later current row.
+        dbGrid.DataSource = null;
         // A custom filter spans all dates and narrows the results only through _formFilter.Filter.
         Devices.Current.Select(DateTime.MinValue, DateTime.MaxValue, _formFilter.Filter);
       }
