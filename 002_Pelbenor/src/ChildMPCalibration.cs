@@ -625,6 +625,9 @@ namespace Pelbenor
         private void ChildMPCalibration_DragDrop(object sender, DragEventArgs e)
         {
             DateTime[] ids = (DateTime[])e.Data.GetData(typeof(DateTime[]));
+            // Mono's grid given its first row while bound draws no rows and takes no current row
+            // from then on, so the table is filled unbound.
+            dataGridAuto.DataSource = null;
             foreach (DateTime id in ids)
             {
                 if (_tableAuto.Rows.Find(id) == null)
@@ -638,6 +641,7 @@ namespace Pelbenor
                     _tableAuto.Rows.Add(row);
                 }
             }
+            dataGridAuto.DataSource = _tableAuto;
             tabControl.SelectedTab = tabPageAuto;
         }
         private void ChildMPCalibration_DragEnter(object sender, DragEventArgs e)
@@ -911,6 +915,8 @@ namespace Pelbenor
         private void ReloadFactors()
         {
             MultiCalibrationItem[] items = Devices.Current.GetConfig().Factors[_channel].MPCalibration;
+            // Refilled unbound, as the dropped samples are.
+            dataGridManual.DataSource = null;
             _tableManual.Rows.Clear();
             if (items != null)
             {
@@ -922,6 +928,7 @@ namespace Pelbenor
                     _tableManual.Rows.Add(row);
                 }
             }
+            dataGridManual.DataSource = _tableManual;
             GraphRedraw();
 
             comboBoxElement.DataSource = Pelbenor.Units.GetElementsList(_channel);

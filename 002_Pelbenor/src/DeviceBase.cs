@@ -209,11 +209,16 @@ namespace Pelbenor
 			DateTime id = DataBase.Add(data);
 			MethodInvoker add = delegate
 			{
+				// Mono's results grid given its first row while bound takes no current row from
+				// then on, so that row is added unbound.
+				bool empty = _results.DefaultView.Count == 0;
+				if (empty) ChildDataBase.ClearData();
 				DataRow row = _results.NewRow();
 				row["id"] = id;
 				row["blob"] = data;
 				UpdateRow(row);
 				_results.Rows.Add(row);
+				if (empty) ChildDataBase.AssingData();
 			};
 			if (FormMain.Instance != null && FormMain.Instance.InvokeRequired)
 				FormMain.Instance.Invoke(add);
