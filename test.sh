@@ -21,7 +21,9 @@ bin=tests/Pelbenor.Tests/bin/Debug/net48
 export MONO_IOMAP=all
 # The tests keep the registry values they write (passwords) out of the machine's registry.
 export MONO_REGISTRY_PATH=$(mktemp -d)
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
+# Tests that run the analyzer board stand-in open its pseudo-terminal through the pty shim.
+[ -f stubs/ptyshim.so ] || bash stubs/build.sh >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
+xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptyshim.so" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml /tmp/pelbenor-tests.xml -noshadow | tail -40
 python3 - <<'PY'
 import xml.etree.ElementTree as ET, sys
 try:
