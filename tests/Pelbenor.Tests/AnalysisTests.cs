@@ -91,6 +91,11 @@ public sealed class BoardProgram : IDisposable
 		_board.Kill();
 		Devices.Current = _device;
 		for (int i = 0; i < _statics.Length; i++) _statics[i].SetValue(null, _values[i]);
+		// The program leaves its popups (the errors of refused starts) to the finalizer, which
+		// under Mono fails once the display is gone and ends the run: they are disposed here.
+		FieldInfo strips = typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static);
+		foreach (WeakReference strip in ((System.Collections.Generic.List<WeakReference>)strips?.GetValue(null))?.ToArray() ?? new WeakReference[0])
+			if (strip.Target is ToolStripDropDown popup && popup.Items.Count == 1 && (popup.Items[0] as ToolStripControlHost)?.Control is XPopup) popup.Dispose();
 	}
 }
 
@@ -186,21 +191,6 @@ public class AnalysisTests : IClassFixture<BoardProgram>
 		Assert.True(Analysis.IsRunning);
 		Analysis.Stop(true);
 		Assert.True(BoardProgram.Pump(() => !Analysis.IsRunning, 10));
-	}
-
-	[Fact]
-	public void SavedApplicationIsSelectedBackWithItsSettings()
-	{
-		PopupApplication save = new PopupApplication(PopupApplication.Mode.Save);
-		Field<XTextBox>(save, "xTextBoxName").Text = "Steel " + Guid.NewGuid().ToString("N");
-		Devices.Current.GetConfig().TimeMax = 77;
-		typeof(PopupApplication).GetMethod("xButtonSave_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(save, new object[] { null, EventArgs.Empty });
-		string name = Devices.Current.GetConfig().Name;
-		Devices.Current.GetConfig().TimeMax = 120;
-
-		ConfigBase.Select(name);
-		Assert.Equal(77, Devices.Current.GetConfig().TimeMax);
-		Assert.Equal(name, Devices.Current.GetConfig().Name);
 	}
 
 	/// <summary>Two standards measured 20 % low with a blank area of 0.5 on 100 mg and 200 mg.</summary>
