@@ -42,13 +42,22 @@ namespace Pelbenor
             }
         }
 
+        int _pendingRow = -1;
+
         /// <summary>
-        /// Mono's grid refuses a current row while it has none, where an empty list gives -1.
+        /// Mono's grid refuses a current row while it has none, where an empty list gives -1, and
+        /// before its handle exists, so that row is set once the handle is created.
         /// </summary>
         public new int CurrentRowIndex
         {
             get { return base.CurrentRowIndex; }
-            set { if (value >= 0) base.CurrentRowIndex = value; }
+            set { if (value >= 0 && IsHandleCreated) base.CurrentRowIndex = value; else _pendingRow = value; }
+        }
+
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            CurrentRowIndex = _pendingRow;
         }
 
         protected override void OnEnter(System.EventArgs e)
@@ -62,7 +71,12 @@ namespace Pelbenor
         {
             // Mono's grid throws when it scrolls with no row.
             if (CurrentRowIndex < 0) return;
-            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, CurrentRowIndex));
+            // Windows' grid scrolls no further than the last row at the bottom; Mono's scrolls the
+            // row to the top, out of reach of the rows above while they all fit. The rows that fit
+            // are counted from the top.
+            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeDecrement, 0));
+            int last = BindingContext[DataSource, DataMember].Count - VisibleRowCount;
+            GridVScrolled(this, new System.Windows.Forms.ScrollEventArgs(System.Windows.Forms.ScrollEventType.LargeIncrement, System.Math.Max(0, System.Math.Min(CurrentRowIndex, last))));
         }
 
         protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
