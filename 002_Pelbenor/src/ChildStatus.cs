@@ -335,7 +335,7 @@ namespace Pelbenor
       }
       lock (_statusLock)
       {
-        _status.Add(status, error);
+        _status[status] = error;
       }
       if (_instance.InvokeRequired)
       {

@@ -17,11 +17,20 @@ public class StartTests
 	/// </summary>
 	sealed class Kept : IDisposable
 	{
-		static readonly FieldInfo[] _statics = { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
+		/// <summary>The board links' and the hook's events, which the devices and windows subscribe to.</summary>
+		static readonly FieldInfo[] _events = new[] { typeof(PelbenorCom), typeof(Com), typeof(Hook) }
+			.SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(field => !field.IsInitOnly && typeof(Delegate).IsAssignableFrom(field.FieldType))).ToArray();
+		static readonly FieldInfo[] _statics = new[] { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
 			typeof(Devices).GetField("Current"), typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static),
 			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
-			typeof(ConfigBase).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static), typeof(Profile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static) };
+			typeof(ConfigBase).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static), typeof(Profile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static) }.Concat(_events).ToArray();
 		readonly object[] _values = _statics.Select(field => field.GetValue(null)).ToArray();
+
+		/// <summary>The events start empty, as in a new program: no device of an earlier test switches outputs.</summary>
+		public Kept()
+		{
+			foreach (FieldInfo field in _events) field.SetValue(null, null);
+		}
 
 		public void Dispose()
 		{
