@@ -30,6 +30,10 @@ public sealed class BoardProgram : IDisposable
 			.Concat(new[] { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static), typeof(App).GetField("IsOfflineMode"),
 				typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static), typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static) }).ToArray();
 		_values = _statics.Select(f => f.GetValue(null)).ToArray();
+		// The events start empty, as in a new program: the devices and windows of earlier tests do not
+		// answer this board; no output write of their boards waits for its echo.
+		foreach (FieldInfo field in _statics.Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType))) field.SetValue(null, null);
+		typeof(PelbenorCom).GetField("_digitalOutputsNew", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 
 		string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelbenor-board-" + Guid.NewGuid().ToString("N"))).FullName;
 		string stubs = AppDomain.CurrentDomain.BaseDirectory;
@@ -75,11 +79,13 @@ public sealed class BoardProgram : IDisposable
 		return done();
 	}
 
-	/// <summary>Opens the furnace as F2 does, so that the next start closes it and the board peaks.</summary>
+	/// <summary>Opens the furnace as F2 does, so that the next start closes it and the board peaks,
+	/// once the peak of an earlier start (2 s after its close, 3 s long) has passed the baseline.</summary>
 	public void OpenFurnace()
 	{
 		Furnace.Use(true);
 		Pump(() => (PelbenorCom.DigitalOutputs & PelbenorCom.OutPneumatic) == 0 && !Furnace.IsBusy, 5);
+		Pump(() => false, 5);
 	}
 
 	public void Dispose()

@@ -30,6 +30,9 @@ public class StartTests
 		public Kept()
 		{
 			foreach (FieldInfo field in _events) field.SetValue(null, null);
+			// The outputs are unknown until the board reports them; no write of an earlier test waits for its echo.
+			foreach (string name in new[] { "_digitalOutputsNew", "_digitalOutputs" })
+				typeof(PelbenorCom).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, name.EndsWith("New") ? (object)0 : 0u);
 		}
 
 		public void Dispose()
