@@ -94,6 +94,8 @@ class Board:
         self.eeprom = bytearray(b'\xff' * 512)           # new board: bytes 0-2 power-on outputs, 3-5 mask
         self.eeprom[0:6] = struct.pack('<I', self.power_on)[:3] + struct.pack('<I', mask or 0xFFFF7FFF)[:3]
         self.adc = dict(OLD_ADC if self.old else NEW_ADC)
+        if self.proto == 'v1':                           # flow 9, pump 10, valve 11, IR temperature 13
+            self.adc.update({9: 2.5, 10: 2.2, 11: 2.2, 13: 3.23})
         self.adc.update(extra)
         self.adc.update(a.adc)
         # loader ready: set at rest, low while the loader moves (CS800/801/900/902/2001/802)

@@ -212,8 +212,14 @@ namespace Pelbenor
 			}
 			else
 			{
+				// The 3.x board sends the old board's sixteen channels, the supplies at 14 and 15 and
+				// the sensors where the old board's newer models have them; 16-31 never come.
 				Tpm10 = adc[14];
 				Tpm15 = adc[15];
+				IRTV = adc[Com.AdcIRTVNew];
+				IRT = IRTV * 100 - 273;
+				Calculate(adc[Com.AdcFlowNew], adc[Com.AdcValveNew], adc[Com.AdcPumpNew]);
+				return;
 			}
 			// A gauge sensor of 10 V for 1 bar.
 			PressureSensor = adc[PelbenorCom.AdcPressureSensor] / 10;
