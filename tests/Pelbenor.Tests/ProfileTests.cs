@@ -133,10 +133,18 @@ public class ProfileTests
 				using (FormProfileManager manager = new FormProfileManager())
 				{
 					// The save dialog is accepted as it opens: the archive goes to the temporary folder.
-					Timer accept = new Timer { Interval = 500 };
-					accept.Tick += (s, e) => { accept.Stop(); Application.OpenForms.Cast<Form>().Last(f => f.AcceptButton != null).AcceptButton.PerformClick(); };
-					accept.Start();
-					typeof(FormProfileManager).GetMethod("menuItemBackup_Click", Private).Invoke(manager, new object[] { null, EventArgs.Empty });
+					using (Timer accept = new Timer { Interval = 200 })
+					{
+						accept.Tick += (s, e) =>
+						{
+							Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.AcceptButton != null);
+							if (dialog == null) return;
+							accept.Stop();
+							dialog.AcceptButton.PerformClick();
+						};
+						accept.Start();
+						typeof(FormProfileManager).GetMethod("menuItemBackup_Click", Private).Invoke(manager, new object[] { null, EventArgs.Empty });
+					}
 				}
 				string zip = Directory.GetFiles(Path.GetTempPath(), name + " *").Single();
 				using (ZipFile archive = new ZipFile(zip))
