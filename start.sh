@@ -9,7 +9,7 @@ set -u
 cd "$(dirname "$0")"
 top=$PWD
 
-dotnet build Pelbenor.slnx -nologo -v q >/dev/null || { echo "build failed" >&2; exit 1; }
+dotnet build Pelbenor.sln -nologo -v q >/dev/null || { echo "build failed" >&2; exit 1; }
 [ -f stubs/ptyshim.so ] && [ -f stubs/Installer.exe ] && [ -e stubs/notepad.exe ] || bash stubs/build.sh || exit 1
 # Printing asks CUPS (its PDF printer where the machine has none; see test.sh); root starts it.
 lpstat -r 2>/dev/null | grep -q "is running" || cupsd 2>/dev/null

@@ -15,7 +15,7 @@ if [ -n "$need" ]; then
 	apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q $need >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
 fi
 
-if ! dotnet build Pelbenor.slnx -nologo -v q 2>&1 | tail -3; then echo "0 passed, 1 failed"; exit 1; fi
+if ! dotnet build Pelbenor.sln -nologo -v q 2>&1 | tail -3; then echo "0 passed, 1 failed"; exit 1; fi
 [ -f 002_Pelbenor/Bin/Pelbenor.exe ] || { echo "0 passed, 1 failed"; exit 1; }
 
 # The link tests open a pseudo-terminal as a serial port, which Mono does through the pty shim.
