@@ -12,6 +12,8 @@ namespace Pelbenor
             AllowNavigation = false;
             ReadOnly = true;
             CaptionVisible = false;
+            // Mono's grid sorts on a header click by its own setting, not by its table style's.
+            AllowSorting = false;
             BackgroundColor = System.Drawing.SystemColors.Window;
         }
 

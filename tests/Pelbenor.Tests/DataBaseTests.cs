@@ -1,0 +1,69 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Pelbenor;
+using Xunit;
+
+public class DataBaseTests
+{
+	/// <summary>
+	/// A click on a column header of the results grid leaves the results as they were listed, so
+	/// the results dragged from it onto the report window are listed there.
+	/// </summary>
+	[Fact]
+	public void HeaderClickOfTheResultsKeepsThemForTheReport()
+	{
+		FieldInfo[] statics = { typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(ConfigBase).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static), typeof(Profile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static) };
+		object[] values = statics.Select(field => field.GetValue(null)).ToArray();
+		statics[0].SetValue(null, true);
+		statics[1].SetValue(null, true);
+		string name = "database-test-" + Guid.NewGuid().ToString("N");
+		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
+		Devices.SelectDevice("CS902");
+		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
+		Assert.True(Profile.Load(name));
+		Devices.Current.CreateProfile();
+		DataBase.CheckProfile();
+		Devices.Current.DataInit();
+		FormMain main = new FormMain();
+		try
+		{
+			main.Show();
+			CS902.BLOB blob = CS902.BLOB.Create();
+			blob.SampleWeight = 100;
+			for (int channel = 0; channel < 2; channel++)
+			{
+				blob.Channels[channel] = true;
+				blob.Data[channel] = new double[] { 0, 0.5, 1, 0.5, 0 };
+				blob.Factors[channel] = new Factor();
+				blob.Results[channel] = 0.01;
+			}
+			DateTime[] ids = Enumerable.Range(0, 2).Select(i => (DateTime)typeof(DeviceBase).GetMethod("ResultAdd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Devices.Current, new object[] { blob })).ToArray();
+			Application.DoEvents();
+			ChildDataBase results = main.MdiChildren.OfType<ChildDataBase>().Single();
+			results.Show();
+			results.Size = new Size(900, 500);
+			DataGrid grid = (DataGrid)typeof(ChildDataBase).GetField("dbGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(results);
+			Rectangle cell = grid.GetCellBounds(0, 2);
+			Assert.Equal(DataGrid.HitTestType.ColumnHeader, grid.HitTest(cell.X + 5, cell.Y - 5).Type);
+
+			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y - 5, 0) });
+			ChildReport report = main.MdiChildren.OfType<ChildReport>().Single();
+			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report,
+				new object[] { new DragEventArgs(new DataObject(ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+
+			// The caption, the two results and the statistic.
+			Assert.Equal(4, ((ListBox)typeof(ChildReport).GetField("listBoxItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(report)).Items.Count);
+		}
+		finally
+		{
+			main.Dispose();
+			for (int i = 0; i < statics.Length; i++) statics[i].SetValue(null, values[i]);
+		}
+	}
+}
