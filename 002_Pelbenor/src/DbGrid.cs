@@ -56,6 +56,16 @@ namespace Pelbenor
             set { if (value >= 0 && IsHandleCreated) base.CurrentRowIndex = value; else _pendingRow = value; }
         }
 
+        /// <summary>
+        /// Mono's grid keeps its selected rows over a new data source, and its next click threw for
+        /// a selected row the new rows lack, so the selection is cleared while its rows still exist.
+        /// </summary>
+        public new object DataSource
+        {
+            get { return base.DataSource; }
+            set { ResetSelection(); base.DataSource = value; }
+        }
+
         protected override void OnHandleCreated(System.EventArgs e)
         {
             base.OnHandleCreated(e);
