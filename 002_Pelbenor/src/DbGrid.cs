@@ -12,6 +12,8 @@ namespace Pelbenor
             AllowNavigation = false;
             ReadOnly = true;
             CaptionVisible = false;
+            // Mono's grid sorts on a header click by its own setting, not by its table style's.
+            AllowSorting = false;
             BackgroundColor = System.Drawing.SystemColors.Window;
         }
 
@@ -52,6 +54,16 @@ namespace Pelbenor
         {
             get { return base.CurrentRowIndex; }
             set { if (value >= 0 && IsHandleCreated) base.CurrentRowIndex = value; else _pendingRow = value; }
+        }
+
+        /// <summary>
+        /// Mono's grid keeps its selected rows over a new data source, and its next click threw for
+        /// a selected row the new rows lack, so the selection is cleared while its rows still exist.
+        /// </summary>
+        public new object DataSource
+        {
+            get { return base.DataSource; }
+            set { ResetSelection(); base.DataSource = value; }
         }
 
         protected override void OnHandleCreated(System.EventArgs e)
