@@ -260,14 +260,14 @@ namespace Pelbenor
 		}
 
 		/// <summary>
-		/// The channel's result recalculated with the current factors, before the multipoint
-		/// calibration. NaN when the channel was not measured.
+		/// The channel's result recalculated with the current factors, the multipoint calibration
+		/// included, as the results show it. NaN when the channel was not measured.
 		/// </summary>
 		public double GetResultForChannelById(DateTime id, int channel)
 		{
 			BLOBBase blob = GetBLOB(id);
 			Factor factor = GetConfig().Factors[channel];
-			return Factor.CalculateResult(Common.DecodeForCalculation(blob.Data)[channel], factor.Linearity, factor.Calibration, factor.BaseCalibration, blob.SampleWeight, null, factor.Blank, blob.Pressure);
+			return Factor.CalculateResult(Common.DecodeForCalculation(blob.Data)[channel], factor.Linearity, factor.Calibration, factor.BaseCalibration, blob.SampleWeight, factor.MPCalibration, factor.Blank, blob.Pressure);
 		}
 	}
 }
