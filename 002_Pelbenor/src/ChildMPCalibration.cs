@@ -697,7 +697,7 @@ namespace Pelbenor
             ArrayList list = new ArrayList();
             // The current row is always deleted, even if it is not highlighted, and is counted
             // only once. The list holds boxed doubles, and Contains compares them by value.
-            object selectedStandart = (BindingContext[_tableManual].Current as DataRowView).Row[FieldNameStandart];
+            object selectedStandart = dataGridManual[dataGridManual.CurrentRowIndex, 1];
 
             for (int i = 0; i < count; i++)
             {
