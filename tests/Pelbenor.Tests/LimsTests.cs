@@ -17,8 +17,9 @@ public class LimsTests
 
 	/// <summary>
 	/// A CS902 profile whose config names the given LIMS import and export files, started offline
-	/// with the LIMS parts joined to the main window as App.Run joins them. Disposing stops them and
-	/// restores the statics the program changes.
+	/// with the LIMS parts joined to the main window as App.Run joins them. The LIMS events start
+	/// empty, as in a new program, so no window closed by an earlier test handles them. Disposing
+	/// stops them and restores the statics the program changes.
 	/// </summary>
 	sealed class Program : IDisposable
 	{
@@ -35,6 +36,8 @@ public class LimsTests
 		{
 			_statics[0].SetValue(null, true);
 			_statics[1].SetValue(null, true);
+			_statics[5].SetValue(null, null);
+			_statics[6].SetValue(null, null);
 			_statics[9].SetValue(null, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." });
 			_statics[10].SetValue(null, new Tcp());
 			_statics[11].SetValue(null, new Tcp());
