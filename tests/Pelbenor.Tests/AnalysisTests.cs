@@ -41,11 +41,7 @@ public sealed class BoardProgram : IDisposable
 		_board = Process.Start(new ProcessStartInfo("python3", $"{stubs}/stubs/board.py --model CS902 --dir {dir} --delay 2 --width 3") { UseShellExecute = false });
 		for (int i = 0; i < 50 && !File.Exists(Path.Combine(dir, "COM1")); i++) Thread.Sleep(100);
 
-		string name = "analysis-test-" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-		Devices.SelectDevice("CS902");
-		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
-		Assert.True(Profile.Load(name));
+		Fixture.LoadNewProfile("analysis", "CS902");
 		Devices.Current.CreateProfile();
 		ConfigBase config = Devices.Current.GetConfig();
 		// A short baseline and run; with a linearity this large the area is the plain integral.

@@ -126,11 +126,7 @@ public class AutecTests
 		{
 			_statics[0].SetValue(null, true);
 			_statics[1].SetValue(null, true);
-			string name = "autec-test-" + Guid.NewGuid().ToString("N");
-			Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-			Devices.SelectDevice(model);
-			App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = model, Channels = new Channel { Channels = "CS" } });
-			Assert.True(Profile.Load(name));
+			Fixture.LoadNewProfile("autec", model);
 			Devices.Current.CreateProfile();
 			DataBase.CheckProfile();
 			Devices.Current.DataInit();

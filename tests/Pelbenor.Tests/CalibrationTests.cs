@@ -12,11 +12,7 @@ public class CalibrationTests
 	[Fact]
 	public void MultipointResultOfARunReadsItsStandardAndMapsBackToItsPoint()
 	{
-		string name = "calibration-test-" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-		Devices.SelectDevice("CS902");
-		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
-		Assert.True(Profile.Load(name));
+		Fixture.LoadNewProfile("calibration", "CS902");
 		Devices.Current.CreateProfile();
 		DataBase.CheckProfile();
 		Devices.Current.DataInit();

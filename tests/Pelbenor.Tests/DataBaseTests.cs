@@ -22,11 +22,7 @@ public class DataBaseTests
 		object[] values = statics.Select(field => field.GetValue(null)).ToArray();
 		statics[0].SetValue(null, true);
 		statics[1].SetValue(null, true);
-		string name = "database-test-" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-		Devices.SelectDevice("CS902");
-		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
-		Assert.True(Profile.Load(name));
+		Fixture.LoadNewProfile("database", "CS902");
 		Devices.Current.CreateProfile();
 		DataBase.CheckProfile();
 		Devices.Current.DataInit();

@@ -8,17 +8,6 @@ using Xunit;
 
 public class DeviceTests
 {
-	/// <summary>A new profile folder with profile.xml, loaded as the program loads a profile.</summary>
-	static void LoadNewProfile(string device, string channels)
-	{
-		string name = "device-test-" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-		// Writing a profile asks the device for its name, as Profile.CreateNew does.
-		Devices.SelectDevice(device);
-		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = device, Channels = new Channel { Channels = channels } });
-		Assert.True(Profile.Load(name));
-	}
-
 	/// <summary>What FormStartup does before the main window: storage, table, today's results.</summary>
 	static void Preload()
 	{
@@ -84,7 +73,7 @@ public class DeviceTests
 	{
 		using (Windows windows = new Windows())
 		{
-			LoadNewProfile(model, "CS");
+			Fixture.LoadNewProfile("device", model);
 			Assert.Equal(model, Devices.Current.GetName);
 			Assert.Equal(oldCom, Devices.IsOldCom);
 			Devices.Current.CreateProfile();
@@ -127,7 +116,7 @@ public class DeviceTests
 		DateTime id;
 		using (Windows windows = new Windows())
 		{
-			LoadNewProfile("CS902", "CS");
+			Fixture.LoadNewProfile("device", "CS902");
 			Devices.Current.CreateProfile();
 			Preload();
 			windows.Main();
@@ -152,7 +141,7 @@ public class DeviceTests
 		DateTime[] ids;
 		using (Windows windows = new Windows())
 		{
-			LoadNewProfile("CS902", "CS");
+			Fixture.LoadNewProfile("device", "CS902");
 			Devices.Current.CreateProfile();
 			Preload();
 			windows.Main();
@@ -177,7 +166,7 @@ public class DeviceTests
 	[Fact]
 	public void ComparatorStopsAChannelBelowItsLevelAfterTimeMinAndAllAtTimeMax()
 	{
-		LoadNewProfile("CS902", "CS");
+		Fixture.LoadNewProfile("device", "CS902");
 		ConfigBase config = Devices.Current.GetConfig();
 		BLOBBase blob = new BLOBBase { Comporator = new[] { 1.0, 1.0, 1.0, 1.0 } };
 		blob.Channels[0] = blob.Channels[1] = true;

@@ -41,12 +41,7 @@ public class LimsTests
 			_statics[9].SetValue(null, new System.Globalization.NumberFormatInfo { NumberDecimalSeparator = "." });
 			_statics[10].SetValue(null, new Tcp());
 			_statics[11].SetValue(null, new Tcp());
-			string name = "lims-test-" + Guid.NewGuid().ToString("N");
-			Folder = Path.Combine(App.PathProfiles, name);
-			Directory.CreateDirectory(Folder);
-			Devices.SelectDevice("CS902");
-			App.Serialize(Path.Combine(Folder, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
-			Assert.True(Profile.Load(name));
+			Folder = Path.Combine(App.PathProfiles, Fixture.LoadNewProfile("lims", "CS902"));
 			Devices.Current.CreateProfile();
 			ConfigBase config = Devices.Current.GetConfig();
 			config.LimsAuto = true;

@@ -11,15 +11,6 @@ public class MeasurementTests
 {
 	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
-	static void LoadNewProfile(string device, string channels)
-	{
-		string name = "measurement-test-" + Guid.NewGuid().ToString("N");
-		Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-		Devices.SelectDevice(device);
-		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = device, Channels = new Channel { Channels = channels } });
-		Assert.True(Profile.Load(name));
-	}
-
 	static object Call(object target, string method, params object[] args)
 	{
 		return (target as Type ?? target.GetType()).GetMethod(method, Private).Invoke(target is Type ? null : target, args);
@@ -91,7 +82,7 @@ public class MeasurementTests
 	[Fact]
 	public void HeaterReachesItsSetpointOnTheThermocouple()
 	{
-		LoadNewProfile("CS902", "CS");
+		Fixture.LoadNewProfile("measurement", "CS902");
 		Common.IHeater config = (Common.IHeater)Devices.Current.GetConfig();
 		config.HeaterPID = Pid;
 		config.HeaterSetpoint = 800;
@@ -116,7 +107,7 @@ public class MeasurementTests
 	[Fact]
 	public void FractionProgramHoldsEachStageAndRampsAtItsSpeed()
 	{
-		LoadNewProfile("CS502", "CS");
+		Fixture.LoadNewProfile("measurement", "CS502");
 		ConfigBase config = Devices.Current.GetConfig();
 		((Common.IHeater)config).HeaterPID = Pid;
 		((Common.IHeaterFraction)config).HeaterFraction = new[] { new HeaterFraction { Number = 10, Setpoint = 550, Duration = 20 }, new HeaterFraction { Number = 20, Setpoint = 950, Duration = 20, Speed = 300 } };
@@ -145,7 +136,7 @@ public class MeasurementTests
 	[Fact]
 	public void ComTestLogsThePwmSetByHandAndTheHeaterLeavesItUntilZero()
 	{
-		LoadNewProfile("CS902", "CS");
+		Fixture.LoadNewProfile("measurement", "CS902");
 		((Common.IHeater)Devices.Current.GetConfig()).HeaterPID = Pid;
 		((Common.IHeater)Devices.Current.GetConfig()).HeaterSetpoint = 800;
 		using (Board board = new Board())
@@ -223,7 +214,7 @@ public class MeasurementTests
 		{
 			_statics[0].SetValue(null, true);
 			_statics[1].SetValue(null, true);
-			LoadNewProfile(model, channels);
+			Fixture.LoadNewProfile("measurement", model, channels);
 			Devices.Current.CreateProfile();
 			DataBase.CheckProfile();
 			Devices.Current.DataInit();

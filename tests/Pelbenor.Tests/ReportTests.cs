@@ -32,11 +32,7 @@ public class ReportTests
 		{
 			_statics[0].SetValue(null, true);
 			_statics[1].SetValue(null, true);
-			string name = "report-test-" + Guid.NewGuid().ToString("N");
-			Directory.CreateDirectory(Path.Combine(App.PathProfiles, name));
-			Devices.SelectDevice("CS902");
-			App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = "CS902", Channels = new Channel { Channels = "CS" } });
-			Assert.True(Profile.Load(name));
+			Fixture.LoadNewProfile("report", "CS902");
 			Devices.Current.CreateProfile();
 			DataBase.CheckProfile();
 			Devices.Current.DataInit();
