@@ -26,7 +26,7 @@ public sealed class BoardProgram : IDisposable
 
 	public BoardProgram()
 	{
-		_statics = _eventOwners.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(f => !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)))
+		_statics = Fixture.Events(_eventOwners)
 			.Concat(new[] { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static), typeof(App).GetField("IsOfflineMode"),
 				typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static), typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static) }).ToArray();
 		_values = _statics.Select(f => f.GetValue(null)).ToArray();

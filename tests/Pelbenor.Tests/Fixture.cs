@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Pelbenor;
 using Xunit;
 
@@ -16,5 +18,12 @@ static class Fixture
 		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = device, Channels = new Channel { Channels = channels } });
 		Assert.True(Profile.Load(name));
 		return name;
+	}
+
+	/// <summary>The static events of the given classes, which the devices and windows subscribe to.</summary>
+	public static FieldInfo[] Events(params Type[] owners)
+	{
+		return owners.SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+			.Where(field => !field.IsInitOnly && typeof(Delegate).IsAssignableFrom(field.FieldType))).ToArray();
 	}
 }

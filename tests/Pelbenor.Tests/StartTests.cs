@@ -18,8 +18,7 @@ public class StartTests
 	sealed class Kept : IDisposable
 	{
 		/// <summary>The board links' and the hook's events, which the devices and windows subscribe to.</summary>
-		static readonly FieldInfo[] _events = new[] { typeof(PelbenorCom), typeof(Com), typeof(Hook) }
-			.SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Where(field => !field.IsInitOnly && typeof(Delegate).IsAssignableFrom(field.FieldType))).ToArray();
+		static readonly FieldInfo[] _events = Fixture.Events(typeof(PelbenorCom), typeof(Com), typeof(Hook));
 		static readonly FieldInfo[] _statics = new[] { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
 			typeof(Devices).GetField("Current"), typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static),
 			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
