@@ -43,7 +43,7 @@ namespace Pelbenor
 		/// <summary>
 		/// Called by the model after it has created its windows. With config true the profile's
 		/// config.xml becomes the current configuration; models with two configuration files
-		/// load them themselves and pass false.
+		/// load them themselves and pass false. The windows then show the profile's settings.
 		/// </summary>
 		public virtual void Init(FormMain parent, bool config)
 		{
@@ -54,6 +54,7 @@ namespace Pelbenor
 			}
 			else
 				ChangeUnits();
+			Profile.OnChanged();
 		}
 
 		/// <summary>
