@@ -576,7 +576,7 @@ namespace Pelbenor
                 _val[ch] = new double[ids.Length];
                 for (int i = 0; i < ids.Length; i++)
                 {
-                    _val[ch][i] = (double)Devices.Current.Results.Rows.Find(ids[i])[Extension.AddIndex("channel", ch)];
+                    _val[ch][i] = (double)Devices.Current.Results.Rows.Find(_id[i])[Extension.AddIndex("channel", ch)];
                 }
             }
             comboBoxElement.DataSource = Units.GetElementsList(_channel);
