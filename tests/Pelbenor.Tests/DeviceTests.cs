@@ -69,6 +69,7 @@ public class DeviceTests
 	[Theory]
 	[InlineData("CS500", true)]
 	[InlineData("CS902", false)]
+	[InlineData("ONH2000", true)] // loads its own configs: Init(parent, false)
 	public void SelectedModelOpensItsWindowsWithItsConfig(string model, bool oldCom)
 	{
 		using (Windows windows = new Windows())
@@ -87,6 +88,10 @@ public class DeviceTests
 			Assert.Contains(main.MdiChildren, child => child is ChildDataBase);
 			Assert.Contains(main.MdiChildren, child => child is ChildAnalysis);
 			Assert.Equal(77, Devices.Current.GetConfig().TimeMax);
+			// The configuration window lists the profile's settings from the start.
+			ChildConfig config = main.MdiChildren.OfType<ChildConfig>().Single();
+			Application.DoEvents();
+			Assert.NotNull(((PropertyGrid)typeof(ChildConfig).GetField("xPropertyGridProfile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(config)).SelectedObject);
 		}
 	}
 
@@ -161,6 +166,33 @@ public class DeviceTests
 		Assert.Equal(0.05, ids.Average(id => Devices.Current.GetResultForChannelById(id, 0)), 9);
 		// Sulphur was measured by neither run: its factor stays.
 		Assert.Equal(1.0, sulphur.Calibration);
+	}
+
+	[Fact]
+	public void DriftListsEachResultsOwnValueInTimeOrder()
+	{
+		using (Windows windows = new Windows())
+		{
+			Fixture.LoadNewProfile("device", "CS902");
+			Devices.Current.CreateProfile();
+			Preload();
+			windows.Main();
+			DateTime[] ids = new[] { 0.1, 0.2, 0.3 }.Select(value =>
+			{
+				CS902.BLOB blob = Result(100);
+				blob.Results[0] = value;
+				return ResultAdd(blob);
+			}).ToArray();
+			Application.DoEvents();
+
+			// The selection comes current row first, as the results window gives it.
+			using (FormDrift drift = new FormDrift(new[] { ids[2], ids[0], ids[1] }))
+			{
+				typeof(FormDrift).GetMethod("Redraw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(drift, new object[] { false });
+				ListBox points = (ListBox)typeof(FormDrift).GetField("listBoxPoints", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(drift);
+				Assert.Equal(new[] { "0.100", "0.200", "0.300" }, points.Items.Cast<string>());
+			}
+		}
 	}
 
 	[Fact]
