@@ -14,7 +14,7 @@ namespace Pelbenor
     {
         /// <summary>
         /// These are the columns of one diagnostic CSV row. Info starts the free-text part and Max
-        /// is the row length, leaving six columns from Info onward.
+        /// is its last column, leaving seven columns from Info to Max.
         /// </summary>
         enum CSV
         {
