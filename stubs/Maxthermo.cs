@@ -6,7 +6,7 @@ namespace Pelbenor
 	/// stand-in only keeps the values the heater window shows and sets. The heater's setpoint is
 	/// passed on to it (Heater.Setpoint).
 	/// </summary>
-	public partial class Maxthermo
+	public class Maxthermo
 	{
 		public static readonly Maxthermo Instance = new Maxthermo();
 
