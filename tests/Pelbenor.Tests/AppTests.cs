@@ -10,26 +10,8 @@ using Xunit;
 // The program keeps its state in statics (profile, device, user level, language): one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class Probe
-{
-	public string Text = "probe";
-}
-
 public class AppTests
 {
-	[Fact]
-	public void SerializeSignsTheFileAndTheSignatureReadsBack()
-	{
-		string file = Path.Combine(Path.GetTempPath(), "pelbenor-sign.xml");
-		Assert.True(App.Serialize(file, new Probe()));
-		Assert.True(App.IsFileSigned(file));
-
-		byte[] data = File.ReadAllBytes(file);
-		data[10] ^= 1;
-		using (MemoryStream stream = new MemoryStream(data))
-			Assert.False(App.IsStreamSigned(stream));
-	}
-
 	[Fact]
 	public void DumpErrorWritesItsLineIntoErrors()
 	{

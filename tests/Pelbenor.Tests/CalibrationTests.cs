@@ -1,5 +1,7 @@
 using System;
-using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Pelbenor;
 using Xunit;
 
@@ -32,5 +34,47 @@ public class CalibrationTests
 		double result = Devices.Current.GetResultForChannelById(id, 0);
 		Assert.Equal(2 * raw, result, 9);
 		Assert.Equal(raw, Factor.MPCalibrationApply(result, carbon.MPCalibration, true), 9);
+	}
+
+	/// <summary>
+	/// Two runs of one standard whose peaks differ read the same only at one linearity: dropped
+	/// into the linearity window, Calculate finds it, and Apply gives it to the channel, so the
+	/// results computed from then on agree.
+	/// </summary>
+	[Fact]
+	public void LinearityFoundForDroppedRunsIsAppliedToTheChannelsResults()
+	{
+		int level = App.UserLevel;
+		App.UserLevel = 6; // the linearity window is there from level 6
+		try
+		{
+			using (MeasurementTests.Main main = new MeasurementTests.Main("CS902", "CS"))
+			{
+				DateTime[] ids = { DeviceTests.ResultAdd(DeviceTests.Result(100, 1)), DeviceTests.ResultAdd(DeviceTests.Result(300, 2)) };
+				Func<double> ratio = () => Devices.Current.GetResultForChannelById(ids[1], 0) / Devices.Current.GetResultForChannelById(ids[0], 0);
+				Assert.NotInRange(ratio(), 0.99, 1.01);
+
+				ChildLinearity window = main.Child<ChildLinearity>();
+				window.Show();
+				Action<string> click = name => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
+				typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window,
+					new object[] { new DragEventArgs(new DataObject(ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+				click("huttonCalculate");
+				Control apply = window.Controls.Find("huttonApply", true)[0];
+				for (int i = 0; i < 200 && !apply.Enabled; i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				click("huttonApply");
+
+				Assert.InRange(Devices.Current.GetConfig().Factors[0].Linearity, 1.9, 2.1);
+				Assert.InRange(ratio(), 0.99, 1.01);
+			}
+		}
+		finally
+		{
+			App.UserLevel = level;
+		}
 	}
 }

@@ -50,13 +50,13 @@ public class DeviceTests
 		}
 	}
 
-	static DateTime ResultAdd(BLOBBase blob)
+	internal static DateTime ResultAdd(BLOBBase blob)
 	{
 		return (DateTime)typeof(DeviceBase).GetMethod("ResultAdd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Devices.Current, new object[] { blob });
 	}
 
 	/// <summary>A CS902 result of channel 0: a triangle of the given height.</summary>
-	static CS902.BLOB Result(double weight, double height = 1)
+	internal static CS902.BLOB Result(double weight, double height = 1)
 	{
 		CS902.BLOB blob = CS902.BLOB.Create();
 		blob.SampleWeight = weight;

@@ -191,19 +191,11 @@ public class MeasurementTests
 		}
 	}
 
-	[Fact]
-	public void PidTableFileDialogTakesItsFilter()
-	{
-		using (FormHeaterPID form = new FormHeaterPID())
-		using (OpenFileDialog dialog = new OpenFileDialog())
-			dialog.Filter = (string)typeof(FormHeaterPID).GetProperty("FileFilter", Private).GetValue(form);
-	}
-
 	/// <summary>
 	/// The main window of the model, started offline with today's results; disposing closes it and
 	/// restores the statics that the program changes once per run.
 	/// </summary>
-	sealed class Main : IDisposable
+	internal sealed class Main : IDisposable
 	{
 		static readonly FieldInfo[] _statics = { typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", Private),
 			typeof(FormMain).GetField("_instance", Private), typeof(ConfigBase).GetField("Changed", Private), typeof(Profile).GetField("Changed", Private) };

@@ -84,7 +84,7 @@ public class ReportTests
 	/// <summary>
 	/// Runs open, which shows a modal T; a timer reads each T shown and closes it.
 	/// </summary>
-	static string[] Answer<T>(Action open, Func<T, string> read) where T : Form
+	internal static string[] Answer<T>(Action open, Func<T, string> read) where T : Form
 	{
 		string[] seen = new string[0];
 		using (Timer timer = new Timer { Interval = 300 })
