@@ -29,6 +29,11 @@ bin=tests/Pelbenor.Tests/bin/Debug/net48
 export MONO_IOMAP=all
 # The tests keep the registry values they write (passwords) out of the machine's registry.
 export MONO_REGISTRY_PATH=$(mktemp -d)
+# The program's folders are found beside the folder of the running executable (App.PathRoot): the
+# runner runs from Bin/ of a new run folder laid out as the build lays out the program's.
+root=$MONO_REGISTRY_PATH/run
+mkdir -p "$root/Bin" "$root/Errors" "$root/Standards" && cp -r 002_Pelbenor/Root/. "$root/" && cp "$(dirname "$runner")"/* "$root/Bin/" || { echo "0 passed, 1 failed"; exit 1; }
+runner=$root/Bin/xunit.console.exe
 results=$MONO_REGISTRY_PATH/tests.xml
 xvfb-run -a -s "-screen 0 1280x1024x24" env LD_PRELOAD="$PWD/stubs/ptyshim.so" mono "$runner" "$bin/Pelbenor.Tests.dll" -xml "$results" -noshadow | tail -40
 python3 - "$results" <<'PY'
