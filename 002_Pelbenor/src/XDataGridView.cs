@@ -139,6 +139,43 @@ namespace Pelbenor
         }
 
         /// <summary>
+        /// Mono's grid swaps its new-row line for an item added to the bound list as soon as the
+        /// line is entered; moving its current cell off the removed line cancels that item or adds
+        /// another, and a value typed there ends in an index error. Under Mono the line of a grid
+        /// bound through a BindingSource stays a line until editing begins in it (OnCellBeginEdit
+        /// adds its item then), so a line left untouched adds nothing.
+        /// </summary>
+        protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") == null || !(DataSource is BindingSource))
+                base.OnUserAddedRow(e);
+            else
+                // The list's position, set to the line, stops at the last item and takes the
+                // current cell there.
+                CurrentCell = this[CurrentCell.ColumnIndex, e.Row.Index];
+        }
+
+        protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
+        {
+            BindingSource source = DataSource as BindingSource;
+            if (Type.GetType("Mono.Runtime") != null && source != null && e.RowIndex == NewRowIndex)
+            {
+                // Mono's grid fails on rows added to a bound list: the item is added while the
+                // grid is unbound, and its row is edited in place of the line.
+                DataSource = null;
+                source.AddNew();
+                source.EndEdit();
+                DataSource = source;
+                CurrentCell = this[e.ColumnIndex, e.RowIndex];
+                e.Cancel = true;
+                BeginEdit(true);
+                return;
+            }
+
+            base.OnCellBeginEdit(e);
+        }
+
+        /// <summary>
         /// Return starts editing the current cell instead of moving down a row. A missing or
         /// read-only cell beeps.
         /// </summary>
