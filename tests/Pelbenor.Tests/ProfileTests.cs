@@ -187,11 +187,40 @@ public class ProfileTests
 					Standard standard = ((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id);
 					Assert.Equal("Iron", standard.Description);
 					Assert.Equal(0.5, standard.Elements.Single().Standard);
+
+					// A new standard and its element typed on the grids' new-row lines; an element
+					// line entered and left untouched adds nothing.
+					form.Show();
+					DataGridView standards = (DataGridView)typeof(FormStandards).GetField("xDataGridViewStandard", Private).GetValue(form);
+					DataGridView elements = (DataGridView)typeof(FormStandards).GetField("xDataGridViewElement", Private).GetValue(form);
+					Action<DataGridView, int, string> type = (grid, column, text) =>
+					{
+						grid.Focus();
+						grid.CurrentCell = grid[column, grid.NewRowIndex];
+						Application.DoEvents();
+						grid.BeginEdit(true);
+						grid.EditingControl.Text = text;
+						Assert.True(grid.EndEdit());
+						Application.DoEvents();
+					};
+					type(standards, 0, id + "-new");
+					// Its elements are listed once it is chosen again with its id.
+					int added = standards.CurrentCell.RowIndex;
+					standards.CurrentCell = standards[0, 0];
+					standards.CurrentCell = standards[0, added];
+					type(elements, 2, "0.25");
+					elements.CurrentCell = elements[2, elements.NewRowIndex];
+					Application.DoEvents();
+					typeof(FormStandards).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+					Assert.Equal(DialogResult.OK, form.DialogResult);
 				}
+				Standard typed = Standard.Deserialize(File.ReadAllBytes(Path.Combine(App.PathStandards, id + "-new.xml")));
+				Assert.Equal(0.25, typed.Elements.Single().Standard);
 			}
 			finally
 			{
 				File.Delete(Path.Combine(App.PathStandards, id + ".xml"));
+				File.Delete(Path.Combine(App.PathStandards, id + "-new.xml"));
 				for (int i = 0; i < kept.Length; i++) File.WriteAllBytes(kept[i], keptData[i]);
 			}
 		}
