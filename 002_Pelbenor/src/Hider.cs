@@ -157,14 +157,22 @@ namespace Pelbenor
 		{
 			ToggleState();
 		}
+		// Mono recreates the panel's window on a BorderStyle change and puts it above the button,
+		// which could then no longer be clicked; the panel is sent back behind it. The leave this
+		// raises with the pointer still on the button is ignored, or the border would toggle
+		// on and on.
 		private void _button_MouseEnter(object sender, EventArgs e)
 		{
 			_panel.BorderStyle = BorderStyle.Fixed3D;
+			_panel.SendToBack();
 		}
 
 		private void _button_MouseLeave(object sender, EventArgs e)
 		{
+			if(_button.ClientRectangle.Contains(_button.PointToClient(Cursor.Position)))
+				return;
 			_panel.BorderStyle = BorderStyle.None;
+			_panel.SendToBack();
 		}
 
 		#endregion
