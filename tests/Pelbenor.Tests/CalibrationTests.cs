@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Pelbenor;
 using Xunit;
@@ -57,15 +56,10 @@ public class CalibrationTests
 				ChildLinearity window = main.Child<ChildLinearity>();
 				window.Show();
 				Action<string> click = name => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
-				typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window,
-					new object[] { new DragEventArgs(new DataObject(ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+				Fixture.Drop(window, ids);
 				click("huttonCalculate");
 				Control apply = window.Controls.Find("huttonApply", true)[0];
-				for (int i = 0; i < 200 && !apply.Enabled; i++)
-				{
-					Application.DoEvents();
-					Thread.Sleep(50);
-				}
+				Assert.True(Fixture.Until(() => apply.Enabled));
 				click("huttonApply");
 
 				Assert.InRange(Devices.Current.GetConfig().Factors[0].Linearity, 1.9, 2.1);

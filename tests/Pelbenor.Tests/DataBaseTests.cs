@@ -50,8 +50,7 @@ public class DataBaseTests
 
 			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y - 5, 0) });
 			ChildReport report = main.MdiChildren.OfType<ChildReport>().Single();
-			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(report,
-				new object[] { new DragEventArgs(new DataObject(ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+			Fixture.Drop(report, ids);
 
 			// The caption, the two results and the statistic.
 			Assert.Equal(4, ((ListBox)typeof(ChildReport).GetField("listBoxItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(report)).Items.Count);

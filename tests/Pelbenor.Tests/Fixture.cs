@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Pelbenor;
 using Xunit;
 
@@ -18,6 +20,24 @@ static class Fixture
 		App.Serialize(Path.Combine(App.PathProfiles, name, "profile.xml"), new Profile { Device = device, Channels = new Channel { Channels = channels } });
 		Assert.True(Profile.Load(name));
 		return name;
+	}
+
+	/// <summary>Drops results on a window, as a right-button drag from the results grid does.</summary>
+	public static void Drop(Form window, DateTime[] ids)
+	{
+		typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window,
+			new object[] { new DragEventArgs(new DataObject(ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+	}
+
+	/// <summary>Lets the program run until done holds, for 10 s at most; gives done.</summary>
+	public static bool Until(Func<bool> done)
+	{
+		for (int i = 0; i < 200 && !done(); i++)
+		{
+			Application.DoEvents();
+			Thread.Sleep(50);
+		}
+		return done();
 	}
 
 	/// <summary>The static events of the given classes, which the devices and windows subscribe to.</summary>

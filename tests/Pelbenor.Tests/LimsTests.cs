@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Pelbenor;
@@ -68,16 +67,6 @@ public class LimsTests
 		}
 	}
 
-	static bool Until(Func<bool> done)
-	{
-		for (int i = 0; i < 200 && !done(); i++)
-		{
-			Application.DoEvents();
-			Thread.Sleep(50);
-		}
-		return done();
-	}
-
 	static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -107,7 +96,7 @@ public class LimsTests
 
 	static TcpClient Accept(TcpListener listener)
 	{
-		Assert.True(Until(listener.Pending));
+		Assert.True(Fixture.Until(listener.Pending));
 		return listener.AcceptTcpClient();
 	}
 
@@ -121,7 +110,7 @@ public class LimsTests
 			// Weight in the first six characters, the id from the 8th on; the last record cancels S-1.
 			byte[] records = Encoding.ASCII.GetBytes("1000.0 S-1\r\n1100.0 S-2\r\n------ XS-1\r\n");
 			client.GetStream().Write(records, 0, records.Length);
-			Assert.True(Until(() => Ids() == "S-2(1100.0)"), Ids());
+			Assert.True(Fixture.Until(() => Ids() == "S-2(1100.0)"), Ids());
 
 			ChildAnalysis analysis = program.Main.MdiChildren.OfType<ChildAnalysis>().Single();
 			System.Windows.Forms.Timer pick = new System.Windows.Forms.Timer { Interval = 100 };
@@ -143,8 +132,8 @@ public class LimsTests
 			string file = Path.Combine(program.Folder, "Import", "Samples.csv");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllText(file, "1;S-7;900.5\n2;XS-8;0\n");
-			Assert.True(Until(() => !File.Exists(file)));
-			Assert.True(Until(() => Ids() == "S-7(900.5)"), Ids());
+			Assert.True(Fixture.Until(() => !File.Exists(file)));
+			Assert.True(Fixture.Until(() => Ids() == "S-7(900.5)"), Ids());
 		}
 	}
 
@@ -157,7 +146,7 @@ public class LimsTests
 		using (TcpClient client = Accept(lims))
 		{
 			Tcp tcp = (Tcp)typeof(LimsExport).GetField("_tcp", Hidden).GetValue(null);
-			Assert.True(Until(() => Field<TcpClient>(tcp, "_client") != null));
+			Assert.True(Fixture.Until(() => Field<TcpClient>(tcp, "_client") != null));
 			CS902.BLOB blob = CS902.BLOB.Create();
 			blob.SampleID = "4711";
 			blob.SampleWeight = 250;

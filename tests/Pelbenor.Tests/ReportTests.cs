@@ -65,8 +65,7 @@ public class ReportTests
 		/// <summary>Drops the results on a window, as a right-button drag from the results grid does.</summary>
 		public void Drop(Form window)
 		{
-			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window,
-				new object[] { new DragEventArgs(new DataObject(Ids), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link) });
+			Fixture.Drop(window, Ids);
 		}
 
 		public void Dispose()
