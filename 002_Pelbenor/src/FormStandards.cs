@@ -42,6 +42,16 @@ namespace Pelbenor {
             bindingSourceStandard.DataSource = _standards;
             bindingSourceElement.DataSource = _elements;
             bindingSourceElementName.DataSource = Enum.GetValues(typeof(Channel.Element));
+            bindingSourceElementUnit.DataSource = Units.GetCommonList();
+
+            // The element grid follows the current standard from the start and from each value typed
+            // into it: Mono raises CurrentChanged neither on binding nor for the first standard added
+            // to an empty list, and a new standard gets its Id only after it became the current one.
+            xDataGridViewStandard.CellValueChanged += (sender, e) => bindingSourceStandard_CurrentChanged(sender, e);
+            bindingSourceStandard_CurrentChanged(this, EventArgs.Empty);
+
+            // Mono fills the bound rows once the form loads, and sizes the columns only for edits.
+            Load += (sender, e) => xDataGridViewStandard.AutoResizeColumns();
         }
 
         private bool Filter(string id, byte[] data) {

@@ -33,10 +33,10 @@ namespace Pelbenor
         /// </summary>
         public static string[] GetCommonList()
         {
-            if (Devices.Current.GetConfig() is ISurfaceSpecial)
+            if (Devices.Current?.GetConfig() is ISurfaceSpecial)
                 return new string[] { Msg.Units.Default };
 
-            else if (Devices.Current.GetConfig() is IH2O && (Devices.Current.GetConfig() as IH2O).UnitH == ConfigBase.UnitHEnum.Ml100gmet)
+            else if (Devices.Current?.GetConfig() is IH2O && (Devices.Current.GetConfig() as IH2O).UnitH == ConfigBase.UnitHEnum.Ml100gmet)
                 return new string[] { Msg.Units.Default };
 
             return new string[] { Msg.Units.Percent, Msg.Units.Ppm };

@@ -155,6 +155,35 @@ namespace Pelbenor
                 CurrentCell = this[CurrentCell.ColumnIndex, e.Row.Index];
         }
 
+        // The item that OnCellBeginEdit added for the line, until the current cell leaves its row
+        private object _added;
+
+        protected override void OnCurrentCellChanged(EventArgs e)
+        {
+            if (CurrentRow == null || CurrentRow.DataBoundItem != _added) _added = null;
+            base.OnCurrentCellChanged(e);
+        }
+
+        /// <summary>
+        /// Under Mono, Escape that ends an edit leaves the keys nowhere, and it keeps the line's item:
+        /// here the edit ends with the focus on the grid, and the item is removed, as Windows cancels
+        /// a new row's item.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Escape && Type.GetType("Mono.Runtime") != null && (_added != null || IsCurrentCellInEditMode))
+            {
+                CancelEdit();
+                EndEdit();
+                Focus();
+                if (_added != null) ((BindingSource)DataSource).Remove(_added);
+                _added = null;
+                return true;
+            }
+
+            return base.ProcessDialogKey(keyData);
+        }
+
         protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
         {
             BindingSource source = DataSource as BindingSource;
@@ -163,10 +192,11 @@ namespace Pelbenor
                 // Mono's grid fails on rows added to a bound list: the item is added while the
                 // grid is unbound, and its row is edited in place of the line.
                 DataSource = null;
-                source.AddNew();
+                object added = source.AddNew();
                 source.EndEdit();
                 DataSource = source;
                 CurrentCell = this[e.ColumnIndex, e.RowIndex];
+                _added = added;
                 e.Cancel = true;
                 BeginEdit(true);
                 return;
@@ -217,7 +247,12 @@ namespace Pelbenor
                             // Если разрешено
                             if (!rce.Cancel)
                             {
-                                Rows.Remove(cell.OwningRow);
+                                // A bound row's item goes from the list, which Mono's grid does
+                                // not do when the row is removed.
+                                if (cell.OwningRow.DataBoundItem != null && DataSource is BindingSource)
+                                    ((BindingSource)DataSource).Remove(cell.OwningRow.DataBoundItem);
+                                else
+                                    Rows.Remove(cell.OwningRow);
                                 OnUserDeletedRow(new DataGridViewRowEventArgs(cell.OwningRow));
                             }
                         }

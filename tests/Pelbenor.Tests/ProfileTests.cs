@@ -171,56 +171,69 @@ public class ProfileTests
 			Directory.CreateDirectory(App.PathStandards);
 			string[] kept = Directory.GetFiles(App.PathStandards, "*.xml");
 			byte[][] keptData = kept.Select(File.ReadAllBytes).ToArray();
+			foreach (string file in kept) File.Delete(file);
 			string id = "test-" + Guid.NewGuid().ToString("N");
-			File.WriteAllBytes(Path.Combine(App.PathStandards, id + ".xml"),
-				new Standard(id, "Steel", new[] { new Standard.Element(Channel.Element.C, "%", 0.5, 0.48, 0.52) }).Serialize());
+			string path = Path.Combine(App.PathStandards, id + ".xml");
+			Func<FormStandards, string, DataGridView> grid = (form, name) => (DataGridView)typeof(FormStandards).GetField(name, Private).GetValue(form);
+			Action<DataGridView, int, int, string> type = (view, column, row, text) =>
+			{
+				view.Focus();
+				view.CurrentCell = view[column, row];
+				Application.DoEvents();
+				view.BeginEdit(true);
+				view.EditingControl.Text = text;
+				Assert.True(view.EndEdit());
+				Application.DoEvents();
+			};
+			Action<FormStandards> ok = form =>
+			{
+				typeof(FormStandards).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+				Assert.Equal(DialogResult.OK, form.DialogResult);
+			};
 			try
 			{
+				// The first standard of an empty library and its element, with a unit chosen, typed on
+				// the grids' new-row lines; an element line entered and left untouched, and one escaped
+				// once editing began in it, add nothing.
 				using (FormStandards form = new FormStandards())
 				{
-					((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id).Description = "Iron";
-					typeof(FormStandards).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
-					Assert.Equal(DialogResult.OK, form.DialogResult);
-				}
-				using (FormStandards form = new FormStandards())
-				{
-					Standard standard = ((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id);
-					Assert.Equal("Iron", standard.Description);
-					Assert.Equal(0.5, standard.Elements.Single().Standard);
-
-					// A new standard and its element typed on the grids' new-row lines; an element
-					// line entered and left untouched adds nothing.
 					form.Show();
-					DataGridView standards = (DataGridView)typeof(FormStandards).GetField("xDataGridViewStandard", Private).GetValue(form);
-					DataGridView elements = (DataGridView)typeof(FormStandards).GetField("xDataGridViewElement", Private).GetValue(form);
-					Action<DataGridView, int, string> type = (grid, column, text) =>
-					{
-						grid.Focus();
-						grid.CurrentCell = grid[column, grid.NewRowIndex];
-						Application.DoEvents();
-						grid.BeginEdit(true);
-						grid.EditingControl.Text = text;
-						Assert.True(grid.EndEdit());
-						Application.DoEvents();
-					};
-					type(standards, 0, id + "-new");
-					// Its elements are listed once it is chosen again with its id.
-					int added = standards.CurrentCell.RowIndex;
-					standards.CurrentCell = standards[0, 0];
-					standards.CurrentCell = standards[0, added];
-					type(elements, 2, "0.25");
+					DataGridView standards = grid(form, "xDataGridViewStandard"), elements = grid(form, "xDataGridViewElement");
+					Assert.False(elements.Visible);
+					type(standards, 0, standards.NewRowIndex, id);
+					type(elements, 1, elements.NewRowIndex, "%");
+					type(elements, 2, 0, "0.25");
 					elements.CurrentCell = elements[2, elements.NewRowIndex];
 					Application.DoEvents();
-					typeof(FormStandards).GetMethod("xButtonOk_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
-					Assert.Equal(DialogResult.OK, form.DialogResult);
+					elements.CurrentCell = elements[0, elements.NewRowIndex];
+					elements.BeginEdit(true);
+					typeof(Control).GetMethod("ProcessDialogKey", Private).Invoke(elements, new object[] { Keys.Escape });
+					Application.DoEvents();
+					ok(form);
 				}
-				Standard typed = Standard.Deserialize(File.ReadAllBytes(Path.Combine(App.PathStandards, id + "-new.xml")));
-				Assert.Equal(0.25, typed.Elements.Single().Standard);
+				Standard.Element element = Standard.Deserialize(File.ReadAllBytes(path)).Elements.Single();
+				Assert.Equal("%", element.Unit);
+				Assert.Equal(0.25, element.Standard);
+
+				// Read back, its description changed and its element deleted.
+				using (FormStandards form = new FormStandards())
+				{
+					form.Show();
+					((BindingList<Standard>)typeof(FormStandards).GetField("_standards", Private).GetValue(form)).Single(s => s.Id == id).Description = "Iron";
+					DataGridView elements = grid(form, "xDataGridViewElement");
+					Assert.Equal("%", elements[1, 0].Value);
+					elements.Focus();
+					elements.CurrentCell = elements[2, 0];
+					typeof(Control).GetMethod("OnKeyDown", Private).Invoke(elements, new object[] { new KeyEventArgs(Keys.Delete) });
+					ok(form);
+				}
+				Standard standard = Standard.Deserialize(File.ReadAllBytes(path));
+				Assert.Equal("Iron", standard.Description);
+				Assert.Empty(standard.Elements);
 			}
 			finally
 			{
-				File.Delete(Path.Combine(App.PathStandards, id + ".xml"));
-				File.Delete(Path.Combine(App.PathStandards, id + "-new.xml"));
+				File.Delete(path);
 				for (int i = 0; i < kept.Length; i++) File.WriteAllBytes(kept[i], keptData[i]);
 			}
 		}
