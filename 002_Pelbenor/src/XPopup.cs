@@ -56,6 +56,10 @@ namespace Pelbenor
 			_popup.Padding = _popup.Margin = Padding.Empty;
 			_popup.AutoSize = false;
 			_popup.Closing += new ToolStripDropDownClosingEventHandler(_popup_Closing);
+			// A closed popup is not shown again, so it is disposed (not on the hide in Show nor on the
+			// reopen after a child's close, where _animation is false). Left to Mono's finalizers at exit,
+			// its host item disposed it there beside its finalized buffer, which failed the exit.
+			_popup.Closed += (s, e) => { if (_animation) BeginInvoke(new MethodInvoker(_popup.Dispose)); };
 			_host = new ToolStripControlHost(this);
 			_host.Padding = _host.Margin = Padding.Empty;
 			_host.AutoSize = false;
