@@ -47,7 +47,7 @@ namespace Pelbenor {
             // The element grid follows the current standard from the start and from each value typed
             // into it: Mono raises CurrentChanged neither on binding nor for the first standard added
             // to an empty list, and a new standard gets its Id only after it became the current one.
-            xDataGridViewStandard.CellValueChanged += (sender, e) => bindingSourceStandard_CurrentChanged(sender, e);
+            xDataGridViewStandard.CellValueChanged += bindingSourceStandard_CurrentChanged;
             bindingSourceStandard_CurrentChanged(this, EventArgs.Empty);
 
             // Mono fills the bound rows once the form loads, and sizes the columns only for edits.

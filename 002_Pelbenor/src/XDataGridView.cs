@@ -147,13 +147,16 @@ namespace Pelbenor
         /// </summary>
         protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
         {
-            if (Type.GetType("Mono.Runtime") == null || !(DataSource is BindingSource))
+            if (!_mono || !(DataSource is BindingSource))
                 base.OnUserAddedRow(e);
             else
                 // The list's position, set to the line, stops at the last item and takes the
                 // current cell there.
                 CurrentCell = this[CurrentCell.ColumnIndex, e.Row.Index];
         }
+
+        // Only Mono's grid needs the new-row line and Escape handled here; Windows' grid does both.
+        private static readonly bool _mono = Type.GetType("Mono.Runtime") != null;
 
         // The item that OnCellBeginEdit added for the line, until the current cell leaves its row
         private object _added;
@@ -171,7 +174,7 @@ namespace Pelbenor
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
-            if (keyData == Keys.Escape && Type.GetType("Mono.Runtime") != null && (_added != null || IsCurrentCellInEditMode))
+            if (keyData == Keys.Escape && _mono && (_added != null || IsCurrentCellInEditMode))
             {
                 CancelEdit();
                 EndEdit();
@@ -187,7 +190,7 @@ namespace Pelbenor
         protected override void OnCellBeginEdit(DataGridViewCellCancelEventArgs e)
         {
             BindingSource source = DataSource as BindingSource;
-            if (Type.GetType("Mono.Runtime") != null && source != null && e.RowIndex == NewRowIndex)
+            if (_mono && source != null && e.RowIndex == NewRowIndex)
             {
                 // Mono's grid fails on rows added to a bound list: the item is added while the
                 // grid is unbound, and its row is edited in place of the line.

@@ -19,9 +19,10 @@ public class StartTests
 	{
 		/// <summary>The board links' and the hook's events, which the devices and windows subscribe to.</summary>
 		static readonly FieldInfo[] _events = Fixture.Events(typeof(PelbenorCom), typeof(Com), typeof(Hook));
+		static readonly FieldInfo _status = typeof(ChildStatus).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
 		static readonly FieldInfo[] _statics = new[] { typeof(Profile).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
 			typeof(Devices).GetField("Current"), typeof(App).GetField("IsOfflineMode"), typeof(App).GetField("_isLng", BindingFlags.NonPublic | BindingFlags.Static),
-			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static), typeof(ChildStatus).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static),
+			typeof(FormMain).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static), _status,
 			typeof(ConfigBase).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static), typeof(Profile).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Static) }.Concat(_events).ToArray();
 		readonly object[] _values = _statics.Select(field => field.GetValue(null)).ToArray();
 
@@ -30,7 +31,7 @@ public class StartTests
 		public Kept()
 		{
 			foreach (FieldInfo field in _events) field.SetValue(null, null);
-			_statics[5].SetValue(null, null);
+			_status.SetValue(null, null);
 			// The outputs are unknown until the board reports them; no write of an earlier test waits for its echo.
 			foreach (string name in new[] { "_digitalOutputsNew", "_digitalOutputs" })
 				typeof(PelbenorCom).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, name.EndsWith("New") ? (object)0 : 0u);
