@@ -77,7 +77,8 @@ namespace Controls
 				e.Graphics.FillRectangle(captionBrush, captionRect);
 
 			// logo
-			e.Graphics.DrawImage(this.Icon.ToBitmap(), new Rectangle(1, 1, _caption - 4, _caption - 4));
+			using (Bitmap logo = this.Icon.ToBitmap())
+				e.Graphics.DrawImage(logo, new Rectangle(1, 1, _caption - 4, _caption - 4));
 
 			// text
 			using (StringFormat stringFormat = new StringFormat())
