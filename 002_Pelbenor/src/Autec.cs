@@ -711,6 +711,11 @@ namespace Pelbenor
 			{
 				if (_autecCommunication == "")
 				{
+					if (_port != null)
+					{
+						_port.Close();
+						_port = null;
+					}
 					// With no port configured the thread polls once per _qvz.
 					Thread.Sleep(_qvz);
 					continue;
@@ -832,6 +837,11 @@ namespace Pelbenor
 						}
 					}
 				}
+			}
+			if (_port != null)
+			{
+				_port.Close();
+				_port = null;
 			}
 		}
 	}
