@@ -245,7 +245,8 @@ namespace Pelbenor
             }
         }
 
-        bool _tare;
+        [ThreadStatic]
+        static bool _tare;
 
         /// <summary>
         /// Communicate with balance
@@ -254,9 +255,7 @@ namespace Pelbenor
         /// <remarks>Fire and forget method, if something wrong an exception will be thrown</remarks>
         public void Communicate(bool tare = false)
         {
-            _tare = tare;
-
-            Thread thread = new Thread(ThreadCommunicate);
+            Thread thread = new Thread(() => { _tare = tare; ThreadCommunicate(); });
             thread.Start();
         }
 
