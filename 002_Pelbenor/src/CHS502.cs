@@ -237,9 +237,9 @@ namespace Pelbenor
             public int HeaterPreheat
             {
                 get { return _heaterPreheat; }
-                // AutorunCheck is called on every assignment, with whether the assigned value is
+                // AutorunCheck is called on every assignment, with whether the stored value is
                 // nonzero.
-                set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(value != 0); OnChanged(); }
+                set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(_heaterPreheat != 0); OnChanged(); }
             }
             #endregion
 
@@ -1024,7 +1024,7 @@ namespace Pelbenor
                 subItem.Name = Extension.AddIndex(Msg.Column.Channel, i);
                 subItem.Value = blob.Results[i];
                 subItem.Text = FormatResult.Format(subItem.Value);
-                if ((double)subItem.Value > 1000) subItem.Value = Double.NaN;
+                if ((double)subItem.Value >= 1000) subItem.Value = Double.NaN;
                 subItems.Add(subItem);
             }
             for (int i = 0; i < 3; i++) if (Channel.Instance.IsChannel(i))
@@ -1036,7 +1036,7 @@ namespace Pelbenor
                 subItem.Value = _config.Factors[i].CalculateResult(raws[i], blob.SampleWeight, blob.Pressure);
                 subItem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subItem.Value, false);
                 subItem.Text = FormatResult.Format(subItem.Value);
-                if ((double)subItem.Value > 1000) subItem.Value = Double.NaN;
+                if ((double)subItem.Value >= 1000) subItem.Value = Double.NaN;
                 subItems.Add(subItem);
             }
             for (int i = 0; i < 3; i++) if (Channel.Instance.IsChannel(i))
