@@ -893,7 +893,7 @@ namespace Pelbenor
                     sii = new ChildReport.SubItemInfo();
                     // Channel values come from the stored BLOB, without moisture scaling.
                     sii.Name = Extension.AddIndex(Msg.Column.Channel, i); sii.Value = blob.Results[i]; sii.Text = FormatResult.Format(sii.Value);
-                    if ((double)sii.Value > 1000) sii.Value = double.NaN;
+                    if ((double)sii.Value >= 1000) sii.Value = double.NaN;
                     al.Add(sii);
                 }
 
@@ -905,7 +905,7 @@ namespace Pelbenor
                     // stored with the result.
                     sii.Name = Extension.AddIndex(Msg.Column.Recalculated, i); sii.Value = _config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
                     sii.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)sii.Value); sii.Text = FormatResult.Format(sii.Value);
-                    if ((double)sii.Value > 1000) sii.Value = double.NaN;
+                    if ((double)sii.Value >= 1000) sii.Value = double.NaN;
                     al.Add(sii);
                 }
 
@@ -1187,7 +1187,7 @@ namespace Pelbenor
                     _heaterPreheat = value;
                     // Negative preheat is stored as 0.
                     if (_heaterPreheat < 0) _heaterPreheat = 0;
-                    Heater.AutorunCheck(value != 0);
+                    Heater.AutorunCheck(_heaterPreheat != 0);
                     OnChanged();
                 }
             }
