@@ -292,8 +292,8 @@ namespace Pelbenor
 					_heaterPreheat = value;
 					if (_heaterPreheat < 0)
 						_heaterPreheat = 0;
-					// Autorun is checked with the value as given, before the clamp.
-					Heater.AutorunCheck(value != 0);
+					// Autorun is checked with the clamped value.
+					Heater.AutorunCheck(_heaterPreheat != 0);
 					OnChanged();
 				}
 			}
@@ -713,7 +713,7 @@ namespace Pelbenor
 		private void PelbenorCom_StatusUpdatedUnsafe()
 		{
 			// Gas saving: when idle with the flow output (0x400000) on for TimeFlow seconds, the
-			// 0x402000 outputs are switched off. After that the counter stays above TimeFlow*2
+			// 0x402000 outputs are switched off. After that the counter stays at or above TimeFlow*2
 			// until EnableFlow resets it.
 			if ( Analysis.IsRunning == false )
 				if ( _config.TimeFlow > 0 )
@@ -740,11 +740,11 @@ namespace Pelbenor
 			{
 				ChildStatus.DeleteStatus(Msg.Status.Error.CarrierGasPressure);
 				// Flow comes back on pressure recovery only if gas saving had not yet expired. A
-				// counter past TimeFlow*2 keeps it off until EnableFlow.
+				// counter at or past TimeFlow*2 keeps it off until EnableFlow.
 				if ( _noPressure == true )
 				{
 					_noPressure = false;
-					if ( (_flowTime <= (_config.TimeFlow * 2)) && ((PelbenorCom.DigitalOutputs & 0x400000u) == 0) ) // no pressure last time but flow still on
+					if ( ((_config.TimeFlow <= 0) || (_flowTime < (_config.TimeFlow * 2))) && ((PelbenorCom.DigitalOutputs & 0x400000u) == 0) ) // no pressure last time but flow still on
 						PelbenorCom.SetOut(0x402000u, 0);
 				}
 			}
@@ -1561,7 +1561,7 @@ namespace Pelbenor
 					subItem.Name = Extension.AddIndex(Msg.Column.Channel, n);
 					subItem.Value = blob.Results[n];
 					subItem.Text = FormatResult.Format(subItem.Value);
-					if ( (double)subItem.Value > 1000 )
+					if ( (double)subItem.Value >= 1000 )
 						subItem.Value = double.NaN;
 					list.Add(subItem);
 				}
@@ -1578,7 +1578,7 @@ namespace Pelbenor
 						subItem.Value = (double)subItem.Value * _config.HeaterGasArray[n];
 					subItem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(n), (double)subItem.Value, false);
 					subItem.Text = FormatResult.Format(subItem.Value);
-					if ( (double)subItem.Value > 1000 )
+					if ( (double)subItem.Value >= 1000 )
 						subItem.Value = double.NaN;
 					list.Add(subItem);
 				}
