@@ -387,6 +387,7 @@ namespace Pelbenor
 						_coilTime = 0;
 					}
 				}
+				else _coilTime = 0;
 			}
 			Common.BaselineCheck();
 		}
@@ -636,6 +637,7 @@ namespace Pelbenor
 				// run finishes.
 				PelbenorCom.SetOut(0xA2, 0);
 				_flowTime = 0;
+				_coilTime = 0;
 
 				// For gas calibration the calibration outputs are swapped for 0x2000 one second
 				// after measurement starts. 0x2000 is cleared again after postwaiting.
@@ -1126,7 +1128,7 @@ namespace Pelbenor
 					subitem.Name = Extension.AddIndex(Msg.Column.Channel, i);
 					subitem.Value = blob.Results[i];
 					subitem.Text = FormatResult.Format(subitem.Value);
-					if ((double)subitem.Value > 1000)
+					if ((double)subitem.Value >= 1000)
 						subitem.Value = double.NaN;
 					subitems.Add(subitem);
 				}
@@ -1139,7 +1141,7 @@ namespace Pelbenor
 					subitem.Value = _config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
 					subitem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subitem.Value, false);
 					subitem.Text = FormatResult.Format(subitem.Value);
-					if ((double)subitem.Value > 1000)
+					if ((double)subitem.Value >= 1000)
 						subitem.Value = double.NaN;
 					subitems.Add(subitem);
 				}
