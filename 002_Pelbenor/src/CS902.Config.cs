@@ -246,7 +246,7 @@ namespace Pelbenor
 				{ 
 					_heaterPreheat = value;
 					if(_heaterPreheat < 0) _heaterPreheat = 0;
-					Heater.AutorunCheck(value != 0);
+					Heater.AutorunCheck(_heaterPreheat != 0);
 					OnChanged();  
 				}
 			}
