@@ -694,7 +694,7 @@ namespace Pelbenor
 					info.Name = Extension.AddIndex(Msg.Column.Channel, i);
 					info.Value = blob.Results[i];
 					info.Text = FormatResult.Format(info.Value);
-					if((double)info.Value > 1000) info.Value = Double.NaN;
+					if((double)info.Value >= 1000) info.Value = Double.NaN;
 					subItems.Add(info);
 				}
 			for(int i = 0; i < 4; i++) if(Channel.Instance.IsChannel(i))
@@ -706,7 +706,7 @@ namespace Pelbenor
 					info.Value = ((Config)_config).Factors[i].CalculateResult(results[i], blob.SampleWeight, blob.Pressure) / (1 - (double)row["moisture"] / 100);
 					info.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)info.Value, false);
 					info.Text = FormatResult.Format(info.Value);
-					if((double)info.Value > 1000) info.Value = Double.NaN;
+					if((double)info.Value >= 1000) info.Value = Double.NaN;
 					subItems.Add(info);
 				}
 			for(int i = 0; i < 4; i++) if(Channel.Instance.IsChannel(i))
