@@ -51,9 +51,9 @@ namespace Pelbenor
 				ChildStatus.DeleteStatus(Msg.Status.Error.CarrierGasPressure);
 				if (_noPressure) {
 					_noPressure = false;
-					// The flow restarts only when the other alarm is also clear, the gas-saving
-					// limit has not been passed, and bit 32 is currently off.
-					if (!_noSwitch && _flowTime <= _config.TimeFlow * 2 && (PelbenorCom.DigitalOutputs & 32u) == 0u)
+					// The flow restarts only when the other alarm is also clear, gas saving is off
+					// (TimeFlow 0 or less) or its limit has not been reached, and bit 32 is off.
+					if (!_noSwitch && (_config.TimeFlow <= 0 || _flowTime < _config.TimeFlow * 2) && (PelbenorCom.DigitalOutputs & 32u) == 0u)
 						PelbenorCom.SetOut(36u, 0u);
 				}
 			}
@@ -69,7 +69,7 @@ namespace Pelbenor
 					_noSwitch = false;
 					// This mirrors the pressure recovery. Whichever alarm clears last switches the
 					// flow back on.
-					if (!_noPressure && _flowTime <= _config.TimeFlow * 2 && (PelbenorCom.DigitalOutputs & 32u) == 0u)
+					if (!_noPressure && (_config.TimeFlow <= 0 || _flowTime < _config.TimeFlow * 2) && (PelbenorCom.DigitalOutputs & 32u) == 0u)
 						PelbenorCom.SetOut(36u, 0u);
 				}
 			}
@@ -779,7 +779,7 @@ namespace Pelbenor
 				si.Name = Extension.AddIndex(Msg.Column.Channel, i);
 				si.Value = blob.Results[i];
 				si.Text = FormatResult.Format(si.Value);
-				if ((double)si.Value > 1000) si.Value = double.NaN;
+				if ((double)si.Value >= 1000) si.Value = double.NaN;
 				l.Add(si);
 			}
 			for (int i = 0; i < 2; i++) {
@@ -790,7 +790,7 @@ namespace Pelbenor
 				si.Value = _config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
 				si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)si.Value, false);
 				si.Text = FormatResult.Format(si.Value);
-				if ((double)si.Value > 1000) si.Value = double.NaN;
+				if ((double)si.Value >= 1000) si.Value = double.NaN;
 				l.Add(si);
 			}
 			for (int i = 0; i < 2; i++) {
@@ -1077,8 +1077,8 @@ namespace Pelbenor
 				set {
 					_heaterPreheat = value;
 					if (_heaterPreheat < 0) _heaterPreheat = 0;
-					// AutorunCheck receives the raw value, checked before the clamp.
-					Heater.AutorunCheck(value != 0);
+					// AutorunCheck receives the clamped value.
+					Heater.AutorunCheck(_heaterPreheat != 0);
 					OnChanged();
 				}
 			}
