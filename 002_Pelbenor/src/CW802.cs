@@ -50,7 +50,7 @@ namespace Pelbenor
         {
             // Gas saving. While idle with bit 22 on, status updates are counted, and after
             // TimeFlow * 2 of them bits 22 and 13 are switched off and GasSaving is shown. The
-            // count then stays above the limit, so the pressure and switch recovery branches below
+            // count then stays at or above the limit, so the pressure and switch recovery branches below
             // no longer reopen the flow. Only EnableFlow resets it.
             if (!Analysis.IsRunning && _config.TimeFlow > 0)
                 if ((PelbenorCom.DigitalOutputs & 1 << 22) != 0)
@@ -80,7 +80,7 @@ namespace Pelbenor
                 if (_noPressure)
                 {
                     _noPressure = false;
-                    if (!_noSwitch && _flowTime <= _config.TimeFlow * 2 && (PelbenorCom.DigitalOutputs & (1 << 22)) == 0)
+                    if (!_noSwitch && (_config.TimeFlow <= 0 || _flowTime < _config.TimeFlow * 2) && (PelbenorCom.DigitalOutputs & (1 << 22)) == 0)
                         PelbenorCom.SetOut(1 << 22 | 1 << 13, 0);
                 }
             }
@@ -101,7 +101,7 @@ namespace Pelbenor
                 if (_noSwitch)
                 {
                     _noSwitch = false;
-                    if (!_noPressure && _flowTime <= _config.TimeFlow * 2 && (PelbenorCom.DigitalOutputs & (1 << 22)) == 0)
+                    if (!_noPressure && (_config.TimeFlow <= 0 || _flowTime < _config.TimeFlow * 2) && (PelbenorCom.DigitalOutputs & (1 << 22)) == 0)
                         PelbenorCom.SetOut(1 << 22 | 1 << 13, 0);
                 }
             }
@@ -568,8 +568,8 @@ namespace Pelbenor
 
                     // The IR furnace setpoint drops to 0 once Ticks exceeds HeaterIRFDuration * 2,
                     // so 3600 stops it from tick 7201. This happens only without a fraction
-                    // program and not on the alternative furnace, and it reads the live _config.
-                    if (Profile.Instance.IRFurnace && (!_tic && HeaterFraction.IsEmpty && blob.Ticks > _config.HeaterIRFDuration * 2))
+                    // program and not on the alternative furnace, from the run's copy of the config.
+                    if (Profile.Instance.IRFurnace && (!_tic && HeaterFraction.IsEmpty && blob.Ticks > config.HeaterIRFDuration * 2))
                         Heater.Setpoint = 0;
 
                     // A stop leaves the loop and still saves the result below; only IsAbort
@@ -1052,8 +1052,8 @@ namespace Pelbenor
                 subInfo.Name = Msg.Column.Channel.AddIndex(channel);
                 subInfo.Value = blob.Results[channel];
                 subInfo.Text = FormatResult.Format(subInfo.Value);
-                // Here only values above 1000 become NaN.
-                if ((double)subInfo.Value > 1000) subInfo.Value = Double.NaN;
+                // Values of 1000 or more become NaN here too.
+                if ((double)subInfo.Value >= 1000) subInfo.Value = Double.NaN;
                 value.Add(subInfo);
             }
 
@@ -1067,7 +1067,7 @@ namespace Pelbenor
                 if(_config.HeaterAlternativeGas) subInfo.Value = (double)subInfo.Value * _config.HeaterGasArray[channel];
                 subInfo.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(channel), (double)subInfo.Value, false);
                 subInfo.Text = FormatResult.Format(subInfo.Value);
-                if ((double)subInfo.Value > 1000) subInfo.Value = Double.NaN;
+                if ((double)subInfo.Value >= 1000) subInfo.Value = Double.NaN;
                 value.Add(subInfo);
             }
 
@@ -1378,7 +1378,7 @@ namespace Pelbenor
                 set
                 {
                     _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0;
-                    Heater.AutorunCheck(value != 0);
+                    Heater.AutorunCheck(_heaterPreheat != 0);
                     OnChanged();
                 }
             }
