@@ -79,7 +79,7 @@ namespace Pelbenor
       {
         for (double blank = -maxArea; blank <= maxArea; blank += maxArea / 1000)
         {
-          _progress = 100d * n++ / t;
+          _progress = Math.Min(100d, 100d * n++ / t);
           double error = 0;
           double sa = 0;
           double so = 0;
@@ -115,6 +115,10 @@ namespace Pelbenor
             _progress = 0;
             _thread = null;
             return;
+          }
+          if (maxArea == 0)
+          {
+            break;
           }
         }
       }
