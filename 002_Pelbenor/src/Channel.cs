@@ -66,7 +66,7 @@ namespace Pelbenor
     /// <returns>True if channel is valid.</returns>
     public bool IsChannel(int channel)
     {
-      return channel < Count;
+      return channel >= 0 && channel < Count;
     }
 
     /// <summary>
