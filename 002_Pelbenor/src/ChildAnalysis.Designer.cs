@@ -107,7 +107,7 @@ partial class ChildAnalysis {
 			this.xTableLayoutPanel.Controls.Add(this.xLabelSurface, 0, 2);
 			this.xTableLayoutPanel.Controls.Add(this.xComboBoxApplication, 1, 3);
 			this.xTableLayoutPanel.Controls.Add(this.xTableLayoutPanelId, 0, 0);
-			this.xTableLayoutPanel.Controls.Add(this.xTableLayoutPanelButtonsTop, 2, 4);
+			this.xTableLayoutPanel.Controls.Add(this.xTableLayoutPanelButtonsTop, 0, 5);
 			this.xTableLayoutPanel.Controls.Add(this.xTableLayoutPanelButtonsBottom, 0, 6);
 			this.xTableLayoutPanel.Controls.Add(this.pictureBoxRun, 0, 4);
 			this.xTableLayoutPanel.Controls.Add(this.xTextBoxWeight, 1, 1);
