@@ -149,7 +149,7 @@ namespace Pelbenor
 			// change under it.
 			xButtonCalculate.Visible = !start;
 			xButtonStop.Visible = start;
-			xButtonApply.Visible = !start;
+			xButtonApply.Visible = !start && CalculateCalibrate.IsValid;
 			xButtonClear.Visible = !start;
 			timerProgress.Enabled = start;
 			xBusy.Running = start;
@@ -675,6 +675,10 @@ namespace Pelbenor
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				ConfigBase.Changed -= new Action(ConfigBase_ConfigChanged);
+			}
 			if (disposing && components != null)
 			{
 				components.Dispose();
