@@ -42,6 +42,12 @@ namespace Pelbenor
     protected override void Dispose( bool disposing )
     {
       if(disposing)
+      {
+        ConfigBase.Changed -= new Action(ConfigBase_ConfigChanged);
+        FormMain.FKeyPressed -= new FormMain.FKeyDelegate(FormMain_FKeyPressed);
+        LimsExport.Event -= new LimsExport.EventDelegate(LimsExport_Event);
+      }
+      if(disposing)
         if(components != null)
           components.Dispose();
       base.Dispose( disposing );
@@ -402,7 +408,7 @@ namespace Pelbenor
       _instance.dbGrid.AssignData(Devices.Current.Results.DefaultView);
       _instance.dbGrid.ScrollToCurrent();
       //
-      for(int i=0; i<_instance.dbGrid.TableStyles[0].GridColumnStyles.Count; i++)
+      for(int i=0; i<saveColumns.Length && i<_instance.dbGrid.TableStyles[0].GridColumnStyles.Count; i++)
         _instance.dbGrid.TableStyles[0].GridColumnStyles[i].Width = saveColumns[i];
     }
     //==========================================================
@@ -538,7 +544,7 @@ namespace Pelbenor
       DateTime[] array = GetSelection();
       if(array != null)
       {
-        FormCalibration dlg = new FormCalibration(array);
+        using (FormCalibration dlg = new FormCalibration(array))
         dlg.ShowDialog();
         CurrentChange();
       }
@@ -572,7 +578,7 @@ namespace Pelbenor
       DateTime[] array = GetSelection();
       if(array != null)
       {
-        FormBaseCalibration dlg = new FormBaseCalibration(array);
+        using (FormBaseCalibration dlg = new FormBaseCalibration(array))
         dlg.ShowDialog();
         CurrentChange();
       }
@@ -583,7 +589,7 @@ namespace Pelbenor
       DateTime[] array = GetSelection();
       if(array != null)
       {
-        FormBlankValue dlg = new FormBlankValue(array);
+        using (FormBlankValue dlg = new FormBlankValue(array))
         dlg.ShowDialog();
         CurrentChange();
       }
@@ -681,7 +687,7 @@ namespace Pelbenor
       DateTime[] array = GetSelection();
       if(array != null)
       {
-        FormDrift dlg = new FormDrift(array);
+        using (FormDrift dlg = new FormDrift(array))
         dlg.ShowDialog();
       }
     }
@@ -699,7 +705,7 @@ namespace Pelbenor
       {
         return;
       }
-      FormFractions dlg = new FormFractions(current, GetSelection());
+      using (FormFractions dlg = new FormFractions(current, GetSelection()))
       dlg.ShowDialog();
     }
     //==========================================================
@@ -742,6 +748,7 @@ namespace Pelbenor
         text.KeyDown += new KeyEventHandler(text_KeyDown);
         form.Shown += new EventHandler(form_Shown);
         form.ShowDialog();
+        form.Dispose();
       }
     }
     //=========================================================
