@@ -72,6 +72,7 @@ namespace Pelbenor
         {
             if (disposing)
             {
+                ConfigBase.Changed -= new Action(ConfigBase_ConfigChanged);
                 if (components != null) components.Dispose();
             }
 
@@ -679,7 +680,7 @@ namespace Pelbenor
         }
         private void huttonManualAdd_Click(object sender, EventArgs e)
         {
-            FormMPCalibrationAdd dialog = new FormMPCalibrationAdd();
+            using (FormMPCalibrationAdd dialog = new FormMPCalibrationAdd())
             do
             {
                 // The dialog reopens until a point is accepted or the user cancels. AddItem
@@ -778,7 +779,7 @@ namespace Pelbenor
                     {
                         bool flag = false;
                         foreach (MultiCalibrationItem item2 in items)
-                            if (item.Standart == item2.Standart)
+                            if (item.Standart == Units.ApplyCorrection(Channel.Instance.ChannelElement(_channel), item2.Standart, true))
                             {
                                 flag = true;
                                 break;
@@ -957,7 +958,7 @@ namespace Pelbenor
             {
                 ArrayList valueArray = new ArrayList();
                 foreach (DataRow dataRow in _tableAuto.Rows)
-                    if (valueArray.Contains(dataRow[FieldNameValue]) == false)
+                    if (dataRow[FieldNameValue] != DBNull.Value && valueArray.Contains(dataRow[FieldNameValue]) == false)
                         valueArray.Add(dataRow[FieldNameValue]);
 
                 ArrayList list = new ArrayList();
