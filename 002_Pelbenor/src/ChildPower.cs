@@ -169,6 +169,8 @@ namespace Pelbenor
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				ConfigBase.Changed -= new Action(UpdateFromConfig);
 			if (disposing && null != components)
 			{
 				components.Dispose();
@@ -940,9 +942,9 @@ namespace Pelbenor
 		{
 			// Offers the 1-based number just after the current row as the default and Count + 1
 			// (append) as the maximum. Example: cursor on the third row of five gives 4 and 6.
-			FormTCLevelAdd formTCLevelAdd = new FormTCLevelAdd(
+			using (FormTCLevelAdd formTCLevelAdd = new FormTCLevelAdd(
 				this.BindingContext[_tableLevels].Position + 2,
-				this.BindingContext[_tableLevels].Count + 1);
+				this.BindingContext[_tableLevels].Count + 1))
 			if (formTCLevelAdd.ShowDialog() == DialogResult.OK)
 			{
 				ArrayList arrayList = new ArrayList();
