@@ -1072,7 +1072,7 @@ namespace Pelbenor
     // Add items text
     private void menuItemAddItemsText_Click(object sender, EventArgs e)
     {
-      FormReportAdd frma = new FormReportAdd();
+      using (FormReportAdd frma = new FormReportAdd())
       if (frma.ShowDialog() == DialogResult.OK)
       {
         ItemInfo iis = new ItemInfo();
@@ -1151,6 +1151,7 @@ namespace Pelbenor
 
       FormPreview.Assign(printDocument, _properties);
       fp.ShowDialog();
+      fp.Dispose();
 
       if (sender == menuItemGenerateCustomReport)
         App.Serialize(Path.Combine(Profile.Instance.FullPath, "report.cfg"), _properties);
@@ -1239,6 +1240,7 @@ namespace Pelbenor
         _properties.FontItems = new ReportFont(new Font(font, FontStyle.Regular));
       if (_properties.FontStatistic == null)
         _properties.FontStatistic = new ReportFont(new Font(font, FontStyle.Regular));
+      font.Dispose();
 
       // Nothing to print: the page count becomes 0 and no further pages are requested.
       if (_printItems.Length == 0)
@@ -1264,9 +1266,11 @@ namespace Pelbenor
         {
           // The image is loaded on every page. If loading fails, the error is logged and the page
           // prints without a logo.
-          Image img = Image.FromFile(_properties.DrawLogo);
-          e.Graphics.DrawImage(img, e.MarginBounds.Left, y);
-          y += img.Height;
+          using (Image img = Image.FromFile(_properties.DrawLogo))
+          {
+            e.Graphics.DrawImage(img, e.MarginBounds.Left, y);
+            y += img.Height;
+          }
         }
         catch (Exception ex)
         {
