@@ -208,7 +208,10 @@ namespace Pelbenor
 
         private static void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            _digitalOutputsNew--;
+            lock (_digitalOutputsLock)
+            {
+                _digitalOutputsNew--;
+            }
         }
 
         static uint _digitalOutputsReceived = 0;
@@ -604,7 +607,8 @@ namespace Pelbenor
 
                 // TP packets carry no counter, so the local one is advanced here. The next status
                 // packet must carry this value plus one.
-                _counter++;
+                if (_counter != 256)
+                    _counter = (byte)(_counter + 1);
                 CSVAdd(CSV.Counter, _counter);
                 _flag = data[1];
 
