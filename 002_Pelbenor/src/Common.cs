@@ -422,18 +422,18 @@ namespace Pelbenor
          bool r = false;
 
          byte val = (byte)outputs;
-         if (PelbenorCom.EEPROM[0] != val) r = PelbenorCom.StoreEEPROM(0, val);
+         if (PelbenorCom.EEPROM[0] != val) r |= PelbenorCom.StoreEEPROM(0, val);
          val = (byte)(outputs >> 8);
-         if (PelbenorCom.EEPROM[1] != val) r = PelbenorCom.StoreEEPROM(1, val);
+         if (PelbenorCom.EEPROM[1] != val) r |= PelbenorCom.StoreEEPROM(1, val);
          val = (byte)(outputs >> 16);
-         if (PelbenorCom.EEPROM[2] != val) r = PelbenorCom.StoreEEPROM(2, val);
+         if (PelbenorCom.EEPROM[2] != val) r |= PelbenorCom.StoreEEPROM(2, val);
 
          val = (byte)mask;
-         if (PelbenorCom.EEPROM[3] != val) r = PelbenorCom.StoreEEPROM(3, val);
+         if (PelbenorCom.EEPROM[3] != val) r |= PelbenorCom.StoreEEPROM(3, val);
          val = (byte)(mask >> 8);
-         if (PelbenorCom.EEPROM[4] != val) r = PelbenorCom.StoreEEPROM(4, val);
+         if (PelbenorCom.EEPROM[4] != val) r |= PelbenorCom.StoreEEPROM(4, val);
          val = (byte)(mask >> 16);
-         if (PelbenorCom.EEPROM[5] != val) r = PelbenorCom.StoreEEPROM(5, val);
+         if (PelbenorCom.EEPROM[5] != val) r |= PelbenorCom.StoreEEPROM(5, val);
 
          if (r)
          {
