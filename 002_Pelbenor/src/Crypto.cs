@@ -40,8 +40,8 @@ namespace Pelbenor
       {
          get
          {
-            RegistryKey rkey = LocalMachine.OpenSubKey(_regKey);
-            return (string)rkey.GetValue(_regValuePassword);
+            using (RegistryKey rkey = LocalMachine.OpenSubKey(_regKey))
+               return (string)rkey.GetValue(_regValuePassword);
          }
       }
 
@@ -51,8 +51,9 @@ namespace Pelbenor
          {
             try
             {
-               RegistryKey rkey = LocalMachine.OpenSubKey(_regKey);
-               int id = int.Parse((string)rkey.GetValue(_regValueLanguage), App.NumberFormat);
+               int id;
+               using (RegistryKey rkey = LocalMachine.OpenSubKey(_regKey))
+                  id = int.Parse((string)rkey.GetValue(_regValueLanguage), App.NumberFormat);
 
                return CultureInfo.GetCultureInfo(id).Name.Split('-')[0]; // return short version (en, fr, cz)
             }
@@ -129,9 +130,9 @@ namespace Pelbenor
          {
             RegistryKey rkey = LocalMachine.OpenSubKey(_regKey);
             string s = (string)rkey.GetValue(_regValuePassword);
-            byte[] ea = Convert.FromBase64String(s);
-
             rkey.Close();
+
+            byte[] ea = Convert.FromBase64String(s);
 
             MemoryStream ms = new MemoryStream();
             Rijndael rij = Rijndael.Create();
