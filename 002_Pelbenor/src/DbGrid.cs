@@ -108,7 +108,7 @@ namespace Pelbenor
             {
                 var cell = DataGridTableStyle.DataGrid.CurrentCell;
                 if (rowNum == cell.RowNumber && !DataGridTableStyle.DataGrid.IsSelected(rowNum))
-                    backBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Control);
+                    backBrush = System.Drawing.SystemBrushes.Control;
 
                 object item = ((System.Data.DataRowView)source.List[rowNum]).Row[MappingName];
                 object f = ((System.Data.DataRowView)source.List[rowNum]).DataView.Table.Columns[MappingName].ExtendedProperties[FormatterName];
