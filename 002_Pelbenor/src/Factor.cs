@@ -104,7 +104,7 @@ namespace Pelbenor
 		}
 		private static Thread _threadAutoLinearity=null;
 		private static AutoLinearityItem[] _autoLinearityItems=null;
-		private static bool _autoLinearityStop=false;
+		private static volatile bool _autoLinearityStop=false;
 		private static double _autoLinearityFrom=1000;
 		private static double _autoLinearityTo=100000;
 		private static double _autoLinearityStep=100;
