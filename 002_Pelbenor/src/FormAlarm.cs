@@ -20,8 +20,10 @@ namespace Pelbenor
 			// until the window closes, then _instance is cleared so a later alarm can show again.
 			if (_instance == null) FormMain.Instance.BeginInvoke(new MethodInvoker(() =>
 			{
+				if (_instance != null) return;
 				_instance = new FormAlarm();
 				_instance.ShowDialog(FormMain.Instance);
+				_instance.Dispose();
 				_instance = null;
 			}));
 		}
@@ -39,10 +41,10 @@ namespace Pelbenor
 				this.pictureBox.Image = Res.GetImage("Images.Danger.png");
 				// Half the working area, offset by a quarter: for a 1920x1040 area at (0,0) the
 				// window is 960x520 at (480,260), with a 52-point label font.
-				this.Width = (SystemInformation.WorkingArea.Width - SystemInformation.WorkingArea.Left) / 2;
-				this.Height = (SystemInformation.WorkingArea.Height - SystemInformation.WorkingArea.Top) / 2;
-				this.Left = (SystemInformation.WorkingArea.Width - SystemInformation.WorkingArea.Left) / 4 + SystemInformation.WorkingArea.Left;
-				this.Top = (SystemInformation.WorkingArea.Height - SystemInformation.WorkingArea.Top) / 4 + SystemInformation.WorkingArea.Top;
+				this.Width = SystemInformation.WorkingArea.Width / 2;
+				this.Height = SystemInformation.WorkingArea.Height / 2;
+				this.Left = SystemInformation.WorkingArea.Width / 4 + SystemInformation.WorkingArea.Left;
+				this.Top = SystemInformation.WorkingArea.Height / 4 + SystemInformation.WorkingArea.Top;
 				this.xLabelDeviceOff.Font = new System.Drawing.Font(this.xLabelDeviceOff.Font.FontFamily, this.Height / 10, System.Drawing.FontStyle.Regular);
 				this.xLabelDeviceOff.Blink(-1);
 
