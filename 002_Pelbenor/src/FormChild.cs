@@ -106,7 +106,7 @@ namespace Pelbenor
         protected override void OnControlAdded(System.Windows.Forms.ControlEventArgs e)
         {
             if (e.Control is System.Windows.Forms.Panel) e.Control.MouseDown += Control_MouseDown;
-            if (e.Control is System.Windows.Forms.TableLayoutPanel) e.Control.MouseDown += Control_MouseDown;
+            else if (e.Control is System.Windows.Forms.TableLayoutPanel) e.Control.MouseDown += Control_MouseDown;
             if (e.Control is Hider) (e.Control as Hider).GetContainer.MouseDown += Control_MouseDown;
 
             base.OnControlAdded(e);
