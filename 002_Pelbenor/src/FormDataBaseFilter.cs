@@ -584,9 +584,9 @@ namespace Pelbenor
 			if (radioButtonDateTo.Checked)
 				item.Condition = ItemInfo.Conditions.To;
 
-			// Stored as text in the "u" pattern. This pattern appends Z without converting the
-			// local time to UTC. The filter compares the column with this quoted string.
-			item.ConditionValue = dateTimePicker.Value.ToString("u");
+			// Stored as text in the "s" pattern. This pattern carries no time zone marker, so the
+			// value is read back as local time. The filter compares the column with this quoted string.
+			item.ConditionValue = dateTimePicker.Value.ToString("s");
 
 			InsertNewItem(new ItemInfo(ItemInfo.ItemTypes.Item, item));
 		}
@@ -639,9 +639,11 @@ namespace Pelbenor
 
 						_filter += ")";
 						_caption += ")";
-						// groupCount is the number of "(" minus the number of ")". A non-zero
-						// value at the end gives "Group".
+						// groupCount is the number of "(" minus the number of ")". A ")" with no
+						// open "(" before it, or a non-zero value at the end, gives "Group".
 						groupCount--;
+						if (groupCount < 0)
+							return "Group";
 						break;
 					}
 					case ItemInfo.ItemTypes.And:
@@ -803,9 +805,19 @@ namespace Pelbenor
 			if (value == null)
 				return string.Empty;
 
-			// Only single quotes are doubled, so that the value cannot close the quoted literal.
-			// No other character is changed.
-			return value.ToString().Replace("'", "''");
+			// Single quotes are doubled, so that the value cannot close the quoted literal.
+			// LIKE wildcards and brackets are wrapped in brackets so they match literally.
+			string result = string.Empty;
+			foreach (char c in value.ToString())
+			{
+				if (c == '*' || c == '%' || c == '[' || c == ']')
+					result += "[" + c + "]";
+				else if (c == '\'')
+					result += "''";
+				else
+					result += c;
+			}
+			return result;
 		}
 		#endregion
 		#region | NumberToString |
