@@ -862,7 +862,7 @@ namespace Pelbenor
             {
                 double[] data = _blob.Data[_channel];
                 System.Collections.ArrayList list = new System.Collections.ArrayList();
-                for (int i = 0; i < data.Length; )
+                for (int i = 0; data != null && i < data.Length; )
                 {
                     double min, max;
                     for (min = max = data[i]; max - min < dif && i < data.Length; )
@@ -1002,9 +1002,11 @@ namespace Pelbenor
 
         private void huttonPrint_Click(object sender, System.EventArgs e)
         {
-            FormPreview form = new FormPreview();
-            FormPreview.Assign(_print, _properties);
-            form.ShowDialog();
+            using (FormPreview form = new FormPreview())
+            {
+                FormPreview.Assign(_print, _properties);
+                form.ShowDialog();
+            }
         }
 
         private void huttonZoom_Click(object sender, System.EventArgs e)
@@ -1041,6 +1043,7 @@ namespace Pelbenor
                 y += _properties.FontText.font.Height * 3 / 2;
                 e.Graphics.DrawString((n + 1).ToString() + ":  " + listBoxResults.Items[n].ToString(), _properties.FontText.font, System.Drawing.Brushes.Black, e.MarginBounds.Left, y);
             }
+            if (_properties.FontText.font != font) font.Dispose();
         }
     }
 }
