@@ -92,7 +92,14 @@ namespace Pelbenor
 			form.Size = Size.Empty;
 			// App.ParentForm is used as owner only when it exists and was made on this thread;
 			// otherwise the dialog opens with no owner.
-			if (App.ParentForm == null || App.ParentForm.InvokeRequired) return form.ShowDialog(); else return form.ShowDialog(App.ParentForm);
+			try
+			{
+				if (App.ParentForm == null || App.ParentForm.InvokeRequired) return form.ShowDialog(); else return form.ShowDialog(App.ParentForm);
+			}
+			finally
+			{
+				form.Dispose();
+			}
 		}
 
 		#endregion --------------------------------------------------------------- Method section
