@@ -130,25 +130,25 @@ namespace Pelbenor
 			// Each option is cleared before its visibility is set, so a hidden option never keeps
 			// a check from an earlier model.
 			xCheckBoxLoader.Checked = false;
-			xCheckBoxLoader.Visible = "CS2000,CS2001,CS2002,CS800,CS801,CS802,CS900,CS902".Contains(xComboBoxType.Text);
+			xCheckBoxLoader.Visible = Array.IndexOf("CS2000,CS2001,CS2002,CS800,CS801,CS802,CS900,CS902".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxGasSaving.Checked = false;
-			xCheckBoxGasSaving.Visible = "CS900,H500,H501".Contains(xComboBoxType.Text);
+			xCheckBoxGasSaving.Visible = Array.IndexOf("CS900,H500,H501".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxNewIR.Checked = false;
-			xCheckBoxNewIR.Visible = "CHS500,CHS501,CS2000,CS2001,CS500,CS501,CS800,CS801,CS900,CW800,CW801,OH900,OH901,ON900,ON901,ONH2000,SC500,SC800".Contains(xComboBoxType.Text);
+			xCheckBoxNewIR.Visible = Array.IndexOf("CHS500,CHS501,CS2000,CS2001,CS500,CS501,CS800,CS801,CS900,CW800,CW801,OH900,OH901,ON900,ON901,ONH2000,SC500,SC800".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxNewTC.Checked = false;
-			xCheckBoxNewTC.Visible = "OH901,ON901,ONH2000".Contains(xComboBoxType.Text);
+			xCheckBoxNewTC.Visible = Array.IndexOf("OH901,ON901,ONH2000".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxDivertingValve.Checked = false;
-			xCheckBoxDivertingValve.Visible = "CS900".Contains(xComboBoxType.Text);
+			xCheckBoxDivertingValve.Visible = Array.IndexOf("CS900".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxIRF.Checked = false;
-			xCheckBoxIRF.Visible = "H502,CW802,SC802".Contains(xComboBoxType.Text);
+			xCheckBoxIRF.Visible = Array.IndexOf("H502,CW802,SC802".Split(','), xComboBoxType.Text) >= 0;
 
 			xCheckBoxTIC.Checked = false;
-			xCheckBoxTIC.Visible = "CS501,CS502,CW802".Contains(xComboBoxType.Text);
+			xCheckBoxTIC.Visible = Array.IndexOf("CS501,CS502,CW802".Split(','), xComboBoxType.Text) >= 0;
 		}
 
 		void xTextBoxName_TextChanged(object sender, EventArgs e)
