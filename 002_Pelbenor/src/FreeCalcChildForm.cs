@@ -73,6 +73,16 @@ namespace Pelbenor
             // ToolStripDropDown) is not; Windows shows the tip there too.
             try { _toolTip.Show(_tooltip, this, 0, this.Height); } catch (InvalidCastException) { }
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _timerTip.Stop();
+                _timerTip.Dispose();
+                _toolTip.Dispose();
+            }
+            base.Dispose(disposing);
+        }
         protected override void OnMouseEnter(EventArgs e)
         {
             _timerTip.Start();
