@@ -330,7 +330,7 @@ namespace Pelbenor
             Pen gp = new Pen(Brushes.LightGray);
             gp.DashStyle = DashStyle.Dot;
             // An export draws solid gray grid lines in place of the light dotted ones.
-            if (export) gp = new Pen(Brushes.Gray);
+            if (export) { gp.Dispose(); gp = new Pen(Brushes.Gray); }
             double gridx = 0;
             double gridxv = 0;
 
@@ -557,6 +557,7 @@ namespace Pelbenor
             
             graph.DrawRectangle(Pens.Black, rect);
             graph.DrawString(_nameY, nameFont, Brushes.Black, rect.Left + 2, rect.Top + 2);
+            nameFont.Dispose();
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
