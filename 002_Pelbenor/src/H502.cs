@@ -300,7 +300,7 @@ namespace Pelbenor {
             [Category("Heater"), Admin, TypeConverter(typeof(ConverterInt))]
             [IRF(false)]
             [Default(0)]
-            public int HeaterPreheat { get { return _heaterPreheat; } set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(value != 0); OnChanged(); } }
+            public int HeaterPreheat { get { return _heaterPreheat; } set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(_heaterPreheat != 0); OnChanged(); } }
             [Category("Heater"), Admin, TypeConverter(typeof(ConverterInt))]
             [IRF(true)]
             [Default(150)]
@@ -483,7 +483,7 @@ namespace Pelbenor {
                     // With the IRF furnace, the heater setpoint is set to 0 on every tick once
                     // HeaterIRFDuration seconds have passed. The default of 3600 ends heating
                     // after tick 7200.
-                    if (_irf) if (blob.Ticks > _config.HeaterIRFDuration * 2) Heater.Setpoint = 0;
+                    if (_irf) if (blob.Ticks > config.HeaterIRFDuration * 2) Heater.Setpoint = 0;
                     // In a gas calibration only, output 0x20000 is switched on at tick 6, three
                     // seconds in, after a further 1 s pause. It is switched off after the loop,
                     // again after 1 s.
@@ -821,7 +821,7 @@ namespace Pelbenor {
                 subItem.Name = Extension.AddIndex(Msg.Column.Channel, i);
                 subItem.Value = blob.Results[i];
                 subItem.Text = FormatH.Format(subItem.Value);
-                if ((double)subItem.Value > 1000) subItem.Value = double.NaN;
+                if ((double)subItem.Value >= 1000) subItem.Value = double.NaN;
                 subList.Add(subItem);
             }
             for (int i = 0; i < 2; i++) {
@@ -832,7 +832,7 @@ namespace Pelbenor {
                 subItem.Value = _config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
                 subItem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subItem.Value, false);
                 subItem.Text = FormatH.Format(subItem.Value);
-                if ((double)subItem.Value > 1000) subItem.Value = double.NaN;
+                if ((double)subItem.Value >= 1000) subItem.Value = double.NaN;
                 subList.Add(subItem);
             }
             for (int i = 0; i < 2; i++) {
