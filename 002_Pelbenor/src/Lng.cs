@@ -111,7 +111,7 @@ namespace Pelbenor
 		public static string LanguageName(string language)
 		{
 			if (IsDefault(language)) return "default";
-			else return _locale.PadRight(2).Substring(0, 2);
+			else return language.PadRight(2).Substring(0, 2);
 		}
 
 		/// <summary>
