@@ -1430,7 +1430,7 @@ namespace Pelbenor
 												valueSignal = valueSignal - b.Averages[i];
 										}
 										else
-											if (!_switchH && !Profile.Instance.NewTC)
+											if (!b.ResultForH && !Profile.Instance.NewTC)
 												valueSignal = valueSignal - b.Averages[i];
 											else
 												valueSignal = b.Averages [i] - valueSignal;
@@ -1934,8 +1934,8 @@ namespace Pelbenor
 					Value = blob.Results[i]
 				};
 				subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
-				// Only values strictly above 1000 are dropped here and in the recalculated column.
-				if ((double) subItemInfo.Value > 1000)
+				// Values of 1000 or more are dropped here and in the recalculated column.
+				if ((double) subItemInfo.Value >= 1000)
 					subItemInfo.Value = double.NaN;
 				list.Add(subItemInfo);
 			}
@@ -1951,7 +1951,7 @@ namespace Pelbenor
 				};
 				subItemInfo.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subItemInfo.Value);
 				subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
-				if ((double) subItemInfo.Value > 1000)
+				if ((double) subItemInfo.Value >= 1000)
 					subItemInfo.Value = double.NaN;
 				list.Add(subItemInfo);
 			}
