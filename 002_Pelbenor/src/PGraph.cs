@@ -396,7 +396,7 @@ namespace Pelbenor
                     if (_graph[n] != null)
                     {
                         Pen gr;
-                        if ((_colors != null) && (_colors.Length > n)) gr = new Pen(new SolidBrush(_colors[n]), 2);
+                        if ((_colors != null) && (_colors.Length > n)) gr = new Pen(_colors[n], 2);
                         else gr = new Pen(Brushes.Black, 2);
                         // Points are joined in array order, not sorted by X.
                         for (int i = 0; i < _graph[n].Length; i++)
