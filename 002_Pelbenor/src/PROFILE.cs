@@ -293,10 +293,10 @@ namespace Pelbenor
 			get
 			{
 				// Reports the stored value only when the current device name occurs in this list.
-				// For any other device it always returns true, whatever was saved. The test is a
-				// substring search on the whole comma-separated string: for example "CS502" is not
-				// found, so it yields true.
-				return "CHS500,CHS501,CS2000,CS2001,CS500,CS501,CS800,CS801,CS900,CW800,CW801,OH900,OH901,ON900,ON901,ONH2000,SC500,SC800".Contains(Devices.Current.GetName) ? _newIR : true;
+				// For any other device it always returns true, whatever was saved; with no device
+				// selected it reports the stored value. The test is a substring search on the whole
+				// comma-separated string: for example "CS502" is not found, so it yields true.
+				return Devices.Current == null || "CHS500,CHS501,CS2000,CS2001,CS500,CS501,CS800,CS801,CS900,CW800,CW801,OH900,OH901,ON900,ON901,ONH2000,SC500,SC800".Contains(Devices.Current.GetName) ? _newIR : true;
 			}
 			set
 			{
