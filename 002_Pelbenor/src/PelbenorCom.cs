@@ -120,7 +120,8 @@ public class PelbenorCom
 
 	static void timer_Elapsed(object sender, ElapsedEventArgs e)
 	{
-		_digitalOutputsNew--;
+		lock (_digitalOutputsLock)
+			_digitalOutputsNew--;
 	}
 
 	static ushort _digitalInputs = 0;
@@ -288,10 +289,10 @@ public class PelbenorCom
 			return;
 		// The row is swapped for an empty one, so each line only shows what changed since the last
 		// write.
-		var row = _csv;
-		_csv = new string[_csv.Length];
 		lock (_csvLock)
 		{
+			var row = _csv;
+			_csv = new string[_csv.Length];
 			var file = System.IO.Path.Combine(Profile.Instance.FullPath, "unicom" + DateTime.Now.ToString("yyyyMMdd") + ".csv");
 			// A new file starts each day, named by the date. A header from the enum names is
 			// written once per file. Enum.GetValues also yields Max, so the last column is titled
@@ -430,7 +431,7 @@ public class PelbenorCom
 				if (_port.BytesToRead < 1)
 					return;
 				_comReadSize = (byte)_port.ReadByte();
-				_comReadState = ComReadState.Packet;
+				_comReadState = _comReadSize < 2 ? ComReadState.Lead : ComReadState.Packet;
 				DataReceived(sender, e);
 				break;
 			case ComReadState.Packet:
@@ -838,7 +839,7 @@ public class PelbenorCom
 			if (value < -9.9)
 				value = -9.9;
 			value = (value + 10) * 4096 / 20;
-			data[1 + i * 2] = (byte)value;
+			data[1 + i * 2] = (byte)(int)value;
 			data[2 + i * 2] = (byte)((int)value >> 8);
 		}
 		if (Com.DeviceTC)
