@@ -21,6 +21,8 @@ namespace Pelbenor
             set
             {
                 _bitCount = value;
+                if (_bits != null)
+                    foreach (CheckBox box in _bits) box.Dispose();
                 _bits = null;
                 _panel.Controls.Clear();
                 // A value of 0 or less leaves no boxes and _bits null.
