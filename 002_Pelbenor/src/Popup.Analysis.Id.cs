@@ -47,10 +47,10 @@ namespace Pelbenor
         {
             xListView.BeginUpdate();
             
-            // The current selection wins over the passed id, so a refresh from the Sort option
+            // With no id passed the current selection is kept, so a refresh from the Sort option
             // keeps whatever the user had picked.
             string preserve = id;
-            if (xListView.SelectedItems.Count > 0) preserve = xListView.SelectedItems[0].Text;
+            if (id == null && xListView.SelectedItems.Count > 0) preserve = xListView.SelectedItems[0].Text;
             
             xListView.Items.Clear();
 
