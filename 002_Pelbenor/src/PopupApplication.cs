@@ -176,6 +176,11 @@ namespace Pelbenor
 		/// </summary>
 		void PopupApplication_Opened(object sender, EventArgs e)
 		{
+			if (App.IsLng)
+			{
+				ConfigBase.Changed -= new Action(ConfigBase_Changed);
+				ConfigBase.Changed += new Action(ConfigBase_Changed);
+			}
 			Fill();
 		}
 
@@ -343,6 +348,7 @@ namespace Pelbenor
 		{
 			// Pairs with Lng.ParentAdd in the constructor.
 			Lng.ParentDelete(this);
+			ConfigBase.Changed -= new Action(ConfigBase_Changed);
 		}
 
 		#endregion
@@ -351,6 +357,8 @@ namespace Pelbenor
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				ConfigBase.Changed -= new Action(ConfigBase_Changed);
 			if (disposing && (components != null))
 			{
 				components.Dispose();
