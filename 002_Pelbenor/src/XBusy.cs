@@ -60,6 +60,12 @@ namespace Pelbenor
             Invalidate();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _timer.Dispose();
+            base.Dispose(disposing);
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             e.Graphics.FillRectangle(Brushes.Transparent, 0, 0, ClientSize.Width - 1, ClientSize.Height - 1);
