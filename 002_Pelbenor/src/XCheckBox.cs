@@ -57,5 +57,14 @@ namespace Pelbenor
 			_timerTip.Stop();
 			base.OnMouseLeave(e);
 		}
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				_timerTip.Dispose();
+				_toolTip.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 	}
 }
