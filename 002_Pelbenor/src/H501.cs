@@ -214,8 +214,8 @@ namespace Pelbenor {
       [Default(0)]
       public int HeaterPreheat {
         get { return _heaterPreheat; }
-        // Negative values are stored as 0. AutorunCheck receives the value as it was passed in.
-        set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(value != 0); OnChanged(); }
+        // Negative values are stored as 0. AutorunCheck receives the stored value.
+        set { _heaterPreheat = value; if (_heaterPreheat < 0) _heaterPreheat = 0; Heater.AutorunCheck(_heaterPreheat != 0); OnChanged(); }
       }
       // ---
       [Category("Misc")]
