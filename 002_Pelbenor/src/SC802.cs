@@ -610,7 +610,7 @@ namespace Pelbenor
             using (ComWait wait = new ComWait())
             {
                 // Works on a clone, so configuration edits made during the run do not change the
-                // run, except where _config is read directly.
+                // run.
                 Config config = (Config)_config.Clone();
                 // Holds IsUnitXSurface. When true, the blob is tagged Surface and the status shows
                 // the surface label.
@@ -753,10 +753,9 @@ namespace Pelbenor
                 {
                     // A timeout is only logged, and the loop keeps going.
                     if (!wait.Wait()) App.DumpError(null, "Analysis error - timeout");
-                    // This reads the live _config rather than the clone. With no fraction program,
-                    // the IR furnace is switched off after HeaterIRFDuration seconds of run time:
-                    // 3600 becomes 7200 ticks.
-                    if (Profile.Instance.IRFurnace && HeaterFraction.IsEmpty && blob.Ticks > _config.HeaterIRFDuration * 2) Heater.Setpoint = 0;
+                    // With no fraction program, the IR furnace is switched off after
+                    // HeaterIRFDuration seconds of run time: 3600 becomes 7200 ticks.
+                    if (Profile.Instance.IRFurnace && HeaterFraction.IsEmpty && blob.Ticks > config.HeaterIRFDuration * 2) Heater.Setpoint = 0;
                     // Exit order: a stop request first, then the fraction program, then the
                     // comparator end check after the sample has been stored and drawn.
                     if (Analysis.IsStop) break;
