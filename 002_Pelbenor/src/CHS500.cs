@@ -544,7 +544,7 @@ namespace Pelbenor
 				subItem = new ChildReport.SubItemInfo(); subItem.Name = Extension.AddIndex(Msg.Column.Channel, i);
 				subItem.Value = blob.Results[i];
 				subItem.Text = FormatResult.Format(subItem.Value);
-				if((double)subItem.Value > 1000) subItem.Value = double.NaN;
+				if((double)subItem.Value >= 1000) subItem.Value = double.NaN;
 				index.Add(subItem);
 			}
 			for(int i = 0; i < 3; i++ ) if(Channel.Instance.IsChannel(i))
@@ -555,7 +555,7 @@ namespace Pelbenor
 				subItem.Value = _config.Factors[i].CalculateResult(coefOutputs[i], blob.SampleWeight, blob.Pressure);
 				subItem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subItem.Value, false);
 				subItem.Text = FormatResult.Format(subItem.Value);
-				if((double)subItem.Value > 1000) subItem.Value = double.NaN;
+				if((double)subItem.Value >= 1000) subItem.Value = double.NaN;
 				index.Add(subItem);
 			}
 			for(int i = 0; i < 3; i++ ) if(Channel.Instance.IsChannel(i))

@@ -852,9 +852,9 @@ namespace Pelbenor
 					si.Name = Msg.Column.Channel.AddIndex(i);
 					si.Value = b.Results[i];
 					si.Text = FormatResult.Format(si.Value);
-					// Channel and recalculated columns turn to NaN only above 1000, so a value of
-					// exactly 1000 is kept.
-					if((double)si.Value > 1000)
+					// Channel and recalculated columns turn to NaN at 1000 or more, as the element
+					// columns do.
+					if((double)si.Value >= 1000)
 						si.Value = double.NaN;
 					fields.Add(si);
 				}
@@ -869,7 +869,7 @@ namespace Pelbenor
 					si.Value = _config.Factors[i].CalculateResult(d[i], b.SampleWeight, b.Pressure);
 					si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)si.Value, false);
 					si.Text = FormatResult.Format(si.Value);
-					if((double)si.Value > 1000)
+					if((double)si.Value >= 1000)
 						si.Value = double.NaN;
 					fields.Add(si);
 				}

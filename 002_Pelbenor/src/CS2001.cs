@@ -1304,7 +1304,7 @@ namespace Pelbenor
                     item.Name = Extension.AddIndex(Msg.Column.Channel, i);
                     item.Value = blob.Results[i];
                     item.Text = FormatResult.Format(item.Value);
-                    if ((double)item.Value > 1000.0) item.Value = Double.NaN;
+                    if ((double)item.Value >= 1000.0) item.Value = Double.NaN;
                     array.Add(item);
                 }
             for (int i = 0; i < 4; i++)
@@ -1317,7 +1317,7 @@ namespace Pelbenor
                     item.Value = GetConfig().Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
                     item.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)item.Value, false);
                     item.Text = FormatResult.Format(item.Value);
-                    if ((double)item.Value > 1000.0) item.Value = Double.NaN;
+                    if ((double)item.Value >= 1000.0) item.Value = Double.NaN;
                     array.Add(item);
                 }
             for (int i = 0; i < 4; i++)

@@ -649,7 +649,7 @@ namespace Pelbenor
 				// Channel results here come straight from the blob, without moisture correction.
 				sii.Value = blob.Results[n];
 				sii.Text = FormatResult.Format(sii.Value);
-				if ((double)sii.Value > 1000) sii.Value = double.NaN;
+				if ((double)sii.Value >= 1000) sii.Value = double.NaN;
 				al.Add(sii);
 			}
 			for (int n = 0; n < 4; n++) if (Channel.Instance.IsChannel(n))
@@ -661,7 +661,7 @@ namespace Pelbenor
 				sii.Value = _config.Factors[n].CalculateResult(array[n], blob.SampleWeight, blob.Pressure);
 				sii.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(n), (double)sii.Value, false);
 				sii.Text = FormatResult.Format(sii.Value);
-				if ((double)sii.Value > 1000) sii.Value = double.NaN;
+				if ((double)sii.Value >= 1000) sii.Value = double.NaN;
 				al.Add(sii);
 			}
 			for (int n = 0; n < 4; n++) if (Channel.Instance.IsChannel(n))

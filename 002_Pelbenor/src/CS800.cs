@@ -1159,7 +1159,7 @@ namespace Pelbenor
 				si.Value = row["c"];
 				si.Text = FormatResult.Format(si.Value);
 				// The text still shows the value, but 1000 or more becomes NaN in Value so
-				// statistics skip it; channel values below use greater than 1000.
+				// statistics skip it; the channel values below use the same limit.
 				if((double)si.Value>=1000) si.Value = Double.NaN;
 			    items.Add(si);
             }
@@ -1194,7 +1194,7 @@ namespace Pelbenor
 				si.Name = Lang.Extension.AddIndex(Msg.Column.Channel,i);
 				si.Value = blob.Results[i];
 				si.Text = FormatResult.Format(si.Value);
-				if((double)si.Value>1000) si.Value = Double.NaN;
+				if((double)si.Value>=1000) si.Value = Double.NaN;
 			    items.Add(si);
             }
             for(int i=0; i<4; i++) if(Channel.Instance.IsChannel(i))
@@ -1206,7 +1206,7 @@ namespace Pelbenor
 				si.Value = _config.Factors[i].CalculateResult(data[i],blob.SampleWeight,blob.Pressure);
 				si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i),(double)si.Value,false);
 				si.Text = FormatResult.Format(si.Value);
-				if((double)si.Value>1000) si.Value = Double.NaN;
+				if((double)si.Value>=1000) si.Value = Double.NaN;
 			    items.Add(si);
             }
             for(int i=0; i<4; i++) if(Channel.Instance.IsChannel(i))

@@ -794,14 +794,14 @@ namespace Pelbenor
 			si = new ChildReport.SubItemInfo(); si.Name = Msg.Column.Application; si.Text = dataRow["application"].ToString(); all.Add(si);
 
 			// REPORT FIELD TO PRINT															
-			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) { si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Channel, i); si.Value = blob.Results[i]; si.Text = FormatResult.Format(si.Value); if ((double)si.Value > 1000) si.Value = double.NaN; all.Add(si); }
+			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) { si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Channel, i); si.Value = blob.Results[i]; si.Text = FormatResult.Format(si.Value); if ((double)si.Value >= 1000) si.Value = double.NaN; all.Add(si); }
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i))
 				{
 					// Recalculated uses the current configuration's factors, while Calibration
 					// below reports the factors stored with the result.
 					si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Recalculated, i); si.Value = this._config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
 					si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)si.Value, false);
-					si.Text = FormatResult.Format(si.Value); if ((double)si.Value > 1000) si.Value = double.NaN; all.Add(si);
+					si.Text = FormatResult.Format(si.Value); if ((double)si.Value >= 1000) si.Value = double.NaN; all.Add(si);
 				}
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) { si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Calibration, i); si.Value = blob.Factors[i].Calibration; si.Text = blob.Factors[i].Calibration.ToString(App.NumberFormat); all.Add(si); }
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) { si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Area, i); si.Value = Factor.CalculateResult(data[i], blob.Factors[i].Linearity, 1, 1, 1, null, 0, 100); si.Text = ((double)si.Value).ToString(App.NumberFormat); all.Add(si); }

@@ -1210,8 +1210,8 @@ namespace Pelbenor
 					si.Name = Extension.AddIndex(Msg.Column.Channel, i);
 					si.Value = blob.Results[i];
 					si.Text = FormatResult.Format(si.Value);
-					// For channel values the cut-off is strictly above 1000.
-					if ((double) si.Value > 1000)
+					// Channel values of 1000 or more become NaN, as FormatResult shows them as "---".
+					if ((double) si.Value >= 1000)
 						si.Value = double.NaN;
 					list.Add(si);
 				}
@@ -1226,7 +1226,7 @@ namespace Pelbenor
 					si.Value = _config.Factors[i].CalculateResult(unpack[i], blob.SampleWeight, blob.Pressure) / (1 - (double)drv["moisture"] / 100);
 					si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double) si.Value, false);
 					si.Text = FormatResult.Format(si.Value);
-					if ((double) si.Value > 1000)
+					if ((double) si.Value >= 1000)
 						si.Value = double.NaN;
 					list.Add(si);
 				}

@@ -762,7 +762,7 @@ public class CW800 : DeviceBase
 			si.Name = (Msg.Column.Channel).AddIndex(ch);
 			si.Value = blob.Results[ch];
 			si.Text = FormatResult.Format(si.Value);
-			if ((double) si.Value > 1000) si.Value = double.NaN;
+			if ((double) si.Value >= 1000) si.Value = double.NaN;
 			sia.Add(si);
 		}
 
@@ -773,7 +773,7 @@ public class CW800 : DeviceBase
 			si.Value = _config.Factors[ch].CalculateResult(ad[ch], blob.SampleWeight, blob.Pressure);
 			si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(ch), (double) si.Value, false);
 			si.Text = FormatResult.Format(si.Value);
-			if ((double) si.Value > 1000) si.Value = double.NaN;
+			if ((double) si.Value >= 1000) si.Value = double.NaN;
 			sia.Add(si);
 		}
 

@@ -697,7 +697,7 @@ namespace Pelbenor
 				subInfo.Name = Column.Channel.AddIndex(i);
 				subInfo.Value = blob.Results[i];
 				subInfo.Text = FormatResult.Format(subInfo.Value);
-				if ((double)subInfo.Value > 1000)
+				if ((double)subInfo.Value >= 1000)
 					subInfo.Value = double.NaN;
 				list.Add(subInfo);
 			}
@@ -710,7 +710,7 @@ namespace Pelbenor
 				subInfo.Value = _config.Factors[i].CalculateResult(res[i], blob.SampleWeight, blob.Pressure);
 				subInfo.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)subInfo.Value, false);
 				subInfo.Text = FormatResult.Format(subInfo.Value);
-				if ((double)subInfo.Value > 1000)
+				if ((double)subInfo.Value >= 1000)
 					subInfo.Value = double.NaN;
 				list.Add(subInfo);
 			}

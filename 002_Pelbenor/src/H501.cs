@@ -740,8 +740,8 @@ namespace Pelbenor {
         sii.Name = Extension.AddIndex(Msg.Column.Channel, i);
         sii.Value = blob.Results[i];
         sii.Text = FormatResult.Format(sii.Value);
-        // Here only values above 1000 become NaN. Exactly 1000 stays a value.
-        if ((double)sii.Value > 1000) sii.Value = Double.NaN;
+        // Values of 1000 or more become NaN here too.
+        if ((double)sii.Value >= 1000) sii.Value = Double.NaN;
         ais.Add(sii);
       }
       // ---
@@ -753,7 +753,7 @@ namespace Pelbenor {
         sii.Value = _config.Factors[i].CalculateResult(dataFactor[i], blob.SampleWeight, blob.Pressure);
         sii.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)sii.Value);
         sii.Text = FormatResult.Format(sii.Value);
-        if ((double)sii.Value > 1000) sii.Value = Double.NaN;
+        if ((double)sii.Value >= 1000) sii.Value = Double.NaN;
         ais.Add(sii);
       }
       // ---

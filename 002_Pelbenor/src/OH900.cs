@@ -1198,7 +1198,7 @@ namespace Pelbenor {
                 subItemInfo.Value = dataRowView["o"];
                 subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
                 // Text keeps the formatted figure, while Value becomes NaN at 1000 or more. The
-                // per-channel values below use > 1000.
+                // per-channel values below use the same limit.
                 if ((double)subItemInfo.Value >= 1000.0)
                 {
                     subItemInfo.Value = double.NaN;
@@ -1241,7 +1241,7 @@ namespace Pelbenor {
                     subItemInfo.Name = Extension.AddIndex(Msg.Column.Channel, i);
                     subItemInfo.Value = bLOB.Results[i];
                     subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
-                    if ((double)subItemInfo.Value > 1000.0)
+                    if ((double)subItemInfo.Value >= 1000.0)
                     {
                         subItemInfo.Value = double.NaN;
                     }
@@ -1259,7 +1259,7 @@ namespace Pelbenor {
                     subItemInfo.Value = this._config.Factors[j].CalculateResult(array[j], bLOB.SampleWeight, bLOB.Pressure);
                     subItemInfo.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(j), (double)subItemInfo.Value, false);
                     subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
-                    if ((double)subItemInfo.Value > 1000.0)
+                    if ((double)subItemInfo.Value >= 1000.0)
                     {
                         subItemInfo.Value = double.NaN;
                     }

@@ -1334,7 +1334,7 @@ namespace Pelbenor
 				subitem_info.Name = Msg.Column.Channel.AddIndex(i);
 				subitem_info.Value = blob.Results[i];
 				subitem_info.Text = FormatResult.Format(subitem_info.Value);
-				if ((double)subitem_info.Value > 1000) subitem_info.Value = Double.NaN;
+				if ((double)subitem_info.Value >= 1000) subitem_info.Value = Double.NaN;
 				field_value.Add(subitem_info);
 			}
 
@@ -1349,7 +1349,7 @@ namespace Pelbenor
 				subitem_info.Value = Units.ApplyCorrection(
 					Channel.Instance.ChannelElement(i), (double)subitem_info.Value, false);
 				subitem_info.Text = FormatResult.Format(subitem_info.Value);
-				if ((double)subitem_info.Value > 1000) subitem_info.Value = Double.NaN;
+				if ((double)subitem_info.Value >= 1000) subitem_info.Value = Double.NaN;
 				field_value.Add(subitem_info);
 			}
 

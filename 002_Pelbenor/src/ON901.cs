@@ -906,7 +906,7 @@ namespace Pelbenor {
 			if (Channel.Instance.IsElement('O')) {
 				si = new ChildReport.SubItemInfo(); si.Name = Msg.Column.Oxygen; si.Value = rw["o"]; si.Text = FormatResult.Format(si.Value);
 				// The text keeps the formatted value; only the statistic value becomes NaN at 1000
-				// or more. The channel rows below use > 1000.
+				// or more. The channel rows below use the same limit.
 				if ((double)si.Value >= 1000) si.Value = double.NaN;
 				items.Add(si);
 			}
@@ -921,7 +921,7 @@ namespace Pelbenor {
 			si = new ChildReport.SubItemInfo(); si.Name = Msg.Column.Application; si.Text = rw["application"].ToString(); items.Add(si);
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) {
 				si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Channel, i); si.Value = blob.Results[i]; si.Text = FormatResult.Format(si.Value);
-				if ((double)si.Value > 1000) si.Value = double.NaN;
+				if ((double)si.Value >= 1000) si.Value = double.NaN;
 				items.Add(si);
 			}
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) {
@@ -929,7 +929,7 @@ namespace Pelbenor {
 				// factors stored with the run.
 				si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Recalculated, i); si.Value = _config.Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
 				si.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)si.Value, false);
-				si.Text = FormatResult.Format(si.Value); if ((double)si.Value > 1000) si.Value = double.NaN; items.Add(si);
+				si.Text = FormatResult.Format(si.Value); if ((double)si.Value >= 1000) si.Value = double.NaN; items.Add(si);
 			}
 			for (int i = 0; i < 4; i++) if (Channel.Instance.IsChannel(i)) {
 				si = new ChildReport.SubItemInfo(); si.Name = Extension.AddIndex(Msg.Column.Calibration, i); si.Value = blob.Factors[i].Calibration; si.Text = blob.Factors[i].Calibration.ToString(App.NumberFormat); items.Add(si);

@@ -1230,9 +1230,9 @@ namespace Pelbenor
                     subItem.Name = Extension.AddIndex(Msg.Column.Channel, i);
                     subItem.Value = blob.Results[i];
                     subItem.Text = FormatResult.Format(subItem.Value);
-                    // Strict greater-than: a channel result of exactly 1000 is kept, unlike the
-                    // element columns above.
-                    if ( (double)subItem.Value > 1000 ) subItem.Value = double.NaN;
+                    // A channel result of 1000 or more becomes NaN, as in the element columns
+                    // above.
+                    if ( (double)subItem.Value >= 1000 ) subItem.Value = double.NaN;
                     created.Add(subItem);
                 }
             }
@@ -1247,7 +1247,7 @@ namespace Pelbenor
                     subItem.Value = GetConfig().Factors[i].CalculateResult(data[i], blob.SampleWeight, blob.Pressure);
                     subItem.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double) subItem.Value, false);
                     subItem.Text = FormatResult.Format(subItem.Value);
-                    if ( (double) subItem.Value > 1000 ) subItem.Value = double.NaN;
+                    if ( (double) subItem.Value >= 1000 ) subItem.Value = double.NaN;
                     created.Add(subItem);
                 }
             }
