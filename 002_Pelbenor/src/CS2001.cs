@@ -495,8 +495,8 @@ namespace Pelbenor
                     }
                     else _flowTime = 0;
                 }
-                // Switches output 0x80 off after TimeCoil*2 updates. _coilTime is reset only when
-                // this code switches the output off.
+                // Switches output 0x80 off after TimeCoil*2 updates. _coilTime restarts whenever
+                // the output is off.
                 if (_furnaceInduction && (PelbenorCom.DigitalOutputs & 0x80) != 0)
                 {
                     _coilTime++;
@@ -506,6 +506,7 @@ namespace Pelbenor
                         _coilTime = 0;
                     }
                 }
+                else _coilTime = 0;
             }
             // Runs on every update, also during an analysis.
             Common.BaselineCheck();
@@ -857,6 +858,7 @@ namespace Pelbenor
                     ChildStatus.SetStatus(Msg.Status.Analysis, false);
 
                 _flowTime = 0;
+                _coilTime = 0;
                 // One pass per wait interval. Each tick is half a second of the stored result
                 // time.
                 for (blob.Ticks = 0; true; blob.Ticks++)

@@ -59,6 +59,7 @@ namespace Pelbenor
 						_coilTime=0;
 					}
 				}
+				else _coilTime=0;
 			}
 
 			base.Com_ComEvent();
@@ -708,10 +709,11 @@ namespace Pelbenor
 					ChildStatus.SetStatus(Msg.Status.Analysis,false);
 				Autec.AutecDescription = Autec.StatusDescription.Analysis;
 				// Switches on 162 (bits 128, 32 and 2), the bits watched by the coil and flow
-				// timeouts in Com_ComEvent and by the generator turn-off below. _flowTime is reset
-				// so the idle flow count does not carry over past the run.
+				// timeouts in Com_ComEvent and by the generator turn-off below. _flowTime and
+				// _coilTime are reset so the idle counts do not carry over past the run.
 				Com.SendDigitalOutputs(162u,0u);
 				_flowTime = 0;
+				_coilTime = 0;
                 if(sampleWeight==-1) 
                 {
                     Thread.Sleep(1000);
