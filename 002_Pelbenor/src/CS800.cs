@@ -851,10 +851,10 @@ namespace Pelbenor
 						// (80.06/32.06).
 						Autec.ResultCo2 = Autec.ResultC * 3.664;
 						// The channel reported is the last one whose result equals the chosen
-						// value exactly. Results above 1000 are reported as "-", an absent element
+						// value exactly. Results of 1000 or more are reported as "-", an absent element
 						// as "*".
 						for(int i=0; i<4; i++) if(blob.Results[i]==Autec.ResultC) Autec.ResultCChannel = (i+1).ToString();
-						if(Autec.ResultC>1000.0)
+						if(Autec.ResultC>=1000.0)
 							Autec.ResultCChannel = "-";
 					}
 					else
@@ -868,7 +868,7 @@ namespace Pelbenor
 						Autec.ResultS = Common.GetResult('S',blob,true);
 						Autec.ResultSo3 = Autec.ResultS * 2.497;
 						for(int i=0; i<4; i++) if(blob.Results[i]==Autec.ResultS) Autec.ResultSChannel = (i+1).ToString();
-						if(Autec.ResultS>1000.0)
+						if(Autec.ResultS>=1000.0)
 							Autec.ResultSChannel = "-";
 					}
 					else

@@ -743,9 +743,9 @@ namespace Pelbenor
 						// The reporting channel is found by exact equality with the element
 						// result. If several channels hold the same value, the highest index wins.
 						for (int i = 0; i < 4; i++) if (blob.Results[i] == Autec.ResultC) Autec.ResultCChannel = (i + 1).ToString();
-						// In this class results above 1000 count as having no valid result, so no
-						// channel is named.
-						if (Autec.ResultC > 1000) Autec.ResultCChannel = "-";
+						// Common.GetResult clamps results above 1000 to 1000, so 1000 or more counts
+						// as having no valid result and no channel is named.
+						if (Autec.ResultC >= 1000) Autec.ResultCChannel = "-";
 					}
 					else
 					{
@@ -760,7 +760,7 @@ namespace Pelbenor
 						// 2.497 is the SO3/S molar mass ratio (80.06 / 32.06).
 						Autec.ResultSo3 = Autec.ResultS * 2.497;
 						for (int i = 0; i < 4; i++) if (blob.Results[i] == Autec.ResultS) Autec.ResultSChannel = (i + 1).ToString();
-						if (Autec.ResultS > 1000) Autec.ResultSChannel = "-";
+						if (Autec.ResultS >= 1000) Autec.ResultSChannel = "-";
 					}
 					else
 					{

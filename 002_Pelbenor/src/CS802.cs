@@ -601,10 +601,10 @@ namespace Pelbenor
 						// uses the same factors.
 						Autec.ResultCo2 = Autec.ResultC * 3.664;
 						// The label is the last channel whose result equals the element result
-						// exactly. A result above 1000 is labelled "-". The loop reads four
-						// results.
+						// exactly. A result of 1000 or more (GetResult caps it at 1000) is labelled
+						// "-". The loop reads four results.
 						for (int i = 0; i < 4; i++) if (_blob.Results[i] == Autec.ResultC) Autec.ResultCChannel = (i + 1).ToString();
-						if (Autec.ResultC > 1000) Autec.ResultCChannel = "-";
+						if (Autec.ResultC >= 1000) Autec.ResultCChannel = "-";
 					}
 					else { Autec.ResultC = 0; Autec.ResultCo2 = 0; Autec.ResultCChannel = "*"; }
 					if (Channel.Instance.IsElement('S'))
@@ -612,7 +612,7 @@ namespace Pelbenor
 						Autec.ResultS = Common.GetResult('S', _blob, true);
 						Autec.ResultSo3 = Autec.ResultS * 2.497;
 						for (int i = 0; i < 4; i++) if (_blob.Results[i] == Autec.ResultS) Autec.ResultSChannel = (i + 1).ToString();
-						if (Autec.ResultS > 1000) Autec.ResultSChannel = "-";
+						if (Autec.ResultS >= 1000) Autec.ResultSChannel = "-";
 					}
 					else { Autec.ResultS = 0; Autec.ResultSo3 = 0; Autec.ResultSChannel = "*"; }
 					Autec.ResultTime = _blob.Ticks / 2;
