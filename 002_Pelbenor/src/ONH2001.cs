@@ -1284,7 +1284,7 @@ namespace Pelbenor
             using ( ComWait comWait = new ComWait() )
             {
                 // The config is captured once, so a furnace switch during the run does not change
-                // its timings. The furnace flag itself is still read live in the TC sign below.
+                // its timings. The TC sign below follows the furnace stored in the blob at start.
                 ConfigBase config = _furnaceH ? (ConfigBase)_configH : _configN;
                 Common.ITCCell cellConfig = config as Common.ITCCell;
                 // The array is copied so that replacing TCLevel in the config during a run leaves
@@ -1620,11 +1620,11 @@ namespace Pelbenor
                                         }
                                         if ( i >= channelTC )
                                         {
-                                            // The sign depends on the live furnace flag and NewTC.
+                                            // The sign depends on the run's furnace and NewTC.
                                             // With the H furnace or NewTC the signal is average
                                             // minus reading; otherwise it is reading minus
                                             // average.
-                                            result = _furnaceH || Profile.Instance.NewTC ?  blob.Averages[i] - result : result - blob.Averages[i];
+                                            result = blob.FurnaceH || Profile.Instance.NewTC ?  blob.Averages[i] - result : result - blob.Averages[i];
                                         }
                                         else result = Profile.Instance.NewIR ? 
                                             (blob.Averages[i] - result) * Profile.Instance.NewIRFactor[i]
