@@ -123,7 +123,12 @@ namespace Pelbenor
         protected override void Dispose(bool disposing)
         {
             // A tip timer started under the mouse would show its tip on the closed label and throw.
-            if (disposing) _timerTip.Dispose();
+            if (disposing)
+            {
+                _timerTip.Dispose();
+                _timerBlink.Dispose();
+                _toolTip.Dispose();
+            }
             base.Dispose(disposing);
         }
 	}

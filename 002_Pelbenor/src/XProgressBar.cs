@@ -90,5 +90,11 @@ namespace Pelbenor
 			_toolTip.Hide(this);
 			base.OnMouseLeave(e);
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) _toolTip.Dispose();
+			base.Dispose(disposing);
+		}
 	}
 }
