@@ -60,6 +60,11 @@ namespace Pelbenor
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
+			{
+				ConfigBase.Changed -= ConfigBase_ConfigChanged;
+				Com.ComEvent -= Com_ComEvent;
+			}
+			if( disposing )
 				if ( components != null)
 					components.Dispose();
 			base.Dispose( disposing );

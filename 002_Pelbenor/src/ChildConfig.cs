@@ -194,6 +194,11 @@ namespace Pelbenor
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                ConfigBase.Changed -= ConfigBase_ConfigChanged;
+                Profile.Changed -= Profile_Changed;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -279,6 +279,8 @@ namespace Pelbenor
 		//---------------------------------
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+				ConfigBase.Changed -= ConfigBase_ConfigChanged;
 			if (disposing && (components != null))
 			{
 				components.Dispose();

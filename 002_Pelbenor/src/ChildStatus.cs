@@ -37,6 +37,7 @@ namespace Pelbenor
     {
       if (disposing)
       {
+        ConfigBase.Changed -= ConfigBase_ConfigChanged;
         components?.Dispose();
       }
       base.Dispose(disposing);
