@@ -320,9 +320,11 @@ namespace Pelbenor
         {
             // The document and properties must be assigned before the dialog opens, because the
             // preview renders from them.
-            FormPreview preview = new FormPreview();
-            FormPreview.Assign(_print, _properties);
-            preview.ShowDialog();
+            using (FormPreview preview = new FormPreview())
+            {
+                FormPreview.Assign(_print, _properties);
+                preview.ShowDialog();
+            }
         }
 
         void _print_PrintPage(object sender, PrintPageEventArgs e)
@@ -411,6 +413,7 @@ namespace Pelbenor
                 s = FormatId.Format(_info.Id[i]) + " " + Devices.Current.GetSampleDescription(_info.Id[i]);
                 e.Graphics.DrawString(s, _properties.FontText.font, Brushes.Black, e.MarginBounds.Left, top);
             }
+            if (_properties.FontText.font != fontEntire) fontEntire.Dispose();
         }
 
         private void ChildGraph_Shown(object sender, EventArgs e)

@@ -162,10 +162,12 @@ namespace Pelbenor
 		private void huttonEdit_Click(object sender, EventArgs e)
 		{
 			if (dataGridView.SelectedRows.Count == 0) return;
-			FormLinearityEdit form = new FormLinearityEdit();
+			using (FormLinearityEdit form = new FormLinearityEdit())
+			{
 			form.Factor = (double)dataGridView.SelectedRows[0].Cells[2].Value;
 			if (form.ShowDialog() == DialogResult.OK)
 				foreach (DataGridViewRow row in dataGridView.SelectedRows) row.Cells[2].Value = form.Factor;
+			}
 		}
 
 		private void dataGridView_RowsRemoved(object sender, DataGridViewRowsRemovedEventArgs e)

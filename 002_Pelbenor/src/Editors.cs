@@ -23,7 +23,7 @@ namespace Pelbenor
 	{
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			FormHeaterPID form = new FormHeaterPID(value as HeaterPID[]);
+			using (FormHeaterPID form = new FormHeaterPID(value as HeaterPID[]))
 
 			if (form.ShowDialog() == DialogResult.OK)
 				return form.Items;
@@ -40,12 +40,14 @@ namespace Pelbenor
 	{
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			FormHeaterFractions form = new FormHeaterFractions();
+			using (FormHeaterFractions form = new FormHeaterFractions())
+			{
 			form.Items = value as HeaterFraction[];
 			form.Refill();
 
 			if (form.ShowDialog() == DialogResult.OK)
 				return form.Items;
+			}
 
 			return value;
 		}
@@ -58,7 +60,7 @@ namespace Pelbenor
 	{
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			FormBalance form = new FormBalance(value as Balance);
+			using (FormBalance form = new FormBalance(value as Balance))
 
 			if (form.ShowDialog() == DialogResult.OK)
 				return form.Settings;
@@ -80,7 +82,7 @@ namespace Pelbenor
 			if (position == null)
 				return value;
 
-			FormGraphPosition form = new FormGraphPosition(position.Bounds, position.Limits);
+			using (FormGraphPosition form = new FormGraphPosition(position.Bounds, position.Limits))
 
 			if (form.ShowDialog() == DialogResult.OK)
 			{

@@ -598,7 +598,7 @@ public class FormMain : System.Windows.Forms.Form
 
     private void menuItemRename_Click(object sender, System.EventArgs e)
     {
-        FormMenuRename form = new FormMenuRename();
+        using(FormMenuRename form = new FormMenuRename())
         if(form.ShowDialog() == DialogResult.OK) UpdateLayoutNames();
     }
 

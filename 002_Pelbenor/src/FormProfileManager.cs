@@ -640,7 +640,7 @@ namespace Pelbenor
 
     private void menuItemNewProfile_Click(object sender, System.EventArgs e)
     {
-      FormProfileNew form = new FormProfileNew();
+      using(FormProfileNew form = new FormProfileNew())
       if(form.ShowDialog() == DialogResult.OK)
         ReloadInfo();
     }
@@ -744,8 +744,8 @@ namespace Pelbenor
 
     private void menuItemStandards_Click(object sender, System.EventArgs e)
     {
-      FormStandards form = new FormStandards();
-      form.ShowDialog();
+      using(FormStandards form = new FormStandards())
+        form.ShowDialog();
     }
 
   }

@@ -120,8 +120,8 @@ namespace Pelbenor
 
     private void huttonBalance_Click(object sender, EventArgs e)
     {
-      FormBalance ff = new FormBalance();
-      ff.ShowDialog();
+      using (FormBalance ff = new FormBalance())
+        ff.ShowDialog();
     }
 
     //-----------------------------------------------------------------------

@@ -33,9 +33,11 @@ namespace Pelbenor
 				e.HasMorePages = next < lines.Count;
 			};
 
-			FormPreview preview = new FormPreview();
-			FormPreview.Assign(document, null);
-			preview.ShowDialog();
+			using (FormPreview preview = new FormPreview())
+			{
+				FormPreview.Assign(document, null);
+				preview.ShowDialog();
+			}
 		}
 
 		public static List<string> Lines()
