@@ -204,4 +204,19 @@ public class AnalysisTests : IClassFixture<BoardProgram>
 		Assert.Equal(1.25, CalculateCalibrate.Calibration, 2);
 		Assert.Equal(0.5, CalculateCalibrate.Blank, 1);
 	}
+
+	/// <summary>A standard of area 0 leaves the search no blank steps: it ends by itself.</summary>
+	[Fact]
+	public void TwoPointCalibrationEndsWithAStandardOfNoArea()
+	{
+		CalculateCalibrate.Start(new[] { 0.0, 16.5 }, new[] { 0.1, 0.1 }, new[] { 1.0, 1.0 }, new[] { 100.0, 200.0 }, new[] { 100.0, 100.0 }, 1, 1);
+		try
+		{
+			Assert.True(BoardProgram.Pump(() => CalculateCalibrate.IsFinished, 20));
+		}
+		finally
+		{
+			CalculateCalibrate.Stop();
+		}
+	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Reflection;
 using System.Windows.Forms;
 using Pelbenor;
@@ -6,6 +7,12 @@ using Xunit;
 
 public class CalibrationTests
 {
+	/// <summary>Clicks a button of a window; works where the window is hidden too.</summary>
+	static void Click(Form window, string button)
+	{
+		typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Controls.Find(button, true)[0], new object[] { EventArgs.Empty });
+	}
+
 	/// <summary>
 	/// The multipoint window takes a run's result from the device and maps it back through the
 	/// points to the value it stores: a run on a point reads its standard, and its point stays.
@@ -55,12 +62,11 @@ public class CalibrationTests
 
 				ChildLinearity window = main.Child<ChildLinearity>();
 				window.Show();
-				Action<string> click = name => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
 				Fixture.Drop(window, ids);
-				click("huttonCalculate");
+				Click(window, "huttonCalculate");
 				Control apply = window.Controls.Find("huttonApply", true)[0];
 				Assert.True(Fixture.Until(() => apply.Enabled));
-				click("huttonApply");
+				Click(window, "huttonApply");
 
 				Assert.InRange(Devices.Current.GetConfig().Factors[0].Linearity, 1.9, 2.1);
 				Assert.InRange(ratio(), 0.99, 1.01);
@@ -69,6 +75,67 @@ public class CalibrationTests
 		finally
 		{
 			App.UserLevel = level;
+		}
+	}
+
+	/// <summary>
+	/// Auto-calculate in the multipoint window stores one point per standard: a second run
+	/// replaces the point, with carbon shown as CO2 too, whose stored standard is corrected; a
+	/// dropped sample whose value cell was cleared is left out.
+	/// </summary>
+	[Fact]
+	public void MultipointAutoCalculateKeepsOnePointPerStandard()
+	{
+		int level = App.UserLevel;
+		App.UserLevel = 6; // the multipoint window is there from level 6
+		try
+		{
+			using (MeasurementTests.Main main = new MeasurementTests.Main("CS902", "CS"))
+			{
+				Devices.Current.GetConfig().CO2 = true; // the stored standards are corrected to CO2
+				DateTime[] ids = { DeviceTests.ResultAdd(DeviceTests.Result(100, 1)), DeviceTests.ResultAdd(DeviceTests.Result(100, 1)) };
+				ChildMPCalibration window = main.Child<ChildMPCalibration>();
+				window.Show();
+				Fixture.Drop(window, ids);
+				Click(window, "huttonAutoCalculate");
+				Click(window, "huttonAutoCalculate");
+				// The value cell of the second sample cleared: the first gives the point alone.
+				((DataTable)typeof(ChildMPCalibration).GetField("_tableAuto", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).Rows[1]["value"] = DBNull.Value;
+				Click(window, "huttonAutoCalculate");
+				Assert.Single(Devices.Current.GetConfig().Factors[0].MPCalibration);
+			}
+		}
+		finally
+		{
+			App.UserLevel = level;
+		}
+	}
+
+	/// <summary>
+	/// A configuration change during the two-point search abandons it: once the search has
+	/// ended, the window offers no Apply of its factors.
+	/// </summary>
+	[Fact]
+	public void CalibrateOffersNoApplyOfASearchAbandonedByAConfigChange()
+	{
+		using (MeasurementTests.Main main = new MeasurementTests.Main("CS902", "CS"))
+		{
+			DateTime[] ids = { DeviceTests.ResultAdd(DeviceTests.Result(100, 1)), DeviceTests.ResultAdd(DeviceTests.Result(200, 2)) };
+			ChildCalibrate window = main.Child<ChildCalibrate>();
+			window.Show();
+			Fixture.Drop(window, ids);
+			DataGridView grid = (DataGridView)window.Controls.Find("xDataGridView", true)[0];
+			for (int i = 0; i < 2; i++)
+			{
+				grid["ColumnStandard", i].Value = "1";
+				grid["ColumnFactor", i].Value = "1";
+			}
+			Click(window, "xButtonCalculate");
+			Control stop = window.Controls.Find("xButtonStop", true)[0], apply = window.Controls.Find("xButtonApply", true)[0];
+			Assert.True(stop.Visible);
+			ConfigBase.OnChanged();
+			Assert.True(Fixture.Until(() => !stop.Visible));
+			Assert.False(apply.Visible);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -60,5 +61,35 @@ public class DataBaseTests
 			main.Dispose();
 			for (int i = 0; i < statics.Length; i++) statics[i].SetValue(null, values[i]);
 		}
+	}
+
+	/// <summary>
+	/// A text condition of the custom filter is matched as written: "a*b" under Contain lists the
+	/// result of that sample and not the one of "a-b".
+	/// </summary>
+	[Fact]
+	public void CustomFilterMatchesAWildcardOfATextConditionAsWritten()
+	{
+		Fixture.LoadNewProfile("database", "CS902");
+		Devices.Current.CreateProfile();
+		DataBase.CheckProfile();
+		Devices.Current.DataInit();
+		foreach (string sample in new[] { "a*b", "a-b" })
+		{
+			CS902.BLOB blob = DeviceTests.Result(100);
+			blob.SampleID = sample;
+			DataBase.Add(blob.Serialize());
+		}
+		using (FormDataBaseFilter form = new FormDataBaseFilter())
+		{
+			Func<string, object> field = name => typeof(FormDataBaseFilter).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			((ComboBox)field("comboBoxFields")).SelectedItem = Devices.Current.Results.Columns["sample"].Caption;
+			((TextBox)field("textBoxString")).Text = "a*b";
+			((RadioButton)field("radioButtonStringLike")).Checked = true;
+			foreach (string click in new[] { "huttonStringAdd_Click", "huttonOk_Click" })
+				typeof(FormDataBaseFilter).GetMethod(click, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+			Devices.Current.Select(DateTime.MinValue, DateTime.MaxValue, form.Filter);
+		}
+		Assert.Equal("a*b", Devices.Current.Results.DefaultView.Cast<DataRowView>().Single()["sample"]);
 	}
 }

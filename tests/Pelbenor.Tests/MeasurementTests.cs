@@ -255,6 +255,23 @@ public class MeasurementTests
 		}
 	}
 
+	/// <summary>Auto on a channel the result did not measure finds no fractions.</summary>
+	[Fact]
+	public void FractionsOfAnUnmeasuredChannelAreNone()
+	{
+		using (new Main("CS902", "CS"))
+		{
+			CS902.BLOB blob = DeviceTests.Result(100);
+			blob.Factors[1] = new Factor(); // a run keeps the factors of every channel
+			using (FormFractions form = new FormFractions(DeviceTests.ResultAdd(blob), null))
+			{
+				Find<RadioButton>(form, "radioButton2").Checked = true;
+				Call(form, "huttonAuto_Click", null, EventArgs.Empty);
+				Assert.Empty((int[])typeof(FormFractions).GetField("_points", Private).GetValue(form));
+			}
+		}
+	}
+
 	[Fact]
 	public void LoaderHandsItsFirstSampleToTheAnalysisAndKeepsItWhenStopped()
 	{

@@ -184,4 +184,35 @@ public class StartTests
 			Assert.All(Profile.Instance.LayoutData, window => Assert.True(window.Layouts[0].V, window.Name));
 		}
 	}
+
+	/// <summary>
+	/// A size byte below 2 after the lead byte is noise: the board link goes on to the next frame,
+	/// here the "3.1" board's answer to the version request.
+	/// </summary>
+	[Fact]
+	public void NoiseBeforeAFrameLeavesTheBoardLinkReading()
+	{
+		FieldInfo[] parser = new[] { "_version", "_comReadState", "_comReadSize" }.Select(name => typeof(PelbenorCom).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)).ToArray();
+		object[] values = parser.Select(field => field.GetValue(null)).ToArray();
+		using (new Kept())
+		{
+			// A pty on COM14 that answers the version request with 2A 00, then 2A 05 00 31 CRC.
+			ProcessStartInfo info = new ProcessStartInfo("python3", "-c \"import os, pty, tty, time; m, s = pty.openpty(); tty.setraw(s); os.symlink(os.ttyname(s), 'COM14'); print(flush=True); "
+				+ "os.read(m, 4); os.write(m, bytes([0x2A, 0, 0x2A, 5, 0, 0x31, 0xE8])); time.sleep(60)\"") { UseShellExecute = false, RedirectStandardOutput = true };
+			info.EnvironmentVariables.Remove("LD_PRELOAD");
+			Process board = Process.Start(info);
+			board.StandardOutput.ReadLine();
+			try
+			{
+				Assert.True(PelbenorCom.Connect("COM14"));
+				Assert.True(Fixture.Until(() => PelbenorCom.Version == "3.1"));
+			}
+			finally
+			{
+				PelbenorCom.Disconnect();
+				Stop(board, "COM14");
+				for (int i = 0; i < parser.Length; i++) parser[i].SetValue(null, values[i]);
+			}
+		}
+	}
 }
