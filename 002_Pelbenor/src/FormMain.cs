@@ -92,7 +92,7 @@ public class FormMain : System.Windows.Forms.Form
         Devices.Current.Init(this, true);
         UpdateLayoutNames();
         toolBar.Width = toolBarButtonLayout.Rectangle.Width; // fix .NET bug
-        if(Profile.Instance.SimpleRights && (App.UserLevel < (int)UserType.Dalratra))
+        if(Profile.Instance.SimpleRights && (App.UserLevel < (int)UserType.PowerUser))
         {
             toolBar.Visible = false;
             MainMenu mainMenu = new MainMenu();
@@ -568,7 +568,7 @@ public class FormMain : System.Windows.Forms.Form
                 FKeyPressed(key);
             }
         }
-        if((!Profile.Instance.SimpleRights || (App.UserLevel >= (int)UserType.Dalratra)) && e.Alt)
+        if((!Profile.Instance.SimpleRights || (App.UserLevel >= (int)UserType.PowerUser)) && e.Alt)
         {
             switch(e.KeyCode)
             {

@@ -6,7 +6,7 @@ namespace Pelbenor
 	public enum UserType
 	{
 		CommonUser = 5,
-		Dalratra = 6,
+		PowerUser = 6,
 		Administrator = 12
 	}
 }
