@@ -614,7 +614,7 @@ namespace Pelbenor
                 Config config = (Config)_config.Clone();
                 // Holds IsUnitXSurface. When true, the blob is tagged Surface and the status shows
                 // the surface label.
-                bool isUnitXConcentration = Units.IsUnitXSurface;
+                bool isUnitXSurface = Units.IsUnitXSurface;
                 // A sample weight of -1 marks a gas calibration run. Such a run skips furnace
                 // heating and uses the gas valve sequence.
                 bool isGasAnalysis = (sampleWeight == -1);
@@ -695,7 +695,7 @@ namespace Pelbenor
                 }
 
                 ChildStatus.SetInfo(String.Format("{0}: {1}\n{2}: {3}", Msg.Status.Info.SampleId, sampleId,
-                    isUnitXConcentration ? Msg.Status.Info.Surface : Msg.Status.Info.SampleWeight, sampleWeight));
+                    isUnitXSurface ? Msg.Status.Info.Surface : Msg.Status.Info.SampleWeight, sampleWeight));
                 ChildStatus.SetStatus(Msg.Status.Beep, false);
                 if (config.AnalysisStartBeep) Beep.Play(false, config.BeepWav);
 
@@ -708,7 +708,7 @@ namespace Pelbenor
                     realdata[i] = new ArrayList(config.TimeMinArray[i] * 2);
 
                 BLOB blob = BLOB.Create();
-                blob.Mode = isUnitXConcentration ? BLOB.ModeType.Surface : BLOB.ModeType.Concentration;
+                blob.Mode = isUnitXSurface ? BLOB.ModeType.Surface : BLOB.ModeType.Concentration;
                 blob.SampleID = sampleId;
                 // The entered weight or surface is divided by 100 before it is stored, so 250
                 // becomes 2.5. For a gas run this gives -0.01 until the value is replaced after
@@ -733,7 +733,7 @@ namespace Pelbenor
                 Comparator comparator = new Comparator(config);
 
                 string t = String.Format("{0}: {1}\n{2}: {3}\n{4}: {5}{6}{7}{8}\n", Msg.Status.Info.SampleId, sampleId,
-                    isUnitXConcentration ? Msg.Status.Info.Surface : Msg.Status.Info.SampleWeight, sampleWeight,
+                    isUnitXSurface ? Msg.Status.Info.Surface : Msg.Status.Info.SampleWeight, sampleWeight,
                     Msg.Status.Info.Channels, blob.Channels[0] ? "1" : "", blob.Channels[1] ? "2" : "",
                     blob.Channels[2] ? "3" : "", blob.Channels[3] ? "4" : "");
 
