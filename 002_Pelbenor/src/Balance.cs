@@ -361,7 +361,7 @@ namespace Pelbenor
             bool commaYes = false;
             // This is the place value of the next digit after the point: 0.1, then 0.01, and so
             // on.
-            double cepimal = 0.1;
+            double placeValue = 0.1;
 
             for (int i = 0; BalanceString != null && i < BalanceString.Length; i++)
             {
@@ -387,8 +387,8 @@ namespace Pelbenor
                         // later number in the packet.
                         if (commaYes == true)
                         {
-                            weight += cepimal * (BalanceString[i]-'0');
-                            cepimal /= 10;
+                            weight += placeValue * (BalanceString[i]-'0');
+                            placeValue /= 10;
                         }
                         else
                             weight = weight * 10 + (BalanceString[i] - '0');
