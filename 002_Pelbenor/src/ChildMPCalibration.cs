@@ -67,7 +67,7 @@ namespace Pelbenor
         private const string FieldNameResult = "result";
         private const string FieldNameStandart = "standart";
 
-        #region Videsion
+        #region Designer
         protected override void Dispose(bool disposing)
         {
             if (disposing)
