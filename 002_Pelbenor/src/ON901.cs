@@ -588,18 +588,18 @@ namespace Pelbenor {
 							ChildBaseLineOld.Stop();
 							ChildStatus.SetStatus(Msg.Status.Analysis, false);
 							// Считаем температурную программу заранее
-							int ttll = 0;
-							foreach (Common.TCLevelClass level in TCLevelArray) ttll += level.Time;
+							int seconds = 0;
+							foreach (Common.TCLevelClass level in TCLevelArray) seconds += level.Time;
 							// The program holds one DAC value per half second over the total time
 							// of all levels. Each level ramps linearly from Power1 toward Power2
 							// and stops one step short: Power1 3, Power2 5 and Time 10 give a step
 							// of 0.1 and values 3.0 to 4.9. A level with Time 0 adds no entries,
 							// so its division by zero is never used.
-							temperatureProgram = new double[ttll * 2];
-							int tttt = 0;
+							temperatureProgram = new double[seconds * 2];
+							int k = 0;
 							for (int i = 0; i < TCLevelArray.Length; i++) {
 								double pm = TCLevelArray[i].Power1; double st = (TCLevelArray[i].Power2 - pm) / TCLevelArray[i].Time / 2;
-								for (int j = 0; j < TCLevelArray[i].Time * 2; j++) temperatureProgram[tttt++] = j * st + pm;
+								for (int j = 0; j < TCLevelArray[i].Time * 2; j++) temperatureProgram[k++] = j * st + pm;
 							}
 							// Включение печки, если она не работала постоянно
 							if (!cfg.ContinousPower && sampleWeight != -1) {
