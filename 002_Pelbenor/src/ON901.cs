@@ -857,10 +857,10 @@ namespace Pelbenor {
 		}
 		public override string GetSampleDescription(DateTime id) {
 			DataRowView rw = _results.DefaultView[_results.DefaultView.Find(id)];
-			String tKs = rw["sample"].ToString();
-			if (Channel.Instance.IsElement('O')) tKs += String.Format(" ({0})", FormatResult.Format(rw["o"]));
-			if (Channel.Instance.IsElement('N')) tKs += String.Format(" ({0})", FormatResult.Format(rw["n"]));
-			return tKs;
+			String s = rw["sample"].ToString();
+			if (Channel.Instance.IsElement('O')) s += String.Format(" ({0})", FormatResult.Format(rw["o"]));
+			if (Channel.Instance.IsElement('N')) s += String.Format(" ({0})", FormatResult.Format(rw["n"]));
+			return s;
 		}
 		#endregion
 		#region Отчеты
