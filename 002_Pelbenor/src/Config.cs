@@ -265,37 +265,37 @@ namespace Pelbenor
                }
             }
 
-            string string1 = "";
+            string description = "";
 
-            if (App.UserLevel >= 12)
-               string1 += "(" + _property.Name + ") ";
+            if (App.UserLevel >= (int)UserType.Administrator)
+               description += "(" + _property.Name + ") ";
 
-            string1 += Msg.GetValue(typeof(Msg.Config), _property.Name + "Help");
+            description += Msg.GetValue(typeof(Msg.Config), _property.Name + "Help");
 
             if (admin)
-               string1 += " " + Msg.Config.Description.Admin;
+               description += " " + Msg.Config.Description.Admin;
 
             if (restart)
-               string1 += " " + Msg.Config.Description.Restart;
+               description += " " + Msg.Config.Description.Restart;
 
             if (reset)
             {
-               string1 += " " + Msg.Config.Description.Default + " ";
+               description += " " + Msg.Config.Description.Default + " ";
 
                if (conv)
                {
                   TypeConverter converter = (TypeConverter)Activator.CreateInstance(Type.GetType(convname));
 
-                  string1 += converter.ConvertTo(def, typeof(string));
+                  description += converter.ConvertTo(def, typeof(string));
 
                   if (converter is ConverterIntTime)
-                     string1 += " (" + def.ToString() + ")";
+                     description += " (" + def.ToString() + ")";
                }
                else
-                  string1 += def.ToString();
+                  description += def.ToString();
             }
 
-            return string1;
+            return description;
          }
       }
 
