@@ -87,8 +87,8 @@ namespace Pelbenor
 			Form form;
 			form = new ChildComTest(); form.MdiParent = parent;
 			// Only users above level 5 get the linearity and calibration windows.
-			if(App.UserLevel > 5) { form = new ChildLinearity(); form.MdiParent = parent; }
-			if(App.UserLevel > 5) { form = new ChildMPCalibration(); form.MdiParent = parent; }
+			if(App.UserLevel > (int)UserType.CommonUser) { form = new ChildLinearity(); form.MdiParent = parent; }
+			if(App.UserLevel > (int)UserType.CommonUser) { form = new ChildMPCalibration(); form.MdiParent = parent; }
 			form = new ChildState(); form.MdiParent = parent; ChildState.ShowItems(ChildState.Item.CHS500, ChildState.Item.None);
 			form = new ChildBaseLineOld(); form.MdiParent = parent;
 			form = new ChildConfig(); form.MdiParent = parent;
@@ -348,7 +348,7 @@ namespace Pelbenor
 				// Power-user details describe only the first selected sample. They set the stored
 				// result beside a recalculation with the current config factors, so a change in
 				// calibration since the run shows up as a difference.
-				if(App.UserLevel > 5)
+				if(App.UserLevel > (int)UserType.CommonUser)
 				{
 					info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for(int i = 0; i < Channel.Instance.Count; i++)

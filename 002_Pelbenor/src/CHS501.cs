@@ -256,7 +256,7 @@ namespace Pelbenor
 			ChildComTest comTest = new ChildComTest();
 			comTest.MdiParent = parent;
 			// Linearity and MP calibration windows are created only for user levels above 5.
-			if(App.UserLevel > 5)
+			if(App.UserLevel > (int)UserType.CommonUser)
 			{
 				ChildLinearity linearity = new ChildLinearity();
 				linearity.MdiParent = parent;
@@ -580,7 +580,7 @@ namespace Pelbenor
 				// stored result, then a recalculation with the current configuration factors, so a
 				// calibration change since the run shows up as a difference. It must stay before
 				// the statistics loop, which reassigns b.
-				if(App.UserLevel > 5)
+				if(App.UserLevel > (int)UserType.CommonUser)
 				{
 					al.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for(int i = 0; i < Channel.Instance.Count; i++)

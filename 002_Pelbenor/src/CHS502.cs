@@ -469,7 +469,7 @@ namespace Pelbenor
         {
             new ChildComTest() { MdiParent = parent };
             // The linearity and calibration windows are created only for user levels above 5.
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 new ChildLinearity() { MdiParent = parent };
                 new ChildMPCalibration() { MdiParent = parent };
@@ -751,7 +751,7 @@ namespace Pelbenor
 
                 ArrayList list = new ArrayList();
 
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 

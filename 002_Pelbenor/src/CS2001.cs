@@ -616,7 +616,7 @@ namespace Pelbenor
         public override void Init(FormMain parent, bool config)
         {
             new ChildComTest { MdiParent = parent };
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 new ChildLinearity { MdiParent = parent };
                 new ChildMPCalibration { MdiParent = parent };
@@ -1064,7 +1064,7 @@ namespace Pelbenor
 
                 // Power users see, for each channel of the first selected result, the stored
                 // result and the result recalculated with the current configuration and moisture.
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     array.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int i = 0; i < Channel.Instance.Count; i++)

@@ -124,7 +124,7 @@ namespace Pelbenor
 		{
 			new ChildComTest().MdiParent = parent;
 			// Linearity and multipoint calibration windows open only for user levels above 5.
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity().MdiParent = parent;
 				new ChildMPCalibration().MdiParent = parent;
@@ -429,7 +429,7 @@ namespace Pelbenor
 				ArrayList al = new ArrayList();
 				// The first selected result shows its stored value next to a value recalculated
 				// with the current config factors and moisture.
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					al.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int n = 0; n < Channel.Instance.Count; n++)

@@ -259,7 +259,7 @@ namespace Pelbenor
             ChildComTest comTest = new ChildComTest(); comTest.MdiParent = parent;
             // The linearity and multipoint calibration windows are created only for user levels
             // above 5.
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 ChildLinearity linearity = new ChildLinearity(); linearity.MdiParent = parent;
                 ChildMPCalibration mpCalibration = new ChildMPCalibration(); mpCalibration.MdiParent = parent;
@@ -621,7 +621,7 @@ namespace Pelbenor
 
                 ArrayList al = new ArrayList();
 
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     al.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 

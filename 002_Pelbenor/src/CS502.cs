@@ -874,7 +874,7 @@ namespace Pelbenor
 			ChildComTest formComTest = new ChildComTest();
 			formComTest.MdiParent = parent;
 
-			if ( App.UserLevel > 5 )
+			if ( App.UserLevel > (int)UserType.CommonUser )
 			{
 				ChildLinearity formLinearity = new ChildLinearity();
 				formLinearity.MdiParent = parent;
@@ -1278,7 +1278,7 @@ namespace Pelbenor
 				// info box
 				ArrayList list = new ArrayList();
 
-				if ( App.UserLevel > 5 )
+				if ( App.UserLevel > (int)UserType.CommonUser )
 				{
 					list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for ( int n = 0; n < Channel.Instance.Count; n++ )

@@ -449,7 +449,7 @@ namespace Pelbenor
 			childComTest.MdiParent = parent;
 
 			// Linearity and calibration windows only above user level 5.
-			if(App.UserLevel>5)
+			if(App.UserLevel>(int)UserType.CommonUser)
 			{
 				ChildLinearity childLinearity = new ChildLinearity();
 				childLinearity.MdiParent = parent;
@@ -991,7 +991,7 @@ namespace Pelbenor
                 // Per channel: index, "*" if disabled, point count, stored result with raw value,
                 // then the result recalculated with the current factors. These lines describe the
                 // first selected record.
-                if(App.UserLevel>5)
+                if(App.UserLevel>(int)UserType.CommonUser)
                 {
                     a.Add(Lngo.Txt("Devices.Data.Info.PowerUser")); 
                     for(int i=0; i<Channel.Instance.Count; i++)

@@ -323,7 +323,7 @@ namespace Pelbenor
 		{
 			new ChildComTest() { MdiParent = parent };
 			// These windows are created only for user levels above 5.
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity() { MdiParent = parent };
 				new ChildMPCalibration() { MdiParent = parent };
@@ -913,7 +913,7 @@ namespace Pelbenor
 				}
 				ChildGraph.LoadGraph(data, ids, timeMax, 10, null);
 				ArrayList info = new ArrayList();
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++)

@@ -272,7 +272,7 @@ namespace Pelbenor
 		public override void Init(FormMain parent, bool config)
 		{
 			new ChildComTest { MdiParent = parent };
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity { MdiParent = parent };
 				new ChildMPCalibration { MdiParent = parent };
@@ -684,7 +684,7 @@ namespace Pelbenor
 				ArrayList all = new ArrayList();
 
 				// User Level
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					all.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++)

@@ -260,7 +260,7 @@ namespace Pelbenor
 		public override void Init(FormMain parent, bool config)
 		{
 			new ChildComTest().MdiParent = parent;
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity().MdiParent = parent;
 				new ChildMPCalibration().MdiParent = parent;
@@ -900,7 +900,7 @@ namespace Pelbenor
 				ArrayList info = new ArrayList();
 
 				// channels data for power user			
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{	
 					info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++)

@@ -85,7 +85,7 @@ namespace Pelbenor
 			ChildComTest childComTest = new ChildComTest();
 			childComTest.MdiParent = parent;
 			// Linearity and calibration windows appear only for user levels above 5.
-			if(App.UserLevel > 5)
+			if(App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity().MdiParent = parent;
 				new ChildMPCalibration().MdiParent = parent;
@@ -442,7 +442,7 @@ namespace Pelbenor
 				ArrayList information = new ArrayList();
 				// Power-user lines describe only the first selection: its stored value, then a
 				// recalculation using the current config factors and moisture.
-				if(App.UserLevel > 5)
+				if(App.UserLevel > (int)UserType.CommonUser)
 				{
 					information.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for(int i = 0; i < Channel.Instance.Count; i++)

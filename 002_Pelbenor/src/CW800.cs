@@ -181,7 +181,7 @@ public class CW800 : DeviceBase
 		childComTest.MdiParent = parent;
 
 		// Linearity and MP calibration windows exist only above user level 5.
-		if (App.UserLevel > 5)
+		if (App.UserLevel > (int)UserType.CommonUser)
 		{
 			ChildLinearity childLinearity = new ChildLinearity();
 			childLinearity.MdiParent = parent;
@@ -515,7 +515,7 @@ public class CW800 : DeviceBase
 			ArrayList info = new ArrayList();
 
 			// Additional data for power user
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 				for (int ch = 0; ch < Channel.Instance.Count; ch++)

@@ -187,7 +187,7 @@ namespace Pelbenor
 		public override void Init(FormMain parent, bool config)
 		{
 			new ChildComTest().MdiParent = parent;
-			if (App.UserLevel > 5) {
+			if (App.UserLevel > (int)UserType.CommonUser) {
 				new ChildLinearity().MdiParent = parent;
 				new ChildMPCalibration().MdiParent = parent;
 			}
@@ -581,7 +581,7 @@ namespace Pelbenor
 				ChildGraph.LoadGraph(data, ids, timemax, 10, temp);
 				ArrayList l = new ArrayList();
 				//PowerUser extension
-				if (App.UserLevel > 5) {
+				if (App.UserLevel > (int)UserType.CommonUser) {
 					l.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++) {
 						string s = string.Format("- {0}: ", i);

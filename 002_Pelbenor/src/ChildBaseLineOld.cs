@@ -213,8 +213,8 @@ namespace Pelbenor
 			if( !App.IsOfflineMode )
 				Start();
 
-			groupBoxPowerUser.Visible = App.UserLevel > 5;
-			groupBoxTest.Visible = App.UserLevel > 5;
+			groupBoxPowerUser.Visible = App.UserLevel > (int)UserType.CommonUser;
+			groupBoxTest.Visible = App.UserLevel > (int)UserType.CommonUser;
 		}
 
 		private void PelbenorCom_StatusUpdated()

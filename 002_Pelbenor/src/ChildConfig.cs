@@ -59,7 +59,7 @@ namespace Pelbenor
 
             // Users at level 6 or above always see every setting. The checkbox is hidden so they
             // cannot switch this off.
-            if (App.UserLevel >= 6)
+            if (App.UserLevel >= (int)UserType.PowerUser)
             {
                 _showAll = true;
                 xCheckBoxShowAll.Visible = false;

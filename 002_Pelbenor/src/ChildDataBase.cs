@@ -357,7 +357,7 @@ namespace Pelbenor
       dbGrid.ScrollToCurrent();
       //
       groupBoxPowerUser.Visible = App.UserLevel > 11;
-      if(Profile.Instance.SimpleRights && App.UserLevel < 6)
+      if(Profile.Instance.SimpleRights && App.UserLevel < (int)UserType.PowerUser)
         groupBox1.Visible = false;
       //
       FormMain.FKeyPressed += new FormMain.FKeyDelegate(FormMain_FKeyPressed);

@@ -82,7 +82,7 @@ namespace Pelbenor
 
 			// Below level 6 only the basic readings remain; AutoSize shrinks the heater box to
 			// them.
-			if (App.UserLevel < 6)
+			if (App.UserLevel < (int)UserType.PowerUser)
 			{
 				groupBoxInfo.Visible
 					= groupBoxGraph.Visible

@@ -311,7 +311,7 @@ namespace Pelbenor
       {
          get
          {
-            return _admin && App.UserLevel < 6;
+            return _admin && App.UserLevel < (int)UserType.PowerUser;
          }
       }
 
@@ -326,7 +326,7 @@ namespace Pelbenor
       public override bool CanResetValue(object component)
       {
          if (_reset)
-            return !_admin || App.UserLevel >= 6;
+            return !_admin || App.UserLevel >= (int)UserType.PowerUser;
          else
             return _property.CanResetValue((component as ConfigWrapper).Unwrap);
       }

@@ -504,7 +504,7 @@ namespace Pelbenor
 			UpdateFactors();
 
 			// The reset group is shown only for user levels above 5.
-			if(App.UserLevel > 5)
+			if(App.UserLevel > (int)UserType.CommonUser)
 				groupBoxPowerUser.Visible = true;
 
 			comboBoxUnits.DataSource = Units.GetCommonList();

@@ -93,7 +93,7 @@ namespace Pelbenor {
 			UpdateFactors();
 
 			// Reset is offered only above user level 5.
-			if (App.UserLevel > 5) groupBoxPowerUser.Visible = true;
+			if (App.UserLevel > (int)UserType.CommonUser) groupBoxPowerUser.Visible = true;
 
 			comboBoxUnits.DataSource = Units.GetCommonList();
 			// The saved UnitIndex is applied unchecked, so it must be a valid index into the

@@ -401,7 +401,7 @@ namespace Pelbenor
       for(int i=0; i<_state.Columns.Length; i++)
         listView.Columns[i].Width = _state.Columns[i];
       // Above level 5, the power-user group takes the place of the user group.
-      if(App.UserLevel > 5)
+      if(App.UserLevel > (int)UserType.CommonUser)
       {
         groupBoxPowerUser.Visible = true;
         groupBoxPowerUser.Top = groupBoxUser.Top;

@@ -54,7 +54,7 @@ namespace Pelbenor
       // IndexOf gives -1 for a port outside COM1..COM20, leaving no selection and an empty port
       // name for the test.
       comboBoxCom.SelectedIndex = comboBoxCom.Items.IndexOf(Profile.Instance.CommunicationPort);
-      if (App.UserLevel > 5) groupBoxPowerUser.Visible = true;
+      if (App.UserLevel > (int)UserType.CommonUser) groupBoxPowerUser.Visible = true;
 
       // The test starts once the window exists, so that its messages reach it through Invoke.
       // Mono raises Load before it records the window's thread (InvokeRequired is false until

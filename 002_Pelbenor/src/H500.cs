@@ -214,7 +214,7 @@ namespace Pelbenor
 			ChildComTest childComTest = new ChildComTest();
 			childComTest.MdiParent = parent;
 
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				ChildLinearity childLinearity = new ChildLinearity();
 				childLinearity.MdiParent = parent;
@@ -515,7 +515,7 @@ namespace Pelbenor
 				ChildGraph.LoadGraph(data, ids, maxVisTicks);
 
 				ArrayList list = new ArrayList();
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < 2; i++)

@@ -311,7 +311,7 @@ namespace Pelbenor {
     public override void Init(FormMain parent, bool config) {
       new ChildComTest().MdiParent = parent;
       // Linearity and MP calibration windows are shown only above user level 5.
-      if (App.UserLevel > 5) {
+      if (App.UserLevel > (int)UserType.CommonUser) {
         new ChildLinearity().MdiParent = parent;
         new ChildMPCalibration().MdiParent = parent;
       }
@@ -580,7 +580,7 @@ namespace Pelbenor {
         // ---
         ArrayList al = new ArrayList();
         // ---
-        if (App.UserLevel > 5) {
+        if (App.UserLevel > (int)UserType.CommonUser) {
           // ---
           al.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
           for (int i = 0; i < 2; i++) {

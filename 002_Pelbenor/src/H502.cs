@@ -160,7 +160,7 @@ namespace Pelbenor {
 
         public override void Init(FormMain parent, bool config) {
             new ChildComTest().MdiParent = parent;
-            if (App.UserLevel > 5) {
+            if (App.UserLevel > (int)UserType.CommonUser) {
                 new ChildLinearity().MdiParent = parent;
                 new ChildMPCalibration().MdiParent = parent;
             }
@@ -646,7 +646,7 @@ namespace Pelbenor {
                 ChildGraph.LoadGraph(data, ids, timeMax, 10, null);
 
                 ArrayList list = new ArrayList();
-                if (App.UserLevel > 5) {
+                if (App.UserLevel > (int)UserType.CommonUser) {
                     list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int i = 0; i < 2; i++) {
                         string line = string.Format("- {0}: ", i);

@@ -295,7 +295,7 @@ namespace Pelbenor {
             {
                 MdiParent = parent
             };
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 new ChildLinearity
                 {
@@ -1003,7 +1003,7 @@ namespace Pelbenor {
                 }
                 ChildGraph.LoadGraph(array, ids, num, 10.0, null);
                 ArrayList arrayList = new ArrayList();
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     arrayList.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int j = 0; j < Channel.Instance.Count; j++)

@@ -439,7 +439,7 @@ namespace Pelbenor
 			ChildComTest child_com_test = new ChildComTest();
 			child_com_test.MdiParent = parent;
 			
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				ChildLinearity child_linearity = new ChildLinearity();
 				child_linearity.MdiParent = parent;
@@ -1104,7 +1104,7 @@ namespace Pelbenor
 				ChildGraph.LoadGraph(ar, ids, time_max, 10, null);
 			
 				ArrayList list = new ArrayList();
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++)

@@ -195,7 +195,7 @@ namespace Pelbenor {
 			new ChildComTest() { MdiParent = parent };
 			// The chart and multi-component calibration windows appear only for user levels above
 			// 5.
-			if(App.UserLevel > 5) {
+			if(App.UserLevel > (int)UserType.CommonUser) {
 				// Графики метрологических характеристик
 				new ChildLinearity() { MdiParent = parent };
 				// Калибровка многокомпонентных баллонов
@@ -803,7 +803,7 @@ namespace Pelbenor {
 				// For each channel of the first selection, shows the stored result and one
 				// recalculated with the current config. "*" marks a disabled channel, and the
 				// brackets hold the point count.
-				if (App.UserLevel > 5) {
+				if (App.UserLevel > (int)UserType.CommonUser) {
 					info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++) {
 						string s = String.Format("- {0}: ", i);

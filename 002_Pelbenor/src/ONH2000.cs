@@ -893,7 +893,7 @@ namespace Pelbenor
 		public override void Init(FormMain parent, bool config)
 		{
 			new ChildComTest { MdiParent = parent };
-			if (App.UserLevel > 5)
+			if (App.UserLevel > (int)UserType.CommonUser)
 			{
 				new ChildLinearity { MdiParent = parent };
 				new ChildMPCalibration { MdiParent = parent };
@@ -1612,7 +1612,7 @@ namespace Pelbenor
 
 				// info
 				ArrayList infos = new ArrayList();
-				if (App.UserLevel > 5)
+				if (App.UserLevel > (int)UserType.CommonUser)
 				{
 					infos.Add(Lngo.Txt ("Devices.Data.Info.PowerUser"));
 					for (int i = 0; i < Channel.Instance.Count; i++)

@@ -829,7 +829,7 @@ namespace Pelbenor
         public override void Init(FormMain parent, bool config)
         {
             new ChildComTest().MdiParent = parent;
-            if ( App.UserLevel > 5 )
+            if ( App.UserLevel > (int)UserType.CommonUser )
             {
                 new ChildLinearity().MdiParent = parent;
                 new ChildMPCalibration().MdiParent = parent;
@@ -990,7 +990,7 @@ namespace Pelbenor
 
                 ChildGraph.LoadGraph(data, ids, timeMax, 10.0, null);
                 ArrayList created = new ArrayList();
-                if ( App.UserLevel > 5 )
+                if ( App.UserLevel > (int)UserType.CommonUser )
                 {
                     created.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for ( int i = 0; i < Channel.Instance.Count; i++ )

@@ -258,7 +258,7 @@ namespace Pelbenor
         public override void Init(FormMain parent, bool config)
         {
             new ChildComTest().MdiParent = parent;
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 new ChildLinearity().MdiParent = parent;
                 new ChildMPCalibration().MdiParent = parent;
@@ -615,7 +615,7 @@ namespace Pelbenor
                 ArrayList info = new ArrayList();
                 // The detail lines describe only the first selected sample: its stored result,
                 // then the same data recalculated with the current config factors.
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     info.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int i = 0; i < Channel.Instance.Count; i++)

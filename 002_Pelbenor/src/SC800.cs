@@ -78,8 +78,8 @@ public override bool StartupTest()
 public override void Init(FormMain parent, bool config)
   {
   new ChildComTest(){MdiParent=parent};
-  if (App.UserLevel > 5) new ChildLinearity(){MdiParent=parent};
-  if (App.UserLevel > 5) new ChildMPCalibration(){MdiParent=parent};
+  if (App.UserLevel > (int)UserType.CommonUser) new ChildLinearity(){MdiParent=parent};
+  if (App.UserLevel > (int)UserType.CommonUser) new ChildMPCalibration(){MdiParent=parent};
   new ChildState(){MdiParent=parent};    ChildState.ShowItems(ChildState.Item.CHS500, ChildState.Item.None);
   new ChildBaseLineOld(){MdiParent=parent};
   new ChildConfig(){MdiParent=parent};
@@ -408,7 +408,7 @@ public override string[] CurrentChanged(DateTime[] ids)
     ChildGraph.LoadGraph(data, ids, maxtime, 10, null);
     ArrayList list = new ArrayList();
 
-    if (App.UserLevel > 5)
+    if (App.UserLevel > (int)UserType.CommonUser)
       {
       list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
       for(int c=0; c<Channel.Instance.Count; c++)

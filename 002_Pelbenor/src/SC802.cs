@@ -521,7 +521,7 @@ namespace Pelbenor
             ChildComTest childComTest = new ChildComTest();
             childComTest.MdiParent = parent;
 
-            if (App.UserLevel > 5)
+            if (App.UserLevel > (int)UserType.CommonUser)
             {
                 ChildLinearity childLinearity = new ChildLinearity();
                 childLinearity.MdiParent = parent;
@@ -917,7 +917,7 @@ namespace Pelbenor
                 ArrayList list = new ArrayList();
                 // The diagnostic block describes only the first selected result. For each channel
                 // it shows the stored result and the result recalculated with the current factors.
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int i = 0; i < Channel.Instance.Count; i++)
