@@ -152,7 +152,7 @@ namespace Pelbenor
 
 			// Position is read after the checks above, so those checks use the value from the
 			// previous update.
-			_position2 = PelbenorCom.Adc[6] > 2.5;
+			_position2 = PelbenorCom.Adc[PelbenorCom.AdcPowerSwitch2] > 2.5;
 			if (_position2) ChildStatus.DeleteStatus(Msg.Status.Error.PowerSwitch2);
 			else ChildStatus.AddStatus(Msg.Status.Error.PowerSwitch2);
 
@@ -494,7 +494,7 @@ namespace Pelbenor
 					// every tick.
 					if (_blob.Ticks > 5 && PelbenorCom.PwmNow != 0 && _position2)
 					{
-						if (PelbenorCom.Adc[24] > -20) ChildStatus.AddStatus(Msg.Status.Error.GridCurrent);
+						if (PelbenorCom.Adc[PelbenorCom.AdcGridCurrent] > -20) ChildStatus.AddStatus(Msg.Status.Error.GridCurrent);
 						if (PelbenorCom.PwmINow < 50) ChildStatus.AddStatus(Msg.Status.Error.FurnaceCurrent);
 						if (PelbenorCom.PwmUNow < 1000) ChildStatus.AddStatus(Msg.Status.Error.FurnaceVoltage);
 					}

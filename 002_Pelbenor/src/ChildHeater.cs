@@ -171,12 +171,12 @@ namespace Pelbenor
 			labelTref.Text = PelbenorCom.TRef.ToString("F1", App.NumberFormat);
 			// Version 2 boards read the reference from ADC channel 31 and the thermocouple from
 			// 30; others use 8 and 7.
-			toolTip.SetToolTip(labelTref, (PelbenorCom.IsVersion2 ? PelbenorCom.Adc[31].ToString("F3", App.NumberFormat) : PelbenorCom.Adc[8].ToString("F3", App.NumberFormat)) + Msg.Units.Volt);
+			toolTip.SetToolTip(labelTref, (PelbenorCom.IsVersion2 ? PelbenorCom.Adc[PelbenorCom.AdcTref].ToString("F3", App.NumberFormat) : PelbenorCom.Adc[8].ToString("F3", App.NumberFormat)) + Msg.Units.Volt);
 
 			labelTcouple.Text = PelbenorCom.TCouple.ToString("F1", App.NumberFormat);
 			toolTip.SetToolTip(labelTcouple,
 				PelbenorCom.TCoupleOriginal.ToString("F1", App.NumberFormat) + " / "
-				+ (PelbenorCom.IsVersion2 ? PelbenorCom.Adc[30].ToString("F3", App.NumberFormat) : PelbenorCom.Adc[7].ToString("F3", App.NumberFormat)) + Msg.Units.Volt
+				+ (PelbenorCom.IsVersion2 ? PelbenorCom.Adc[PelbenorCom.AdcFurnaceTemperature].ToString("F3", App.NumberFormat) : PelbenorCom.Adc[7].ToString("F3", App.NumberFormat)) + Msg.Units.Volt
 				);
 			labelSlope.Text = Heater.Slope.ToString("F1", App.NumberFormat);
 

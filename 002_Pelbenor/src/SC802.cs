@@ -395,7 +395,7 @@ namespace Pelbenor
                     // the fifth update above the threshold. This gives the water flow time to
                     // build up after output 4 opens. The count resets only once the temperature
                     // drops back to the threshold.
-                    if (_waterTime++ > 3 && PelbenorCom.Adc[26] < 3)
+                    if (_waterTime++ > 3 && PelbenorCom.Adc[PelbenorCom.AdcIRFWaterFlow] < 3)
                     {
                         if (Analysis.IsRunning)
                         {
@@ -621,7 +621,7 @@ namespace Pelbenor
                 // Each wait below polls once per ComWait tick. A stop request leaves the method
                 // with false, and no result is saved.
                 ChildStatus.SetStatus(Msg.Status.Error.PowerSwitch3, false);
-                while (PelbenorCom.Adc[24] < 5)
+                while (PelbenorCom.Adc[PelbenorCom.AdcPowerSwitchPosition3] < 5)
                 {
                     wait.Wait();
                     if (Analysis.IsStop) return false;
