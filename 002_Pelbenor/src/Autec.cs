@@ -642,10 +642,10 @@ namespace Pelbenor
 				writeBuffer.Add(writeBytes[i]);
 				// DLE stuffing: each payload DLE is doubled so the receiver can tell it apart from
 				// the DLE ETX end mark.
-				if (writeBytes[i] == _dle) writeBuffer.Add((byte)_dle);
+				if (writeBytes[i] == _dle) writeBuffer.Add(_dle);
 			}
-			writeBuffer.Add((byte)_dle);
-			writeBuffer.Add((byte)_etx);
+			writeBuffer.Add(_dle);
+			writeBuffer.Add(_etx);
 			// The CRC is the XOR of the stuffed payload plus DLE ETX, with STX left out. A reply
 			// of 01 00 00 is sent as 01 00 00 10 03 and gets CRC 01^10^03 = 0x12.
 			byte crc = 0;

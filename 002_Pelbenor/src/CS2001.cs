@@ -1131,7 +1131,7 @@ namespace Pelbenor
         /// </summary>
         public override String GetSampleDescription(DateTime id)
         {
-            var row = (DataRowView)_results.DefaultView[_results.DefaultView.Find(id)];
+            var row = _results.DefaultView[_results.DefaultView.Find(id)];
             var result = row["sample"].ToString();
             if (Channel.Instance.IsElement('C')) result += String.Format(" ({0})", FormatResult.Format(row["c"]));
             if (Channel.Instance.IsElement('S')) result += String.Format(" ({0})", FormatResult.Format(row["s"]));
@@ -1240,7 +1240,7 @@ namespace Pelbenor
         /// </summary>
         public override ChildReport.ItemInfo GetReportItem(DateTime id)
         {
-            var row = (DataRowView)_results.DefaultView[_results.DefaultView.Find(id)];
+            var row = _results.DefaultView[_results.DefaultView.Find(id)];
             var blob = (BLOB)BLOBBase.Deserialize((byte[])row["blob"], typeof(BLOB));
 
             var data = Common.DecodeForCalculation(blob.Data);

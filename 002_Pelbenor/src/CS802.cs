@@ -746,7 +746,7 @@ namespace Pelbenor
 
 		public override string GetSampleDescription(DateTime id)
 		{
-			DataRowView row = (DataRowView)_results.DefaultView[_results.DefaultView.Find(id)];
+			DataRowView row = _results.DefaultView[_results.DefaultView.Find(id)];
 			string text = row["sample"].ToString();
 			if (Channel.Instance.IsElement('C')) text += string.Format(" ({0})", FormatResult.Format(row["c"]));
 			if (Channel.Instance.IsElement('S')) text += string.Format(" ({0})", FormatResult.Format(row["s"]));
@@ -777,7 +777,7 @@ namespace Pelbenor
 
 		public override ChildReport.ItemInfo GetReportItem(DateTime id)
 		{
-			DataRowView dataRow = (DataRowView)_results.DefaultView[_results.DefaultView.Find(id)];
+			DataRowView dataRow = _results.DefaultView[_results.DefaultView.Find(id)];
 			BLOB blob = (BLOB)BLOBBase.Deserialize((byte[])dataRow["blob"], typeof(BLOB));
 			double[][] data = Common.DecodeForCalculation(blob.Data);
 

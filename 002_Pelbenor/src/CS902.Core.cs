@@ -454,7 +454,7 @@ namespace Pelbenor
 						double d = blobBase.Results[i];
 						d = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), d, false);
 						information.Add(String.Format("{0} ({1})", FormatResult.Format(d), blobBase.Results[i].ToString(App.NumberFormat)));
-						d = ((Config)_config).Factors[i].CalculateResult(Common.DecodeForCalculation(blobBase.Data)[i], blobBase.SampleWeight, blobBase.Pressure) / (1 - GetMoisture(ids[0]) / 100);
+						d = _config.Factors[i].CalculateResult(Common.DecodeForCalculation(blobBase.Data)[i], blobBase.SampleWeight, blobBase.Pressure) / (1 - GetMoisture(ids[0]) / 100);
 						d = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), d, false);
 						information.Add(String.Format("{0} ({1})", FormatResult.Format(d), d.ToString(App.NumberFormat)));
 					}
@@ -526,7 +526,7 @@ namespace Pelbenor
 				return (string[])information.ToArray(typeof(string));
 			}
 			else
-				ChildGraph.LoadGraph(null, null, ((Config)_config).TimeMax, 10, null);
+				ChildGraph.LoadGraph(null, null, _config.TimeMax, 10, null);
 			return null;
 		}
 
@@ -703,7 +703,7 @@ namespace Pelbenor
 					info.Name = Extension.AddIndex(Msg.Column.Recalculated, i);
 					// Uses the current config factors, not the ones stored with the result, so
 					// later calibration changes show here.
-					info.Value = ((Config)_config).Factors[i].CalculateResult(results[i], blob.SampleWeight, blob.Pressure) / (1 - (double)row["moisture"] / 100);
+					info.Value = _config.Factors[i].CalculateResult(results[i], blob.SampleWeight, blob.Pressure) / (1 - (double)row["moisture"] / 100);
 					info.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(i), (double)info.Value, false);
 					info.Text = FormatResult.Format(info.Value);
 					if((double)info.Value >= 1000) info.Value = Double.NaN;

@@ -413,7 +413,7 @@ namespace Pelbenor
                 blob.TimeMax = config.TimeMax;
                 blob.Ticks = 0;
                 blob.Application = config.Name;
-                blob.Pressure = (double)ChildState.AtmosphericPressure;
+                blob.Pressure = ChildState.AtmosphericPressure;
 
                 // Every sample in the loop is offset against these averages.
                 for (int i = 0; i < Channel.Instance.Count; i++)

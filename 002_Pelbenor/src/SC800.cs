@@ -242,7 +242,7 @@ public override bool AnalysisStart(double sampleWeight, string sampleId)
     BLOB blob = new BLOB();
     // Records the unit system in force for this run, so ShouldBeHidden can hide the result after
     // the units are switched.
-    blob.Mode = (BLOB.ModeType)(isUnitXSurface ? BLOB.ModeType.Surface : BLOB.ModeType.Concentration);
+    blob.Mode = isUnitXSurface ? BLOB.ModeType.Surface : BLOB.ModeType.Concentration;
     blob.SampleID = sampleId;
     blob.SampleWeight = sampleWeight;
     blob.TimeMax = conf.TimeMax;
@@ -391,14 +391,14 @@ public override string[] CurrentChanged(DateTime[] ids)
   {
   if (ids != null)
     {
-    BLOBBase main = (BLOBBase)GetBLOB(ids[0]);
+    BLOBBase main = GetBLOB(ids[0]);
     // Each selected id gets four graph slots, c*4 to c*4+3, one per channel. A blob with more than
     // four data arrays would not fit.
     double[][] data = new double[ids.Length*4][];
     int maxtime = main.TimeMax;
     for(int c=0; c<ids.Length; c++)
       {
-      BLOBBase blob = (BLOBBase)GetBLOB(ids[c]);
+      BLOBBase blob = GetBLOB(ids[c]);
       if (blob.Data != null)
         {
         for(int a=0; a<blob.Data.Length; a++) data[c*4 + a] = blob.Data[a];
@@ -438,7 +438,7 @@ public override string[] CurrentChanged(DateTime[] ids)
       ArrayList n = new ArrayList();
       foreach(DateTime id in ids)
         {
-        main = (BLOBBase)GetBLOB(id);
+        main = GetBLOB(id);
         double d = Common.GetResult('X', main, false);
         // Values of 1000 or more and hidden results are left out of the average and deviation.
         if (d<1000 && !ShouldBeHidden((BLOB)main)) n.Add(d);
