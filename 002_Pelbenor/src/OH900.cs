@@ -202,30 +202,30 @@ namespace Pelbenor {
 
         protected override void UpdateRow(DataRow row)
         {
-            OH900.BLOB bLOB = (OH900.BLOB)BLOBBase.Deserialize((byte[])row["blob"], typeof(OH900.BLOB));
-            row["sample"] = bLOB.SampleID;
-            row["weight"] = bLOB.SampleWeight;
+            OH900.BLOB blob = (OH900.BLOB)BLOBBase.Deserialize((byte[])row["blob"], typeof(OH900.BLOB));
+            row["sample"] = blob.SampleID;
+            row["weight"] = blob.SampleWeight;
             // Ticks are counted twice per second, so halving gives seconds.
-            row["time"] = bLOB.Ticks / 2;
-            row["application"] = bLOB.Application;
+            row["time"] = blob.Ticks / 2;
+            row["application"] = blob.Application;
             if (Channel.Instance.IsElement('O'))
             {
-                row["o"] = Common.GetResult('O', bLOB, false);
+                row["o"] = Common.GetResult('O', blob, false);
             }
             if (Channel.Instance.IsElement('H'))
             {
-                row["h"] = Common.GetResult('H', bLOB, false);
+                row["h"] = Common.GetResult('H', blob, false);
             }
-            double[][] array = Common.DecodeForCalculation(bLOB.Data);
+            double[][] raws = Common.DecodeForCalculation(blob.Data);
             for (int i = 0; i < Channel.Instance.Count; i++)
             {
                 // Disabled channels show NaN instead of a value.
-                if (bLOB.Channels[i])
+                if (blob.Channels[i])
                 {
-                    row[Extension.AddIndex("channel", i)] = bLOB.Results[i];
+                    row[Extension.AddIndex("channel", i)] = blob.Results[i];
                     // The area is the result with unit weight, pressure and calibration, using the
                     // stored linearity.
-                    row[Extension.AddIndex("area", i)] = Factor.CalculateResult(array[i], bLOB.Factors[i].Linearity, 1.0, 1.0, 1.0, null, 0.0, 100.0);
+                    row[Extension.AddIndex("area", i)] = Factor.CalculateResult(raws[i], blob.Factors[i].Linearity, 1.0, 1.0, 1.0, null, 0.0, 100.0);
                 }
                 else
                 {
@@ -233,7 +233,7 @@ namespace Pelbenor {
                     row[Extension.AddIndex("area", i)] = double.NaN;
                 }
             }
-            row["channels"] = Common.DecodeChannels(bLOB.Channels);
+            row["channels"] = Common.DecodeChannels(blob.Channels);
         }
 
         public override BLOBBase GetBLOB(DateTime id)
