@@ -239,18 +239,15 @@ namespace Pelbenor {
         public override BLOBBase GetBLOB(DateTime id)
         {
             // Returns null on any failure, including an id with no row.
-            BLOBBase result;
             try
             {
-                result = (OH900.BLOB)BLOBBase.Deserialize((byte[])this._results.Rows.Find(id)["blob"], typeof(OH900.BLOB));
-                return result;
+                return (OH900.BLOB)BLOBBase.Deserialize((byte[])this._results.Rows.Find(id)["blob"], typeof(OH900.BLOB));
             }
             catch (Exception e)
             {
                 App.DumpError(e, "Can't OH900.GetBLOB for id = " + id);
             }
-            result = null;
-            return result;
+            return null;
         }
 
         public override bool StartupTest()
