@@ -265,12 +265,12 @@ namespace Pelbenor {
                 }
                 Common.StartupCheckEeprom(0u);
                 // Bit 8 is always set. Bit 64 is set only while bit 32768 is clear.
-                uint num = 8u;
+                uint outputs = 8u;
                 if ((Com.DigitalOutputs & 32768u) == 0u)
                 {
-                    num |= 64u;
+                    outputs |= 64u;
                 }
-                Com.SendDigitalOutputs(num, 0u);
+                Com.SendDigitalOutputs(outputs, 0u);
                 // Starts the alarm memory from the live input, so a missing pressure at startup is
                 // restored by Com_ComEvent once pressure returns.
                 this._noPressure = ((Com.DigitalInputs & 1u) != 0u);
