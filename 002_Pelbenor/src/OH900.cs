@@ -403,7 +403,7 @@ namespace Pelbenor {
                 // Runs on a copy of the configuration so edits made during the run do not change
                 // it halfway.
                 OH900.Config config = (OH900.Config)this._config.Clone();
-                Common.TCLevelClass[] array = (Common.TCLevelClass[])config.TCLevel.Clone();
+                Common.TCLevelClass[] backupTCLevel = (Common.TCLevelClass[])config.TCLevel.Clone();
                 if (Furnace.IsOpened(false))
                 {
                     Furnace.Use(false, false);
@@ -420,7 +420,7 @@ namespace Pelbenor {
                     }
                 }
                 // The GasT3 countdown in ticks used by the calibration run in stage 9.
-                int num = config.GasT3 * 2;
+                int gasT3Ticks = config.GasT3 * 2;
                 // A sample weight of -1 selects the gas-calibration run. It opens gas valves
                 // instead of powering the furnace, and its weight is replaced by BlankWeight after
                 // the run.
@@ -465,50 +465,50 @@ namespace Pelbenor {
                 }
                 // Freezes the baseline window for the duration of the run. Stage 8 releases it.
                 ChildBaseLineOld.Halted = true;
-                ArrayList[] array2 = new ArrayList[Channel.Instance.Count];
+                ArrayList[] channels = new ArrayList[Channel.Instance.Count];
                 for (int k = 0; k < Channel.Instance.Count; k++)
                 {
-                    array2[k] = new ArrayList(config.TimeMinArray[k] * 2);
+                    channels[k] = new ArrayList(config.TimeMinArray[k] * 2);
                 }
-                OH900.BLOB bLOB = new OH900.BLOB();
-                bLOB.SampleID = sampleId;
-                bLOB.SampleWeight = sampleWeight;
-                bLOB.TimeMax = config.TimeMax;
-                bLOB.Ticks = 0;
-                bLOB.Application = config.Name;
-                bLOB.Pressure = ChildState.AtmosphericPressure;
+                OH900.BLOB blob = new OH900.BLOB();
+                blob.SampleID = sampleId;
+                blob.SampleWeight = sampleWeight;
+                blob.TimeMax = config.TimeMax;
+                blob.Ticks = 0;
+                blob.Application = config.Name;
+                blob.Pressure = ChildState.AtmosphericPressure;
                 for (int l = 0; l < Channel.Instance.Count; l++)
                 {
-                    bLOB.Averages[l] = ChildBaseLineOld.Average(l);
+                    blob.Averages[l] = ChildBaseLineOld.Average(l);
                 }
                 if (Channel.Instance.IsChannel(0) && config.Channel1)
                 {
-                    bLOB.Channels[0] = true;
+                    blob.Channels[0] = true;
                 }
                 if (Channel.Instance.IsChannel(1) && config.Channel2)
                 {
-                    bLOB.Channels[1] = true;
+                    blob.Channels[1] = true;
                 }
                 if (Channel.Instance.IsChannel(2) && config.Channel3)
                 {
-                    bLOB.Channels[2] = true;
+                    blob.Channels[2] = true;
                 }
                 if (Channel.Instance.IsChannel(3) && config.Channel4)
                 {
-                    bLOB.Channels[3] = true;
+                    blob.Channels[3] = true;
                 }
-                bLOB.Comporator = config.ComporatorArray;
+                blob.Comporator = config.ComporatorArray;
                 for (int m = 0; m < Channel.Instance.Count; m++)
                 {
                     // Factors are cloned into the BLOB so the stored result keeps the calibration
                     // used for this run.
-                    bLOB.Factors[m] = (Factor)config.Factors[m].Clone();
+                    blob.Factors[m] = (Factor)config.Factors[m].Clone();
                 }
                 Comparator comparator = new Comparator(config);
                 this._flowTime = 0;
-                int num2 = 0;
-                double[] array3 = null;
-                bool flag = false;
+                int stage = 0;
+                double[] temperatureProgram = null;
+                bool sampleDropped = false;
                 // One pass per communication event. Every time setting is compared with the
                 // setting times two, and ticks / 2 is the stage time shown in seconds.
                 for (int ticks = 0; ; )
@@ -529,13 +529,13 @@ namespace Pelbenor {
                     {
                         break;
                     }
-                    bool flag2 = false;
-                    string text = string.Format("{0}: {1}\n", Msg.Status.Info.StageTime, ticks / 2);
-                    switch (num2)
+                    bool stageEnd = false;
+                    string info = string.Format("{0}: {1}\n", Msg.Status.Info.StageTime, ticks / 2);
+                    switch (stage)
                     {
                         case 0:
                             ChildStatus.SetStatus(Msg.Status.Outgassing, false);
-                            num2++;
+                            stage++;
                             ticks = 0;
                             // If power is still above the off level, it is dropped to -5 and
                             // allowed 2 s before the outputs switch. This applies only when a
@@ -580,7 +580,7 @@ namespace Pelbenor {
                             if (ticks >= config.TimeOutgas * 2)
                             {
                                 ChildStatus.SetStatus(Msg.Status.Purging, false);
-                                num2++;
+                                stage++;
                                 ticks = 0;
                                 if (sampleWeight != -1.0)
                                 {
@@ -605,7 +605,7 @@ namespace Pelbenor {
 											Com.Dac[0],
 											Com.Dac[1],
 											Com.Dac[2],
-											array[0].Power1
+											backupTCLevel[0].Power1
 										});
                                     }
                                 }
@@ -623,21 +623,21 @@ namespace Pelbenor {
                                 {
                                     ChildStatus.SetStatus(Msg.Status.ManualLoad, false);
                                     ChildAnalysis.FurnaceEnable(true);
-                                    num2++;
+                                    stage++;
                                     ticks = 0;
                                 }
                                 else
                                 {
                                     ChildStatus.SetStatus(Msg.Status.Stabilizing, false);
                                     ticks = 0;
-                                    num2 = 6;
+                                    stage = 6;
                                 }
                             }
                             break;
                         case 3:
                             if ((Com.DigitalOutputs & 32768u) == 0u)
                             {
-                                num2++;
+                                stage++;
                             }
                             break;
                         case 4:
@@ -645,7 +645,7 @@ namespace Pelbenor {
                             {
                                 ChildAnalysis.FurnaceEnable(false);
                                 ticks = 0;
-                                num2++;
+                                stage++;
                             }
                             break;
                         case 5:
@@ -654,7 +654,7 @@ namespace Pelbenor {
                             if (ticks > config.TimePurge * 2)
                             {
                                 ticks = 0;
-                                num2++;
+                                stage++;
                                 ChildStatus.SetStatus(Msg.Status.Stabilizing, false);
                             }
                             break;
@@ -666,13 +666,13 @@ namespace Pelbenor {
                                 if (!config.ManualLoad)
                                 {
                                     ChildStatus.SetStatus(Msg.Status.SampleDrop, false);
-                                    num2++;
+                                    stage++;
                                     ticks = 0;
                                     Com.SendDigitalOutputs(128u, 0u);
                                 }
                                 else
                                 {
-                                    num2 = 8;
+                                    stage = 8;
                                 }
                             }
                             break;
@@ -681,7 +681,7 @@ namespace Pelbenor {
                             // counts as dropped, which enables SampleDropAfter.
                             if (ticks > 4)
                             {
-                                flag = true;
+                                sampleDropped = true;
                                 if (config.SampleShake > 0)
                                 {
                                     // With SampleShake, output 128 stays off until 4 + SampleShake
@@ -693,7 +693,7 @@ namespace Pelbenor {
                                         Thread.Sleep(Profile.Instance.HiddenSampleShakePulse);
                                         Com.SendDigitalOutputs(0u, 128u);
                                         ticks = 0;
-                                        num2++;
+                                        stage++;
                                     }
                                     else
                                     {
@@ -707,7 +707,7 @@ namespace Pelbenor {
                                 else
                                 {
                                     ticks = 0;
-                                    num2++;
+                                    stage++;
                                 }
                             }
                             break;
@@ -724,28 +724,28 @@ namespace Pelbenor {
                             // stage.
                             ChildBaseLineOld.Stop();
                             ChildStatus.SetStatus(Msg.Status.Analysis, false);
-                            int num3 = 0;
-                            Common.TCLevelClass[] array4 = array;
+                            int totalTime = 0;
+                            Common.TCLevelClass[] array4 = backupTCLevel;
                             for (int n = 0; n < array4.Length; n++)
                             {
-                                Common.TCLevelClass tCLevelClass = array4[n];
-                                num3 += tCLevelClass.Time;
+                                Common.TCLevelClass tcLevel = array4[n];
+                                totalTime += tcLevel.Time;
                             }
                             // The ramp has two entries per second of each TC level, and stage 9
                             // plays back one entry per tick.
-                            array3 = new double[num3 * 2];
-                            int num4 = 0;
-                            for (int num5 = 0; num5 < array.Length; num5++)
+                            temperatureProgram = new double[totalTime * 2];
+                            int index = 0;
+                            for (int i = 0; i < backupTCLevel.Length; i++)
                             {
-                                double power = array[num5].Power1;
+                                double power = backupTCLevel[i].Power1;
                                 // Linear ramp in half-second steps: step = (Power2 - Power1) /
                                 // Time / 2. For example, Time 10, Power1 2 and Power2 4 give 20
                                 // entries 2.0, 2.1 ... 3.9, so the last entry stops one step short
                                 // of Power2. The default level (30, 3, 3) gives 60 entries of 3.0.
-                                double num6 = (array[num5].Power2 - power) / array[num5].Time / 2.0;
-                                for (int num7 = 0; num7 < array[num5].Time * 2; num7++)
+                                double step = (backupTCLevel[i].Power2 - power) / backupTCLevel[i].Time / 2.0;
+                                for (int j = 0; j < backupTCLevel[i].Time * 2; j++)
                                 {
-                                    array3[num4++] = (double)num7 * num6 + power;
+                                    temperatureProgram[index++] = (double)j * step + power;
                                 }
                             }
                             // With continuous power, bit 2 is still on from stage 0. Otherwise it
@@ -759,10 +759,10 @@ namespace Pelbenor {
 									Com.Dac[0],
 									Com.Dac[1],
 									Com.Dac[2],
-									array3[0]
+									temperatureProgram[0]
 								});
                             }
-                            num2++;
+                            stage++;
                             ticks = 0;
                             break;
                         case 9:
@@ -772,8 +772,8 @@ namespace Pelbenor {
                                 // closes output 8192 exactly once, when the count hits zero. With
                                 // GasT3 = 0 it never reaches zero here, and the output is closed
                                 // only after the loop.
-                                num--;
-                                if (num == 0)
+                                gasT3Ticks--;
+                                if (gasT3Ticks == 0)
                                 {
                                     Com.SendDigitalOutputs(0u, 8192u);
                                     Thread.Sleep(1000);
@@ -783,18 +783,18 @@ namespace Pelbenor {
                             {
                                 // The power follows the ramp one entry per tick. On the tick after
                                 // the last entry the furnace is switched off.
-                                if (ticks < array3.Length)
+                                if (ticks < temperatureProgram.Length)
                                 {
                                     Com.SendSetDac(new double[]
 									{
 										Com.Dac[0],
 										Com.Dac[1],
 										Com.Dac[2],
-										array3[ticks]
+										temperatureProgram[ticks]
 									});
-                                    text = Extension.F("{0}: {1:0.0}\n{2}", Msg.Status.Info.FurnacePower, Com.Dac[3], text);
+                                    info = Extension.F("{0}: {1:0.0}\n{2}", Msg.Status.Info.FurnacePower, Com.Dac[3], info);
                                 }
-                                else if (ticks == array3.Length)
+                                else if (ticks == temperatureProgram.Length)
                                 {
                                     Com.SendDigitalOutputs(0u, 2u);
                                     Com.SendSetDac(new double[]
@@ -811,36 +811,36 @@ namespace Pelbenor {
                             // halving it.
                             if (ticks > ((config.IntegrationDelayIR > config.IntegrationDelayTC) ? config.IntegrationDelayTC : config.IntegrationDelayIR) * 2)
                             {
-                                bLOB.Ticks++;
-                                for (int num8 = 0; num8 < Channel.Instance.Count; num8++)
+                                blob.Ticks++;
+                                for (int channel = 0; channel < Channel.Instance.Count; channel++)
                                 {
                                     // A channel stops collecting once the comparator has ended it,
                                     // while the other channels continue until EndCheck ends the
                                     // whole run.
-                                    if (bLOB.Channels[num8] && !comparator.IsStopped[num8])
+                                    if (blob.Channels[channel] && !comparator.IsStopped[channel])
                                     {
-                                        int num9 = num8;
-                                        if (Devices.Current.GetTCChannel() != -1 && num8 >= Devices.Current.GetTCChannel())
+                                        int adc = channel;
+                                        if (Devices.Current.GetTCChannel() != -1 && channel >= Devices.Current.GetTCChannel())
                                         {
                                             // When H is present the last two channels are the TC
                                             // channels, and they always read ADC 2 and 3. For
                                             // example, with Count = 3 and TC channel 1, channel 1
                                             // reads ADC 2 and channel 2 reads ADC 3.
-                                            num9 = num8 + 2 - Devices.Current.GetTCChannel();
+                                            adc = channel + 2 - Devices.Current.GetTCChannel();
                                         }
                                         // On the first integrated tick the baseline average is
                                         // replaced by the live reading, so the reference is taken
                                         // at the start of integration rather than from the
                                         // baseline window.
-                                        if (bLOB.Ticks == 1)
+                                        if (blob.Ticks == 1)
                                         {
-                                            bLOB.Averages[num8] = Com.Adc[num9];
+                                            blob.Averages[channel] = Com.Adc[adc];
                                         }
-                                        double num10 = Com.Adc[num9];
+                                        double value = Com.Adc[adc];
                                         // Count - 2 is the same index that GetTCChannel returns
                                         // while H is present, so this selects the TC channels.
                                         // Each group waits for its own integration delay.
-                                        if (Devices.Current.GetTCChannel() != -1 && num8 >= Channel.Instance.Count - 2)
+                                        if (Devices.Current.GetTCChannel() != -1 && channel >= Channel.Instance.Count - 2)
                                         {
                                             // Until this channel's delay has passed, the reading
                                             // is held at the reference, so its signal contributes
@@ -848,63 +848,63 @@ namespace Pelbenor {
                                             // reference is moved to the current reading.
                                             if (ticks < config.IntegrationDelayTC * 2)
                                             {
-                                                num10 = bLOB.Averages[num8];
+                                                value = blob.Averages[channel];
                                             }
                                             if (ticks == config.IntegrationDelayTC * 2)
                                             {
-                                                bLOB.Averages[num8] = num10;
+                                                blob.Averages[channel] = value;
                                             }
                                         }
                                         else
                                         {
                                             if (ticks < config.IntegrationDelayIR * 2)
                                             {
-                                                num10 = bLOB.Averages[num8];
+                                                value = blob.Averages[channel];
                                             }
                                             if (ticks == config.IntegrationDelayIR * 2)
                                             {
-                                                bLOB.Averages[num8] = num10;
+                                                blob.Averages[channel] = value;
                                             }
                                         }
                                         // The TC signal is reference minus reading, so a falling
                                         // TC voltage gives a positive signal. The IR signal
                                         // without NewIR is reading minus reference.
-                                        if (Devices.Current.GetTCChannel() != -1 && num8 >= Devices.Current.GetTCChannel())
+                                        if (Devices.Current.GetTCChannel() != -1 && channel >= Devices.Current.GetTCChannel())
                                         {
-                                            num10 = bLOB.Averages[num8] - num10;
+                                            value = blob.Averages[channel] - value;
                                         }
                                         else if (Profile.Instance.NewIR)
                                         {
                                             // NewIR scaling uses a per-channel factor k. For
                                             // example, k = 10, reference 2 and reading 1.5 give
                                             // (0.5 * 10) / (10 - 8 + 2) = 1.25.
-                                            num10 = ((bLOB.Averages[num8] - num10) * Profile.Instance.NewIRFactor[num8]) / (Profile.Instance.NewIRFactor[num8] - 8.0 + bLOB.Averages[num8]);
+                                            value = ((blob.Averages[channel] - value) * Profile.Instance.NewIRFactor[channel]) / (Profile.Instance.NewIRFactor[channel] - 8.0 + blob.Averages[channel]);
                                         }
                                         else
                                         {
-                                            num10 -= bLOB.Averages[num8];
+                                            value -= blob.Averages[channel];
                                         }
-                                        array2[num8].Add(num10);
+                                        channels[channel].Add(value);
                                         // The whole accumulated series is copied into the BLOB on
                                         // every tick, so the graph and the end check always see
                                         // the full curve so far.
-                                        bLOB.Data[num8] = (double[])array2[num8].ToArray(typeof(double));
+                                        blob.Data[channel] = (double[])channels[channel].ToArray(typeof(double));
                                     }
                                 }
-                                ChildGraph.LoadGraph(bLOB.Data, null, bLOB.TimeMax, 10.0, null);
-                                if (comparator.EndCheck(bLOB, config, false))
+                                ChildGraph.LoadGraph(blob.Data, null, blob.TimeMax, 10.0, null);
+                                if (comparator.EndCheck(blob, config, false))
                                 {
-                                    flag2 = true;
+                                    stageEnd = true;
                                 }
                             }
                             break;
                     }
                     // Leaves before the stage info and tick count are updated for this pass.
-                    if (flag2)
+                    if (stageEnd)
                     {
                         break;
                     }
-                    ChildStatus.SetInfo(text);
+                    ChildStatus.SetInfo(info);
                     ticks++;
                 }
                 ChildStatus.SetInfo(null);
@@ -920,12 +920,12 @@ namespace Pelbenor {
                 ChildStatus.SetStatus(Msg.Status.SampleDrop, false);
                 // Non-short-circuit & on two bools. The pulse is given only when a sample was
                 // actually dropped. It lasts 2 s, four sleeps of 500 ms.
-                if (config.SampleDropAfter & flag)
+                if (config.SampleDropAfter & sampleDropped)
                 {
                     Com.SendDigitalOutputs(128u, 0u);
-                    for (int num11 = 0; num11 < 4; num11++)
+                    for (int i = 0; i < 4; i++)
                     {
-                        ChildStatus.SetInfo(string.Format("{0}: {1}", Msg.Status.Info.StageTime, num11 / 2));
+                        ChildStatus.SetInfo(string.Format("{0}: {1}", Msg.Status.Info.StageTime, i / 2));
                         Thread.Sleep(500);
                     }
                     ChildStatus.SetInfo(null);
@@ -936,9 +936,9 @@ namespace Pelbenor {
                 {
                     // AnalysisPostwaiting is clamped to 0..180 s. A stop ends the wait early, but
                     // the result is still stored.
-                    for (int num12 = 0; num12 < config.AnalysisPostwaiting * 2; num12++)
+                    for (int i = 0; i < config.AnalysisPostwaiting * 2; i++)
                     {
-                        ChildStatus.SetInfo(string.Format("{0}: {1}", Msg.Status.Info.StageTime, num12 / 2));
+                        ChildStatus.SetInfo(string.Format("{0}: {1}", Msg.Status.Info.StageTime, i / 2));
                         Thread.Sleep(500);
                         if (Analysis.IsStop)
                         {
@@ -953,19 +953,19 @@ namespace Pelbenor {
                     Com.SendDigitalOutputs(0u, 8192u);
                     // The calibration run has no weight of its own, so BlankWeight times 1000 is
                     // used for the calculation.
-                    bLOB.SampleWeight = config.BlankWeight * 1000.0;
+                    blob.SampleWeight = config.BlankWeight * 1000.0;
                 }
                 // A stop keeps the partial result, while an abort discards it. The method returns
                 // true in both cases.
                 if (!Analysis.IsAbort)
                 {
-                    double[][] array5 = Common.DecodeForCalculation(bLOB.Data);
-                    for (int num13 = 0; num13 < Channel.Instance.Count; num13++)
+                    double[][] raws = Common.DecodeForCalculation(blob.Data);
+                    for (int i = 0; i < Channel.Instance.Count; i++)
                     {
-                        bLOB.Results[num13] = bLOB.Factors[num13].CalculateResult(array5[num13], bLOB.SampleWeight, bLOB.Pressure);
+                        blob.Results[i] = blob.Factors[i].CalculateResult(raws[i], blob.SampleWeight, blob.Pressure);
                     }
-                    this.ResultAdd(bLOB);
-                    ChildStatus.SetResults(bLOB, new FormatResult(), 'O', 'H', ' ', ' ');
+                    this.ResultAdd(blob);
+                    ChildStatus.SetResults(blob, new FormatResult(), 'O', 'H', ' ', ' ');
                 }
             }
             return true;
