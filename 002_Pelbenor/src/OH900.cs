@@ -725,10 +725,9 @@ namespace Pelbenor {
                             ChildBaseLineOld.Stop();
                             ChildStatus.SetStatus(Msg.Status.Analysis, false);
                             int totalTime = 0;
-                            Common.TCLevelClass[] array4 = backupTCLevel;
-                            for (int n = 0; n < array4.Length; n++)
+                            for (int n = 0; n < backupTCLevel.Length; n++)
                             {
-                                Common.TCLevelClass tcLevel = array4[n];
+                                Common.TCLevelClass tcLevel = backupTCLevel[n];
                                 totalTime += tcLevel.Time;
                             }
                             // The ramp has two entries per second of each TC level, and stage 9
@@ -745,7 +744,7 @@ namespace Pelbenor {
                                 double step = (backupTCLevel[i].Power2 - power) / backupTCLevel[i].Time / 2.0;
                                 for (int j = 0; j < backupTCLevel[i].Time * 2; j++)
                                 {
-                                    temperatureProgram[index++] = (double)j * step + power;
+                                    temperatureProgram[index++] = j * step + power;
                                 }
                             }
                             // With continuous power, bit 2 is still on from stage 0. Otherwise it
