@@ -975,98 +975,98 @@ namespace Pelbenor {
             if (ids != null)
             {
                 // The power-user lines below use the first id's BLOB. The statistics loop
-                // reassigns bLOB, so that block must stay after these lines.
-                BLOBBase bLOB = this.GetBLOB(ids[0]);
+                // reassigns blob, so that block must stay after these lines.
+                BLOBBase blob = this.GetBLOB(ids[0]);
                 // Four graph slots per id, so each BLOB must hold at most four channel series.
-                double[][] array = new double[ids.Length * 4][];
-                int num = bLOB.TimeMax;
+                double[][] graphData = new double[ids.Length * 4][];
+                int timeMax = blob.TimeMax;
                 DateTime[] array2 = ids;
-                for (int num2 = 0; num2 < array2.Length; num2++)
+                for (int i = 0; i < array2.Length; i++)
                 {
-                    DateTime id = array2[num2];
-                    BLOBBase bLOB2 = this.GetBLOB(id);
-                    if (bLOB2.Data != null)
+                    DateTime id = array2[i];
+                    BLOBBase b = this.GetBLOB(id);
+                    if (b.Data != null)
                     {
-                        for (int i = 0; i < bLOB2.Data.Length; i++)
+                        for (int j = 0; j < b.Data.Length; j++)
                         {
-                            array[num2 * 4 + i] = bLOB2.Data[i];
+                            graphData[i * 4 + j] = b.Data[j];
                         }
                     }
-                    if (bLOB2.TimeMax > num)
+                    if (b.TimeMax > timeMax)
                     {
-                        num = bLOB2.TimeMax;
+                        timeMax = b.TimeMax;
                     }
                 }
-                ChildGraph.LoadGraph(array, ids, num, 10.0, null);
-                ArrayList arrayList = new ArrayList();
-                if (App.UserLevel > (int)UserType.CommonUser)
+                ChildGraph.LoadGraph(graphData, ids, timeMax, 10.0, null);
+                ArrayList list = new ArrayList();
+                if (App.UserLevel > 5)
                 {
-                    arrayList.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
+                    list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int j = 0; j < Channel.Instance.Count; j++)
                     {
-                        string text = string.Format("- {0}: ", j);
-                        if (!bLOB.Channels[j])
+                        string s = string.Format("- {0}: ", j);
+                        if (!blob.Channels[j])
                         {
-                            text += "* ";
+                            s += "* ";
                         }
-                        if (bLOB.Data[j] != null)
+                        if (blob.Data[j] != null)
                         {
-                            text += string.Format("[{0}]", bLOB.Data[j].Length);
+                            s += string.Format("[{0}]", blob.Data[j].Length);
                         }
-                        arrayList.Add(text);
-                        double val = bLOB.Results[j];
+                        list.Add(s);
+                        double val = blob.Results[j];
                         val = Units.ApplyCorrection(Channel.Instance.ChannelElement(j), val, false);
-                        arrayList.Add(string.Format("{0} ({1})", FormatResult.Format(val), bLOB.Results[j].ToString(App.NumberFormat)));
+                        list.Add(string.Format("{0} ({1})", FormatResult.Format(val), blob.Results[j].ToString(App.NumberFormat)));
                         // Recalculated with the current configuration's factors, shown beside the
                         // stored result for comparison.
-                        val = this._config.Factors[j].CalculateResult(Common.DecodeForCalculation(bLOB.Data)[j], (double)bLOB.SampleWeight, (double)bLOB.Pressure);
+                        val = this._config.Factors[j].CalculateResult(Common.DecodeForCalculation(blob.Data)[j], (double)blob.SampleWeight, (double)blob.Pressure);
                         val = Units.ApplyCorrection(Channel.Instance.ChannelElement(j), val, false);
-                        arrayList.Add(string.Format("{0} ({1})", FormatResult.Format(val), val.ToString(App.NumberFormat)));
+                        list.Add(string.Format("{0} ({1})", FormatResult.Format(val), val.ToString(App.NumberFormat)));
                     }
                 }
                 if (ids != null && ids.Length > 1)
                 {
-                    ArrayList arrayList2 = new ArrayList();
-                    ArrayList arrayList3 = new ArrayList();
+                    ArrayList oxygen = new ArrayList();
+                    ArrayList hydrogen = new ArrayList();
                     DateTime[] array3 = ids;
                     for (int k = 0; k < array3.Length; k++)
                     {
-                        DateTime id2 = array3[k];
-                        bLOB = this.GetBLOB(id2);
-                        double result = Common.GetResult('O', bLOB, false);
+                        DateTime id = array3[k];
+                        blob = this.GetBLOB(id);
+                        double result = Common.GetResult('O', blob, false);
                         // Results of 1000 or more are left out of the average and deviation.
                         if (result < 1000.0)
                         {
-                            arrayList2.Add(result);
+                            oxygen.Add(result);
                         }
-                        result = Common.GetResult('H', bLOB, false);
+                        result = Common.GetResult('H', blob, false);
                         if (result < 1000.0)
                         {
-                            arrayList3.Add(result);
+                            hydrogen.Add(result);
                         }
                     }
                     // A NaN deviation skips that element's block. The relative deviation is
                     // deviation * 100 / average; for example, 0.0001 against 0.002 gives 5 %.
-                    double num3 = App.CalculateAverage((double[])arrayList2.ToArray(typeof(double)));
-                    double num4 = App.CalculateDeviation((double[])arrayList2.ToArray(typeof(double)));
-                    if (!double.IsNaN(num4))
+                    double average = App.CalculateAverage((double[])oxygen.ToArray(typeof(double)));
+                    double deviation = App.CalculateDeviation((double[])oxygen.ToArray(typeof(double)));
+                    if (!double.IsNaN(deviation))
                     {
-                        arrayList.Add(null);
-                        arrayList.Add(Lngo.Txt("Devices.Data.Info.Oxygen"));
-                        arrayList.Add(num3.ToString("F5"));
-                        arrayList.Add(string.Format("{0:F5} ({1:F5} %)", num4, num4 * 100.0 / num3));
+                        list.Add(null);
+                        list.Add(Lngo.Txt("Devices.Data.Info.Oxygen"));
+                        list.Add(average.ToString("F5"));
+                        list.Add(string.Format("{0:F5} ({1:F5} %)", deviation, deviation * 100.0 / average));
                     }
-                    num3 = App.CalculateAverage((double[])arrayList3.ToArray(typeof(double)));
-                    num4 = App.CalculateDeviation((double[])arrayList3.ToArray(typeof(double)));
-                    if (!double.IsNaN(num4))
+                    average = App.CalculateAverage((double[])hydrogen.ToArray(typeof(double)));
+                    deviation = App.CalculateDeviation((double[])hydrogen.ToArray(typeof(double)));
+                    if (!double.IsNaN(deviation))
                     {
-                        arrayList.Add(null);
-                        arrayList.Add(Lngo.Txt("Devices.Data.Info.Hydrogen"));
-                        arrayList.Add(num3.ToString("F5"));
-                        arrayList.Add(string.Format("{0:F5} ({1:F5} %)", num4, num4 * 100.0 / num3));
+                        list.Add(null);
+                        list.Add(Lngo.Txt("Devices.Data.Info.Hydrogen"));
+                        list.Add(average.ToString("F5"));
+                        list.Add(string.Format("{0:F5} ({1:F5} %)", deviation, deviation * 100.0 / average));
                     }
                 }
-                return (string[])arrayList.ToArray(typeof(string));
+                return (string[])list.ToArray(typeof(string));
             }
             // With no selection the graph is cleared and its time axis is set from the current
             // configuration.
