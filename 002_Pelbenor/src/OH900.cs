@@ -980,10 +980,9 @@ namespace Pelbenor {
                 // Four graph slots per id, so each BLOB must hold at most four channel series.
                 double[][] graphData = new double[ids.Length * 4][];
                 int timeMax = blob.TimeMax;
-                DateTime[] array2 = ids;
-                for (int i = 0; i < array2.Length; i++)
+                for (int i = 0; i < ids.Length; i++)
                 {
-                    DateTime id = array2[i];
+                    DateTime id = ids[i];
                     BLOBBase b = this.GetBLOB(id);
                     if (b.Data != null)
                     {
@@ -1019,7 +1018,7 @@ namespace Pelbenor {
                         list.Add(string.Format("{0} ({1})", FormatResult.Format(val), blob.Results[j].ToString(App.NumberFormat)));
                         // Recalculated with the current configuration's factors, shown beside the
                         // stored result for comparison.
-                        val = this._config.Factors[j].CalculateResult(Common.DecodeForCalculation(blob.Data)[j], (double)blob.SampleWeight, (double)blob.Pressure);
+                        val = this._config.Factors[j].CalculateResult(Common.DecodeForCalculation(blob.Data)[j], blob.SampleWeight, blob.Pressure);
                         val = Units.ApplyCorrection(Channel.Instance.ChannelElement(j), val, false);
                         list.Add(string.Format("{0} ({1})", FormatResult.Format(val), val.ToString(App.NumberFormat)));
                     }
@@ -1028,10 +1027,9 @@ namespace Pelbenor {
                 {
                     ArrayList oxygen = new ArrayList();
                     ArrayList hydrogen = new ArrayList();
-                    DateTime[] array3 = ids;
-                    for (int k = 0; k < array3.Length; k++)
+                    for (int k = 0; k < ids.Length; k++)
                     {
-                        DateTime id = array3[k];
+                        DateTime id = ids[k];
                         blob = this.GetBLOB(id);
                         double result = Common.GetResult('O', blob, false);
                         // Results of 1000 or more are left out of the average and deviation.
