@@ -1074,17 +1074,17 @@ namespace Pelbenor {
 
         public override string GetSampleDescription(DateTime id)
         {
-            DataRowView dataRowView = this._results.DefaultView[this._results.DefaultView.Find(id)];
-            string text = dataRowView["sample"].ToString();
+            DataRowView row = this._results.DefaultView[this._results.DefaultView.Find(id)];
+            string description = row["sample"].ToString();
             if (Channel.Instance.IsElement('O'))
             {
-                text += string.Format(" ({0})", FormatResult.Format(dataRowView["o"]));
+                description += string.Format(" ({0})", FormatResult.Format(row["o"]));
             }
             if (Channel.Instance.IsElement('H'))
             {
-                text += string.Format(" ({0})", FormatResult.Format(dataRowView["h"]));
+                description += string.Format(" ({0})", FormatResult.Format(row["h"]));
             }
-            return text;
+            return description;
         }
 
         public override ChildReport.FieldInfo[] GetReportFields()
