@@ -1089,39 +1089,39 @@ namespace Pelbenor {
 
         public override ChildReport.FieldInfo[] GetReportFields()
         {
-            ArrayList arrayList = new ArrayList();
+            ArrayList fields = new ArrayList();
             ChildReport.FieldInfo fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.DateTime;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.SampleId;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             if (Channel.Instance.IsElement('O'))
             {
                 fieldInfo = new ChildReport.FieldInfo();
                 fieldInfo.Name = Msg.Column.Oxygen;
                 fieldInfo.Statistic = true;
-                arrayList.Add(fieldInfo);
+                fields.Add(fieldInfo);
             }
             if (Channel.Instance.IsElement('H'))
             {
                 fieldInfo = new ChildReport.FieldInfo();
                 fieldInfo.Name = Msg.Column.Hydrogen;
                 fieldInfo.Statistic = true;
-                arrayList.Add(fieldInfo);
+                fields.Add(fieldInfo);
             }
             fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.Channels;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.Weight;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.Time;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             fieldInfo = new ChildReport.FieldInfo();
             fieldInfo.Name = Msg.Column.Application;
-            arrayList.Add(fieldInfo);
+            fields.Add(fieldInfo);
             // Field order must match the sub-items built in GetReportItem.
             for (int i = 0; i < 4; i++)
             {
@@ -1131,7 +1131,7 @@ namespace Pelbenor {
                     fieldInfo.Name = Extension.AddIndex(Msg.Column.Channel, i);
                     fieldInfo.Statistic = true;
                     fieldInfo.Display = false;
-                    arrayList.Add(fieldInfo);
+                    fields.Add(fieldInfo);
                 }
             }
             for (int j = 0; j < 4; j++)
@@ -1142,7 +1142,7 @@ namespace Pelbenor {
                     fieldInfo.Name = Extension.AddIndex(Msg.Column.Recalculated, j);
                     fieldInfo.Statistic = true;
                     fieldInfo.Display = false;
-                    arrayList.Add(fieldInfo);
+                    fields.Add(fieldInfo);
                 }
             }
             for (int k = 0; k < 4; k++)
@@ -1153,7 +1153,7 @@ namespace Pelbenor {
                     fieldInfo.Name = Extension.AddIndex(Msg.Column.Calibration, k);
                     fieldInfo.Statistic = true;
                     fieldInfo.Display = false;
-                    arrayList.Add(fieldInfo);
+                    fields.Add(fieldInfo);
                 }
             }
             for (int l = 0; l < 4; l++)
@@ -1164,32 +1164,32 @@ namespace Pelbenor {
                     fieldInfo.Name = Extension.AddIndex(Msg.Column.Area, l);
                     fieldInfo.Statistic = true;
                     fieldInfo.Display = false;
-                    arrayList.Add(fieldInfo);
+                    fields.Add(fieldInfo);
                 }
             }
-            return (ChildReport.FieldInfo[])arrayList.ToArray(typeof(ChildReport.FieldInfo));
+            return (ChildReport.FieldInfo[])fields.ToArray(typeof(ChildReport.FieldInfo));
         }
 
         public override ChildReport.ItemInfo GetReportItem(DateTime id)
         {
-            DataRowView dataRowView = this._results.DefaultView[this._results.DefaultView.Find(id)];
-            OH900.BLOB bLOB = (OH900.BLOB)BLOBBase.Deserialize((byte[])dataRowView["blob"], typeof(OH900.BLOB));
-            double[][] array = Common.DecodeForCalculation(bLOB.Data);
-            ArrayList arrayList = new ArrayList();
+            DataRowView row = this._results.DefaultView[this._results.DefaultView.Find(id)];
+            OH900.BLOB blob = (OH900.BLOB)BLOBBase.Deserialize((byte[])row["blob"], typeof(OH900.BLOB));
+            double[][] raws = Common.DecodeForCalculation(blob.Data);
+            ArrayList items = new ArrayList();
             ChildReport.SubItemInfo subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.DateTime;
             subItemInfo.Text = FormatId.Format(id);
             subItemInfo.Value = id;
-            arrayList.Add(subItemInfo);
+            items.Add(subItemInfo);
             subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.SampleId;
-            subItemInfo.Text = bLOB.SampleID.ToString();
-            arrayList.Add(subItemInfo);
+            subItemInfo.Text = blob.SampleID.ToString();
+            items.Add(subItemInfo);
             if (Channel.Instance.IsElement('O'))
             {
                 subItemInfo = new ChildReport.SubItemInfo();
                 subItemInfo.Name = Msg.Column.Oxygen;
-                subItemInfo.Value = dataRowView["o"];
+                subItemInfo.Value = row["o"];
                 subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
                 // Text keeps the formatted figure, while Value becomes NaN at 1000 or more. The
                 // per-channel values below use the same limit.
@@ -1197,49 +1197,49 @@ namespace Pelbenor {
                 {
                     subItemInfo.Value = double.NaN;
                 }
-                arrayList.Add(subItemInfo);
+                items.Add(subItemInfo);
             }
             if (Channel.Instance.IsElement('H'))
             {
                 subItemInfo = new ChildReport.SubItemInfo();
                 subItemInfo.Name = Msg.Column.Hydrogen;
-                subItemInfo.Value = dataRowView["h"];
+                subItemInfo.Value = row["h"];
                 subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
                 if ((double)subItemInfo.Value >= 1000.0)
                 {
                     subItemInfo.Value = double.NaN;
                 }
-                arrayList.Add(subItemInfo);
+                items.Add(subItemInfo);
             }
             subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.Channels;
-            subItemInfo.Text = dataRowView["channels"].ToString();
-            arrayList.Add(subItemInfo);
+            subItemInfo.Text = row["channels"].ToString();
+            items.Add(subItemInfo);
             subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.Weight;
-            subItemInfo.Text = FormatWeight.Format(dataRowView["weight"]);
-            arrayList.Add(subItemInfo);
+            subItemInfo.Text = FormatWeight.Format(row["weight"]);
+            items.Add(subItemInfo);
             subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.Time;
-            subItemInfo.Text = dataRowView["time"].ToString();
-            arrayList.Add(subItemInfo);
+            subItemInfo.Text = row["time"].ToString();
+            items.Add(subItemInfo);
             subItemInfo = new ChildReport.SubItemInfo();
             subItemInfo.Name = Msg.Column.Application;
-            subItemInfo.Text = dataRowView["application"].ToString();
-            arrayList.Add(subItemInfo);
+            subItemInfo.Text = row["application"].ToString();
+            items.Add(subItemInfo);
             for (int i = 0; i < 4; i++)
             {
                 if (Channel.Instance.IsChannel(i))
                 {
                     subItemInfo = new ChildReport.SubItemInfo();
                     subItemInfo.Name = Extension.AddIndex(Msg.Column.Channel, i);
-                    subItemInfo.Value = bLOB.Results[i];
+                    subItemInfo.Value = blob.Results[i];
                     subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
                     if ((double)subItemInfo.Value >= 1000.0)
                     {
                         subItemInfo.Value = double.NaN;
                     }
-                    arrayList.Add(subItemInfo);
+                    items.Add(subItemInfo);
                 }
             }
             for (int j = 0; j < 4; j++)
@@ -1250,14 +1250,14 @@ namespace Pelbenor {
                     subItemInfo.Name = Extension.AddIndex(Msg.Column.Recalculated, j);
                     // Recalculated with the current configuration's factors, while Calibration
                     // below comes from the factors stored with the run.
-                    subItemInfo.Value = this._config.Factors[j].CalculateResult(array[j], bLOB.SampleWeight, bLOB.Pressure);
+                    subItemInfo.Value = this._config.Factors[j].CalculateResult(raws[j], blob.SampleWeight, blob.Pressure);
                     subItemInfo.Value = Units.ApplyCorrection(Channel.Instance.ChannelElement(j), (double)subItemInfo.Value, false);
                     subItemInfo.Text = FormatResult.Format(subItemInfo.Value);
                     if ((double)subItemInfo.Value >= 1000.0)
                     {
                         subItemInfo.Value = double.NaN;
                     }
-                    arrayList.Add(subItemInfo);
+                    items.Add(subItemInfo);
                 }
             }
             for (int k = 0; k < 4; k++)
@@ -1266,9 +1266,9 @@ namespace Pelbenor {
                 {
                     subItemInfo = new ChildReport.SubItemInfo();
                     subItemInfo.Name = Extension.AddIndex(Msg.Column.Calibration, k);
-                    subItemInfo.Value = bLOB.Factors[k].Calibration;
-                    subItemInfo.Text = bLOB.Factors[k].Calibration.ToString(App.NumberFormat);
-                    arrayList.Add(subItemInfo);
+                    subItemInfo.Value = blob.Factors[k].Calibration;
+                    subItemInfo.Text = blob.Factors[k].Calibration.ToString(App.NumberFormat);
+                    items.Add(subItemInfo);
                 }
             }
             for (int l = 0; l < 4; l++)
@@ -1278,14 +1278,14 @@ namespace Pelbenor {
                     subItemInfo = new ChildReport.SubItemInfo();
                     subItemInfo.Name = Extension.AddIndex(Msg.Column.Area, l);
                     // Area with unit weight, pressure and calibration, as in UpdateRow.
-                    subItemInfo.Value = Factor.CalculateResult(array[l], bLOB.Factors[l].Linearity, 1.0, 1.0, 1.0, null, 0.0, 100.0);
+                    subItemInfo.Value = Factor.CalculateResult(raws[l], blob.Factors[l].Linearity, 1.0, 1.0, 1.0, null, 0.0, 100.0);
                     subItemInfo.Text = ((double)subItemInfo.Value).ToString(App.NumberFormat);
-                    arrayList.Add(subItemInfo);
+                    items.Add(subItemInfo);
                 }
             }
             return new ChildReport.ItemInfo
             {
-                Index = (arrayList.ToArray(typeof(ChildReport.SubItemInfo)) as ChildReport.SubItemInfo[])
+                Index = (items.ToArray(typeof(ChildReport.SubItemInfo)) as ChildReport.SubItemInfo[])
             };
         }
 
