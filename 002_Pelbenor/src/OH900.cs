@@ -1304,18 +1304,18 @@ namespace Pelbenor {
 
         public override LimsData LimsExport(DateTime id)
         {
-            BLOBBase bLOB = this.GetBLOB(id);
+            BLOBBase blob = this.GetBLOB(id);
             LimsData limsData = new LimsData();
             if (Channel.Instance.IsElement('O'))
             {
                 // Exports the same element results as the O and H table columns.
-                double result = Common.GetResult('O', bLOB, false);
+                double result = Common.GetResult('O', blob, false);
                 limsData.AddResult(LimsData.Element.o, result);
             }
             if (Channel.Instance.IsElement('H'))
             {
-                double result2 = Common.GetResult('H', bLOB, false);
-                limsData.AddResult(LimsData.Element.h, result2);
+                double result = Common.GetResult('H', blob, false);
+                limsData.AddResult(LimsData.Element.h, result);
             }
             return limsData;
         }
