@@ -998,7 +998,7 @@ namespace Pelbenor {
                 }
                 ChildGraph.LoadGraph(graphData, ids, timeMax, 10.0, null);
                 ArrayList list = new ArrayList();
-                if (App.UserLevel > 5)
+                if (App.UserLevel > (int)UserType.CommonUser)
                 {
                     list.Add(Lngo.Txt("Devices.Data.Info.PowerUser"));
                     for (int j = 0; j < Channel.Instance.Count; j++)
