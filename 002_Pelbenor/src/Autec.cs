@@ -709,23 +709,18 @@ namespace Pelbenor
 		{
 			while (!_autecClose)
 			{
-				if (_autecCommunication == "")
-				{
-					if (_port != null)
-					{
-						_port.Close();
-						_port = null;
-					}
-					// With no port configured the thread polls once per _qvz.
-					Thread.Sleep(_qvz);
-					continue;
-				}
-				_autecRestart = false;
 				if (_port != null)
 				{
 					_port.Close();
 					_port = null;
 				}
+				if (_autecCommunication == "")
+				{
+					// With no port configured the thread polls once per _qvz.
+					Thread.Sleep(_qvz);
+					continue;
+				}
+				_autecRestart = false;
 				_port = new SerialPort();
 				_port.PortName = _autecCommunication;
 				try { _port.Open(); }

@@ -63,10 +63,9 @@ namespace Pelbenor
 			{
 				ConfigBase.Changed -= ConfigBase_ConfigChanged;
 				Com.ComEvent -= Com_ComEvent;
-			}
-			if( disposing )
 				if ( components != null)
 					components.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 

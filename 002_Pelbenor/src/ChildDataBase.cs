@@ -46,10 +46,9 @@ namespace Pelbenor
         ConfigBase.Changed -= new Action(ConfigBase_ConfigChanged);
         FormMain.FKeyPressed -= new FormMain.FKeyDelegate(FormMain_FKeyPressed);
         LimsExport.Event -= new LimsExport.EventDelegate(LimsExport_Event);
-      }
-      if(disposing)
         if(components != null)
           components.Dispose();
+      }
       base.Dispose( disposing );
     }
 
