@@ -13,71 +13,67 @@ public class CW800 : DeviceBase
 
 	void Com_ComEvent()
 	{
-		// Inputs are watched only between analyses. During a run AnalysisStart polls _noPressure
-		// and _noSwitch itself and leaves the outputs alone.
-		if (Analysis.IsRunning == false)
+		// 0x0001 Error pressure
+		if ((Com.DigitalInputs & 0x0001) != 0)
 		{
-			// 0x0001 Error pressure
-			if ((Com.DigitalInputs & 0x0001) != 0)
+			_noPressure = true;
+			ChildStatus.AddStatus(Msg.Status.Error.CarrierGasPressure, true);
+			// In this file outputs are switched on with (0x0024, 0x0000) and off with (0x0000,
+			// 0x0024), so this drops only 0x0020 while pressure is missing.
+			if ((Com.DigitalOutputs & 0x0020) != 0) Com.SendDigitalOutputs(0x0000, 0x0020);
+		}
+		else
+		{
+			if (_noPressure == true)
 			{
-				_noPressure = true;
-				ChildStatus.AddStatus(Msg.Status.Error.CarrierGasPressure, true);
-				// In this file outputs are switched on with (0x0024, 0x0000) and off with (0x0000,
-				// 0x0024), so this drops only 0x0020 while pressure is missing.
-				if ((Com.DigitalOutputs & 0x0020) != 0) Com.SendDigitalOutputs(0x0000, 0x0020);
+				_noPressure = false;
+				ChildStatus.DeleteStatus(Msg.Status.Error.CarrierGasPressure);
+				// Flow is restored after pressure returns only if the switch input is fine and
+				// gas saving has not switched it off. It is sent only when one of the two
+				// outputs is off, so no command is repeated.
+				if (_noSwitch == false && _gasSaving == false)
+				if (((Com.DigitalOutputs & 0x0020) == 0) || ((Com.DigitalOutputs & 0x0004) == 0))
+				Com.SendDigitalOutputs(0x0024, 0x0000);
 			}
-			else
-			{
-				if (_noPressure == true)
-				{
-					_noPressure = false;
-					ChildStatus.DeleteStatus(Msg.Status.Error.CarrierGasPressure);
-					// Flow is restored after pressure returns only if the switch input is fine and
-					// gas saving has not switched it off. It is sent only when one of the two
-					// outputs is off, so no command is repeated.
-					if (_noSwitch == false && _gasSaving == false)
-					if (((Com.DigitalOutputs & 0x0020) == 0) || ((Com.DigitalOutputs & 0x0004) == 0))
-					Com.SendDigitalOutputs(0x0024, 0x0000);
-				}
-			}
+		}
 
-			// A TimeFlow of 0 or less turns gas saving off.
-			if (_config.TimeFlow > 0)
+		// A TimeFlow of 0 or less turns gas saving off. Only idle time counts; the inputs are
+		// watched during a run too, so the wait in AnalysisStart ends once they clear.
+		if (Analysis.IsRunning == false && _config.TimeFlow > 0)
+		{
+			if ((Com.DigitalOutputs & 0x0020) != 0 || (Com.DigitalOutputs & 0x0004) != 0)
 			{
-				if ((Com.DigitalOutputs & 0x0020) != 0 || (Com.DigitalOutputs & 0x0004) != 0)
+				_flowTime++;
+				// Events are counted at the rate that AnalysisStart shows as two ticks per
+				// time unit, so TimeFlow 300 switches both flow outputs off on the 601st event
+				// with flow on. The counter is reset only in EnableFlow.
+				if (_flowTime > _config.TimeFlow * 2)
 				{
-					_flowTime++;
-					// Events are counted at the rate that AnalysisStart shows as two ticks per
-					// time unit, so TimeFlow 300 switches both flow outputs off on the 601st event
-					// with flow on. The counter is reset only in EnableFlow.
-					if (_flowTime > _config.TimeFlow * 2)
-					{
-						ChildStatus.AddStatus(Msg.Status.GasSaving, true);
-						Com.SendDigitalOutputs(0x0000, 0x0024);
-						_gasSaving = true;
-					}
+					ChildStatus.AddStatus(Msg.Status.GasSaving, true);
+					Com.SendDigitalOutputs(0x0000, 0x0024);
+					_gasSaving = true;
 				}
 			}
+		}
 
-			// 0x0002 Error switch
-			if ((Com.DigitalInputs & 0x0002) != 0)
+		// 0x0002 Error switch
+		if ((Com.DigitalInputs & 0x0002) != 0)
+		{
+			// Output 0x0002 is sent once, on the change into the switch error, while the
+			// status is re-added on every event.
+			if (_noSwitch == false)
 			{
-				// Output 0x0002 is sent once, on the change into the switch error, while the
-				// status is re-added on every event.
-				if (_noSwitch == false)
-				{
-					Com.SendDigitalOutputs(0x0000, 0x0002);
-					_noSwitch = true;
-				}
-				ChildStatus.AddStatus(Msg.Status.Error.PowerSwitch3, true);
+				Com.SendDigitalOutputs(0x0000, 0x0002);
+				_noSwitch = true;
 			}
-			else
+			ChildStatus.AddStatus(Msg.Status.Error.PowerSwitch3, true);
+		}
+		else
+		{
+			if (_noSwitch == true)
 			{
-				if (_noSwitch == true)
-				{
-					_noSwitch = false;
-					ChildStatus.DeleteStatus(Msg.Status.Error.PowerSwitch3);
-				}
+				_noSwitch = false;
+				ChildStatus.DeleteStatus(Msg.Status.Error.PowerSwitch3);
 			}
 		}
 

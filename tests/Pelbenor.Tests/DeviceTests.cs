@@ -195,6 +195,39 @@ public class DeviceTests
 		}
 	}
 
+	/// <summary>
+	/// A CW800 start waits while the carrier pressure input is in error. The board's inputs reach the
+	/// device while the start runs, so the wait ends once the pressure is back.
+	/// </summary>
+	[Fact]
+	public void PressureBackDuringAStartEndsItsWait()
+	{
+		FieldInfo inputs = typeof(Com).GetField("_digitalInputs", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo running = typeof(Analysis).GetField("_thread", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo outputs = typeof(Com).GetField("_digitalOutputs", BindingFlags.NonPublic | BindingFlags.Static);
+		MethodInfo comEvent = typeof(CW800).GetMethod("Com_ComEvent", BindingFlags.NonPublic | BindingFlags.Instance);
+		using (new Windows())
+		{
+			Fixture.LoadNewProfile("device", "CW800", "KW");
+			Devices.Current.CreateProfile();
+			inputs.SetValue(null, 1u);
+			comEvent.Invoke(Devices.Current, null);
+			running.SetValue(null, System.Threading.Thread.CurrentThread);
+			try
+			{
+				inputs.SetValue(null, 0u);
+				comEvent.Invoke(Devices.Current, null);
+				Assert.False((bool)typeof(CW800).GetField("_noPressure", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Devices.Current));
+			}
+			finally
+			{
+				running.SetValue(null, null);
+				outputs.SetValue(null, 0u);
+				Devices.Current.Deinit();
+			}
+		}
+	}
+
 	[Fact]
 	public void ComparatorStopsAChannelBelowItsLevelAfterTimeMinAndAllAtTimeMax()
 	{
