@@ -114,6 +114,9 @@ namespace Pelbenor
 							// In CSV mode _id and _weight are column indices, and the length
 							// settings are ignored.
 							string[] parts = line.Split(new string[] { _fileDelimiter }, StringSplitOptions.None);
+							// A line without the columns, a blank one too, is skipped, so that it
+							// cannot stop the file before its delete and repeat the lines before it.
+							if (parts.Length <= Math.Max(_id, _weight)) continue;
 							if (_id != -1)
 							{
 								// In file mode a cancel line is skipped entirely, with no IdCancel
@@ -125,6 +128,8 @@ namespace Pelbenor
 						}
 						else
 						{
+							// The same for a line that ends before the id or weight.
+							if (line.Length < Math.Max(_id + _idLength, _weight + _weightLength)) continue;
 							if (_id != -1)
 							{
 								string id = _idLength > 0 ? line.Substring(_id, _idLength) : line.Substring(_id);

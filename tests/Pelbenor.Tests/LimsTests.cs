@@ -131,7 +131,8 @@ public class LimsTests
 		{
 			string file = Path.Combine(program.Folder, "Import", "Samples.csv");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			File.WriteAllText(file, "1;S-7;900.5\n2;XS-8;0\n");
+			// A blank line and one without its weight column are skipped.
+			File.WriteAllText(file, "1;S-7;900.5\n\n2;XS-8;0\n3;S-9\n");
 			Assert.True(Fixture.Until(() => !File.Exists(file)));
 			Assert.True(Fixture.Until(() => Ids() == "S-7(900.5)"), Ids());
 		}
