@@ -469,6 +469,9 @@ namespace Pelbenor
         }
       }
       listView.EndUpdate();
+      // Clearing the list need not raise a selection change, so a list left empty, as after the
+      // last profile folder is deleted and the list refreshed, disables Select and the submenu here.
+      listView_SelectedIndexChanged(listView, EventArgs.Empty);
     }
 
     /// <summary>

@@ -120,6 +120,37 @@ public class ProfileTests
 	}
 
 	[Fact]
+	public void RefreshAfterTheLastProfileFolderIsGoneLeavesNothingToSelect()
+	{
+		using (new Kept())
+		{
+			string kept = App.PathProfiles + "-kept";
+			Directory.Move(App.PathProfiles, kept);
+			try
+			{
+				Directory.CreateDirectory(App.PathProfiles);
+				string name = CreateProfile("CS900", "CS902");
+				using (FormProfileManager manager = new FormProfileManager())
+				{
+					manager.Show();
+					MenuItem current = (MenuItem)typeof(FormProfileManager).GetField("menuItemCurrent", Private).GetValue(manager);
+					Assert.True(current.Enabled);
+					// The folder is deleted by hand, as the Browse menu allows, and the list refreshed.
+					Directory.Delete(Path.Combine(App.PathProfiles, name), true);
+					typeof(FormProfileManager).GetMethod("menuItemRefresh_Click", Private).Invoke(manager, new object[] { null, EventArgs.Empty });
+					Assert.False(current.Enabled);
+					Assert.False(((Control)typeof(FormProfileManager).GetField("huttonSelect", Private).GetValue(manager)).Enabled);
+				}
+			}
+			finally
+			{
+				Directory.Delete(App.PathProfiles, true);
+				Directory.Move(kept, App.PathProfiles);
+			}
+		}
+	}
+
+	[Fact]
 	public void BackupZipHoldsTheProfilesFilesAndResultsUnderItsName()
 	{
 		using (new Kept())
