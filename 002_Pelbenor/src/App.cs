@@ -390,7 +390,7 @@ public class App
 	// Проверка файла при помощи цифровой подписи
 	public static bool IsFileSigned(string file)
 	{
-		using (FileStream stream = new FileStream(file, FileMode.Open))
+		using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read))
 		{
 			return IsStreamSigned(stream);
 		}

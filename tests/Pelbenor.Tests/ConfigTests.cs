@@ -39,6 +39,9 @@ public class ConfigTests
 
 		string file = Path.Combine(NewFolder(), "config.xml");
 		config.Serialize(file);
+		// The file is signed, and its signature is checked also while another reader holds it.
+		using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+			Assert.True(App.IsFileSigned(file));
 		CS802.Config read = (CS802.Config)ConfigBase.Deserialize(file, typeof(CS802.Config));
 
 		Assert.Equal(new[] { 25, 35, 25, 25 }, read.TimeMinArray);
