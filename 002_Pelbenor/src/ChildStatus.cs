@@ -393,7 +393,9 @@ namespace Pelbenor
     {
       // Splits the group box width, less 16 pixels, evenly among the visible pairs, and each value
       // label gets what its unit label leaves. Example: width 416 with 4 results gives 100 per
-      // pair, so a 30-pixel unit label leaves 70.
+      // pair, so a 30-pixel unit label leaves 70. With no pair, as while the constructor has not
+      // counted them yet, nothing is laid out.
+      if (_results == 0) return;
       int width = (groupBoxResults.ClientSize.Width - 16) / _results;
       labelResult1.Width = width - label1.Width;
       labelResult2.Width = width - label2.Width;
